@@ -3,7 +3,7 @@ using UpgradeHelpers.Helpers;
 using Microsoft.VisualBasic;
 using CctBE100;
 using StdBE100;
-using Drarotro.Platform.Exceptions;
+using Primavera.Platform.Exceptions;
 
 namespace CctBS100
 {

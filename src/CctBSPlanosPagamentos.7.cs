@@ -19,7 +19,7 @@ using PrimaveraSupportNetSupport.PInvoke.SafeNative;
 
 namespace CctBS100
 {
-    public class CctBSPlanosPagamentos : CctBSBaseService, ICctBSPlanosPagamentos
+    public partial class CctBSPlanosPagamentos : CctBSBaseService, ICctBSPlanosPagamentos
     {
         /// <summary>
         /// Copies each retention summary of the original document onto the new open items split

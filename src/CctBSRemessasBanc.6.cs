@@ -7,12 +7,11 @@ using StdBE100;
 
 namespace CctBS100
 {
-    public class CctBSRemessasBanc : CctBSBaseService, ICctBS100.ICctBSRemessasBanc
+    public partial class CctBSRemessasBanc : CctBSBaseService, ICctBS100.ICctBSRemessasBanc
     {
 
         #region Campos
 
-        private ErpBusiness m_objErpBSO;
         
 
         #endregion

@@ -1,3 +1,4 @@
+global using TipoTransferencia = CctBS100.CctBSTransferencias.TipoTransferencia;
 #region
 
 using System;

@@ -16,7 +16,6 @@ namespace CctBS100
     public partial class CctBSTransferencias : CctBSBaseService, ICctBSTransferencias
     {
         #region Variáveis Privadas
-        ErpBS100.ErpBusiness m_objErpBSO;
         #endregion Variáveis Privadas
 
         #region Destrutor

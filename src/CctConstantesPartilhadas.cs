@@ -8,6 +8,6 @@ namespace CctBS100
         /// <summary>
         /// Currency rounding mode used for current-account amounts.
         /// </summary>
-        public const STDPriAPIDivisas.MOEDASTipoArred ArredondaCC = STDPriAPIDivisas.MOEDASTipoArred.mArredCont;
+        public const STDPriAPIDivisas.MOEDASTipoArred ArredondaCC = STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor;
     }
 }

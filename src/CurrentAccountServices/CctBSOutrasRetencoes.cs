@@ -6,7 +6,7 @@ using Primavera.Extensibility;
 using Primavera.Extensibility.BusinessEntities;
 using Primavera.Extensibility.Extensions;
 
-namespace CurrentAccountServices
+namespace CctBS100
 {
     public class CctBSOutrasRetencoes : CctBSBaseService, ICctBS100.ICctBSOutrasRetencoes
     {

@@ -3,7 +3,7 @@ using Microsoft.VisualBasic;
 using Primavera.Platform.Collections;
 using StdBE100;
 
-namespace CurrentAccountServices
+namespace CctBS100
 {
 	public partial class CctBSPlanosPagamentos : CctBSBaseService, ICctBS100.ICctBSPlanosPagamentos
 	{

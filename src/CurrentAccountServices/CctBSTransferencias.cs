@@ -5,15 +5,16 @@ using BasBE100;
 using StdPlatBS100;
 using Primavera.Extensibility.BusinessEntities;
 
-namespace CurrentAccountServices
+namespace CctBS100
 {
     public partial class CctBSTransferencias : CctBSBaseService, ICctBSTransferencias
     {
         /// <summary>
-        /// Values start at 1, so a zero or default value matches no kind of transfer.
+        /// Kinds of transfer start at 1; zero is the value of no kind.
         /// </summary>
-        enum TipoTransferencia
+        internal enum TipoTransferencia
         {
+            NaoDefinido = 0,
             TpTransfEstado = 1,
             TpTransfEntidade = 2,
             tpTransfConta = 3,

@@ -1,7 +1,7 @@
 #region REFERÊNCIAS
 using System;
 using Microsoft.VisualBasic;
-using STDPriAPIDivisas;
+using static CctBS100.STDPriAPIDivisas;
 using VndBE100;
 using ITesBS100;
 using TesBE100;

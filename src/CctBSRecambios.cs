@@ -3,7 +3,7 @@ using ICctBS100;
 using Microsoft.VisualBasic;
 using PrimaveraSupportNetSupport.PInvoke.SafeNative;
 using UpgradeHelpers.Helpers;
-using STDPriAPIDivisas;
+using static CctBS100.STDPriAPIDivisas;
 
 namespace CctBS100
 {

@@ -43,18 +43,6 @@ namespace CctBS100.Properties {
             }
         }
         
-        internal static string RES_DocComPagamentos {
-            get {
-                return ResourceManager.GetString("RES_DocComPagamentos", resourceCulture);
-            }
-        }
-        
-        internal static string RES_DocExistePlano {
-            get {
-                return ResourceManager.GetString("RES_DocExistePlano", resourceCulture);
-            }
-        }
-        
         internal static string RES_DocumentoDuplicado {
             get {
                 return ResourceManager.GetString("RES_DocumentoDuplicado", resourceCulture);
@@ -322,12 +310,6 @@ namespace CctBS100.Properties {
         internal static string RES_PendenteNaoExiste {
             get {
                 return ResourceManager.GetString("RES_PendenteNaoExiste", resourceCulture);
-            }
-        }
-        
-        internal static string RES_PendenteOrigemEmRecursosHumanos {
-            get {
-                return ResourceManager.GetString("RES_PendenteOrigemEmRecursosHumanos", resourceCulture);
             }
         }
         

@@ -1,0 +1,8 @@
+namespace CctBE100
+{
+    // An item category.
+    public class CctBECategoriaItem
+    {
+        public string Categoria { get; set; } = "";
+    }
+}

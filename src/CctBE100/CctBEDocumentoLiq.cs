@@ -1,0 +1,16 @@
+// Settlement document: header, its settlement lines and the pending document it may generate.
+namespace CctBE100
+{
+    public class CctBEDocumentoLiq
+    {
+        public string TipoEntidade { get; set; } = "";
+        public string Entidade { get; set; } = "";
+        public string Moeda { get; set; } = "";
+        public double ValorRec { get; set; }
+        public double Cambio { get; set; }
+        public double CambioMBase { get; set; }
+        public double CambioMAlt { get; set; }
+        public CctBEPendente PendenteGerar { get; set; } = new CctBEPendente();
+        public CctBELinhasLiq LinhasLiquidacao { get; set; } = new CctBELinhasLiq();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ICctBS100
+{
+    // Settlements of bills, implemented by CctBS100.CctBSLiquidacoesTitulos.
+    public interface ICctBSLiquidacoesTitulos
+    {
+    }
+}

@@ -1,0 +1,34 @@
+// Stand-in for the ERP data service of bill discounts (CabLiq/LinhasLiq documents of kind DES).
+namespace ICctDS100
+{
+    using CctBE100;
+    using StdBE100;
+
+    public class CctDSDescontos : CctDSDocLiq
+    {
+        public CctDSDescontos(ErpDS100.ErpDSO dso) : base(dso, "DES", "DocumentosDescontados", "IdCabLiq=IDCabDesc, NumDocOrigInt=NumDocOrig, NumPrestacao=NumPrestacaoOrig") { }
+
+        public bool Existe(string Filial, string TipoDoc, string Serie, int Numdoc) { return Existe_(Filial, TipoDoc, Serie, Numdoc); }
+        public CctBEDocumentoDesconto Edita(string Filial, string TipoDoc, string Serie, int Numdoc) { return EditaDoc<CctBEDocumentoDesconto>(Filial, TipoDoc, Serie, Numdoc); }
+        public object DaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
+        public object DaValorAtributoLock(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
+        public StdBECampos DaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
+        public StdBECampos DaValorAtributosLock(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
+        public void ActualizaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo, object Valor) { GravaValor_(Atributo, Valor, Filial, TipoDoc, Serie, Numdoc); }
+        public void ActualizaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, StdBECampos Atributos) { GravaValores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
+        public StdBEDefCamposUtil DaDefCamposUtil() { return DefCamposUtil(Tabela); }
+
+        public void GravaCabDesconto(CctBEDocumentoDesconto DocDesconto) { GravaCab(DocDesconto); }
+        public void GravaLinhaDesconto(CctBEDocumentoDesconto clsDocDesconto, int Indice, bool Origem) { GravaLinha(clsDocDesconto, clsDocDesconto.DocumentosDescontados.GetEdita(Indice), Indice, Origem); }
+        public void RemoveCabDesconto(string Filial, string TipoDoc, string Serie, int NumDoc) { RemoveCab(Filial, TipoDoc, Serie, NumDoc); }
+        public void RemoveLinhaDesconto(string Filial, string TipoDoc, string Serie, int NumDoc, string TipoDocOrig, int NumDocOrig, string TipoEntidade, string Entidade) { RemoveLinhas(Filial, TipoDoc, Serie, NumDoc, TipoDocOrig, NumDocOrig, TipoEntidade, Entidade); }
+        public void RemoveHistorico(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, int NumPrestacao, string TipoEntidade) { RemoveHistoricoDoc(Filial, Modulo, TipoDoc, Serie, NumDoc, NumPrestacao, TipoEntidade); }
+        public void ActualizaTituloDescontado(CctBETitulo clsTitulo, CctBEHistorico clsHistorico) { GravaTituloHistorico(clsTitulo, clsHistorico); }
+
+        public bool EUltimaOperacao(CctBEDocumentoDesconto clsDocDesconto, int nrDesconto)
+        {
+            CctBELinhaDesconto l = clsDocDesconto.DocumentosDescontados.GetEdita(nrDesconto);
+            return UltimaOperacao(clsDocDesconto.ID, l.FilialOrig, l.ModuloOrig, l.TipoDocOrig, l.SerieOrig, l.NumDocOrig, l.NumPrestacaoOrig);
+        }
+    }
+}

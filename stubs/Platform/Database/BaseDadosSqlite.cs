@@ -1,0 +1,310 @@
+// Stands in for the company's SQL Server database: an SQLite database in the process that runs the module's T-SQL after rewriting it.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
+
+namespace StdPlatBS100
+{
+    public partial class BaseDadosSqlite : IDisposable
+    {
+        const string FormatoData = "yyyy-MM-dd HH:mm:ss";
+        static readonly ConditionalWeakTable<DbConnection, BaseDadosSqlite> Abertas = new();
+        static readonly Regex DataIso = new(@"^\d{4}-\d{2}-\d{2}([ T]\d{2}:\d{2}(:\d{2}(\.\d+)?)?)?$");
+
+        SqliteTransaction transaccao;
+        int nivelTransaccao;
+
+        public SqliteConnection Conexao { get; }
+        public DbTransaction Transaccao => transaccao;
+        public bool EmTransaccao => transaccao != null;
+
+        BaseDadosSqlite(string ligacao)
+        {
+            Conexao = new SqliteConnection(ligacao);
+            Conexao.Open();
+            Conexao.CreateFunction("GETDATE", () => DateTime.Now.ToString(FormatoData, CultureInfo.InvariantCulture), false);
+            Conexao.CreateFunction("YEAR", (object d) => LeData(d)?.Year);
+            Conexao.CreateFunction("MONTH", (object d) => LeData(d)?.Month);
+            Conexao.CreateFunction("DAY", (object d) => LeData(d)?.Day);
+            Conexao.CreateFunction("LEN", (string s) => s?.TrimEnd(' ').Length);
+            Conexao.CreateFunction("NEWID", () => Guid.NewGuid().ToString().ToUpperInvariant(), false);
+            Abertas.AddOrUpdate(Conexao, this);
+        }
+
+        /// <summary>Creates a new database (":memory:" allowed) and runs the DDL file on it.</summary>
+        public static BaseDadosSqlite Cria(string ficheiro, string ficheiroSchema)
+        {
+            if (ficheiro != ":memory:" && File.Exists(ficheiro)) File.Delete(ficheiro);
+            var bd = new BaseDadosSqlite(new SqliteConnectionStringBuilder { DataSource = ficheiro, Mode = SqliteOpenMode.ReadWriteCreate, Pooling = false }.ToString());
+            using (var cmd = bd.Conexao.CreateCommand())
+            {
+                cmd.CommandText = File.ReadAllText(ficheiroSchema);
+                cmd.ExecuteNonQuery();
+            }
+            return bd;
+        }
+
+        /// <summary>Opens an existing database file.</summary>
+        public static BaseDadosSqlite Abre(string ficheiro)
+        {
+            return new BaseDadosSqlite(new SqliteConnectionStringBuilder { DataSource = ficheiro, Mode = SqliteOpenMode.ReadWrite, Pooling = false }.ToString());
+        }
+
+        /// <summary>Current transaction of a connection opened by this class, or null.</summary>
+        public static DbTransaction TransaccaoDe(DbConnection conexao)
+        {
+            return conexao != null && Abertas.TryGetValue(conexao, out var bd) ? bd.Transaccao : null;
+        }
+
+        public void IniciaTransaccao()
+        {
+            if (transaccao == null) transaccao = Conexao.BeginTransaction();
+            nivelTransaccao++;
+        }
+
+        public void TerminaTransaccao()
+        {
+            if (transaccao == null) return;
+            nivelTransaccao--;
+            if (nivelTransaccao > 0) return;
+            transaccao.Commit();
+            transaccao.Dispose();
+            transaccao = null;
+        }
+
+        /// <summary>Rolls back the whole transaction, at any nesting level (as SQL Server's ROLLBACK does).</summary>
+        public void DesfazTransaccao()
+        {
+            nivelTransaccao = 0;
+            if (transaccao == null) return;
+            transaccao.Rollback();
+            transaccao.Dispose();
+            transaccao = null;
+        }
+
+        public int Executa(string tsql)
+        {
+            int n = 0;
+            foreach (var ins in Traduz(tsql))
+                n += ins.Procedimento != null ? ExecutaProcedimento(ins.Procedimento, ins.Argumentos) : ExecutaTexto(ins.Sql, null);
+            return n;
+        }
+
+        public DataTable Consulta(string tsql)
+        {
+            var instrucoes = Traduz(tsql);
+            for (int i = 0; i < instrucoes.Count - 1; i++)
+                if (instrucoes[i].Procedimento != null) ExecutaProcedimento(instrucoes[i].Procedimento, instrucoes[i].Argumentos);
+                else ExecutaTexto(instrucoes[i].Sql, null);
+            if (instrucoes.Count == 0) return new DataTable();
+            var ultima = instrucoes[instrucoes.Count - 1];
+            if (ultima.Procedimento != null) { ExecutaProcedimento(ultima.Procedimento, ultima.Argumentos); return new DataTable(); }
+            return ConsultaTexto(ultima.Sql, null);
+        }
+
+        /// <summary>Rewrites the command's text, gives it the current transaction and runs it.</summary>
+        public int ExecutaComando(DbCommand cmd)
+        {
+            foreach (DbParameter p in cmd.Parameters) p.Value = ValorSqlite(p.Value);
+            cmd.Transaction = transaccao;
+            int n = 0;
+            var textos = new List<string>();
+            foreach (var ins in Traduz(cmd.CommandText))
+            {
+                if (ins.Procedimento != null) { n += ExecutaProcedimento(ins.Procedimento, ins.Argumentos); continue; }
+                cmd.CommandText = ins.Sql;
+                n += cmd.ExecuteNonQuery();
+                textos.Add(ins.Sql);
+            }
+            cmd.CommandText = string.Join(";\n", textos);
+            return n;
+        }
+
+        /// <summary>New SQL with values as parameters @p1..@pN.</summary>
+        public int ExecutaParametros(string sql, params object[] valores)
+        {
+            int n = 0;
+            foreach (var ins in Traduz(sql))
+                n += ins.Procedimento != null ? ExecutaProcedimento(ins.Procedimento, ins.Argumentos) : ExecutaTexto(ins.Sql, valores);
+            return n;
+        }
+
+        public DataTable ConsultaParametros(string sql, params object[] valores)
+        {
+            var instrucoes = Traduz(sql);
+            for (int i = 0; i < instrucoes.Count - 1; i++) ExecutaTexto(instrucoes[i].Sql, valores);
+            return instrucoes.Count == 0 ? new DataTable() : ConsultaTexto(instrucoes[instrucoes.Count - 1].Sql, valores);
+        }
+
+        public void Dispose()
+        {
+            DesfazTransaccao();
+            Abertas.Remove(Conexao);
+            Conexao.Dispose();
+        }
+
+        // ---------- running ----------
+
+        SqliteCommand Comando(string sql, object[] valores)
+        {
+            var cmd = Conexao.CreateCommand();
+            cmd.CommandText = sql;
+            cmd.Transaction = transaccao;
+            if (valores != null)
+                for (int i = 0; i < valores.Length; i++)
+                    if (sql.IndexOf("@p" + (i + 1), StringComparison.OrdinalIgnoreCase) >= 0)
+                        cmd.Parameters.AddWithValue("@p" + (i + 1), ValorSqlite(valores[i]));
+            return cmd;
+        }
+
+        int ExecutaTexto(string sql, object[] valores)
+        {
+            using var cmd = Comando(sql, valores);
+            return cmd.ExecuteNonQuery();
+        }
+
+        DataTable ConsultaTexto(string sql, object[] valores)
+        {
+            using var cmd = Comando(sql, valores);
+            using var r = cmd.ExecuteReader();
+            return LeTabela(r);
+        }
+
+        internal static object ValorSqlite(object v)
+        {
+            switch (v)
+            {
+                case null: return DBNull.Value;
+                case DateTime d: return d.ToString(FormatoData, CultureInfo.InvariantCulture);
+                case bool b: return b ? 1 : 0;
+                case Guid g: return g.ToString().ToUpperInvariant();
+                case decimal m: return (double)m;
+                case float f: return (double)f;
+                case char c: return c.ToString();
+                case Enum e: return Convert.ToInt64(e, CultureInfo.InvariantCulture);
+                default: return v;
+            }
+        }
+
+        static DateTime? LeData(object v)
+        {
+            if (v == null || v is DBNull) return null;
+            if (v is DateTime d) return d;
+            var s = Convert.ToString(v, CultureInfo.InvariantCulture).Trim();
+            if (s.Length == 0) return new DateTime(1900, 1, 1);
+            if (DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d)) return d;
+            return null;
+        }
+
+        // The result as SQL Server's provider would type it: declared column types give the .NET type
+        // (DATETIME -> DateTime, BIT -> bool, FLOAT -> double, INT -> int, ...); computed columns take the type of their values.
+        static DataTable LeTabela(SqliteDataReader r)
+        {
+            int n = r.FieldCount;
+            var declarados = new string[n];
+            var esquema = r.GetSchemaTable();
+            for (int i = 0; i < n; i++)
+            {
+                var origem = esquema.Rows[i]["BaseColumnName"];
+                declarados[i] = origem is DBNull || string.IsNullOrEmpty(origem as string) ? null : r.GetDataTypeName(i);
+            }
+            var linhas = new List<object[]>();
+            while (r.Read())
+            {
+                var v = new object[n];
+                r.GetValues(v);
+                linhas.Add(v);
+            }
+            var tabela = new DataTable();
+            var nomes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; i < n; i++)
+            {
+                Type tipo = declarados[i] != null ? TipoDeclarado(declarados[i]) : null;
+                tipo ??= TipoDosValores(linhas, i);
+                if (!linhas.All(l => Converte(l[i], tipo, out _))) tipo = typeof(object);
+                foreach (var l in linhas) { Converte(l[i], tipo, out var c); l[i] = c; }
+                string nome = r.GetName(i), unico = nome;
+                for (int k = 1; !nomes.Add(unico); k++) unico = nome + k;
+                tabela.Columns.Add(unico, tipo);
+            }
+            foreach (var l in linhas) tabela.Rows.Add(l);
+            tabela.AcceptChanges();
+            return tabela;
+        }
+
+        static Type TipoDeclarado(string declarado)
+        {
+            string d = declarado.ToUpperInvariant();
+            int p = d.IndexOf('(');
+            if (p >= 0) d = d.Substring(0, p);
+            d = d.Trim();
+            switch (d)
+            {
+                case "BIT": case "BOOL": case "BOOLEAN": return typeof(bool);
+                case "TINYINT": return typeof(byte);
+                case "SMALLINT": return typeof(short);
+                case "INT": case "INTEGER": return typeof(int);
+                case "BIGINT": return typeof(long);
+                case "FLOAT": case "REAL": case "DOUBLE": case "DOUBLE PRECISION": return typeof(double);
+                case "DECIMAL": case "NUMERIC": case "MONEY": case "SMALLMONEY": return typeof(decimal);
+                case "DATE": case "DATETIME": case "SMALLDATETIME": case "DATETIME2": return typeof(DateTime);
+                case "CHAR": case "NCHAR": case "VARCHAR": case "NVARCHAR": case "TEXT": case "NTEXT": case "UNIQUEIDENTIFIER": case "CLOB": return typeof(string);
+                case "BLOB": case "VARBINARY": case "BINARY": case "IMAGE": return typeof(byte[]);
+                default: return null;
+            }
+        }
+
+        static Type TipoDosValores(List<object[]> linhas, int i)
+        {
+            var valores = linhas.Select(l => l[i]).Where(v => !(v is DBNull)).ToList();
+            if (valores.Count == 0) return typeof(object);
+            if (valores.All(v => v is long)) return valores.All(v => (long)v >= int.MinValue && (long)v <= int.MaxValue) ? typeof(int) : typeof(long);
+            if (valores.All(v => v is long || v is double)) return typeof(double);
+            if (valores.All(v => v is string s && DataIso.IsMatch(s))) return typeof(DateTime);
+            if (valores.All(v => v is string)) return typeof(string);
+            if (valores.All(v => v is byte[])) return typeof(byte[]);
+            return typeof(object);
+        }
+
+        static bool Converte(object v, Type tipo, out object resultado)
+        {
+            resultado = v;
+            if (v is DBNull || tipo == typeof(object) || v.GetType() == tipo) return true;
+            try
+            {
+                if (tipo == typeof(DateTime))
+                {
+                    var d = LeData(v);
+                    if (d == null) return false;
+                    resultado = d.Value;
+                }
+                else if (tipo == typeof(bool))
+                {
+                    if (v is string s)
+                    {
+                        if (s == "1" || s.Equals("True", StringComparison.OrdinalIgnoreCase)) resultado = true;
+                        else if (s == "0" || s.Equals("False", StringComparison.OrdinalIgnoreCase)) resultado = false;
+                        else return false;
+                    }
+                    else resultado = Convert.ToDouble(v, CultureInfo.InvariantCulture) != 0;
+                }
+                else if (tipo == typeof(string)) resultado = v is double x ? x.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(v, CultureInfo.InvariantCulture);
+                else if (tipo == typeof(byte[])) return false;
+                else resultado = Convert.ChangeType(v is string s2 && s2.Trim().Length == 0 ? 0 : v, tipo, CultureInfo.InvariantCulture);
+                return true;
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+            {
+                resultado = v;
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for the platform's cache bag: one named set of cached entries.
+namespace StdCaching
+{
+    using System.Collections.Generic;
+
+    public class CacheBag
+    {
+        private readonly Dictionary<string, object> entradas = new Dictionary<string, object>();
+
+        public bool Contains(string chave) { lock (entradas) return entradas.ContainsKey(chave ?? ""); }
+
+        public object Get(string chave)
+        {
+            lock (entradas)
+                return entradas.TryGetValue(chave ?? "", out object valor) ? valor : null;
+        }
+
+        public void Add(string chave, object valor) { lock (entradas) entradas[chave ?? ""] = valor; }
+
+        public void Clear() { lock (entradas) entradas.Clear(); }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the platform's licence: nothing is licensed here.
+namespace StdPlatBS100
+{
+    public class StdBSLicenca
+    {
+        public bool SubmoduloActivo(string submodulo)
+        {
+            return false;
+        }
+    }
+}

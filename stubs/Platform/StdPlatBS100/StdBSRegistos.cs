@@ -1,0 +1,23 @@
+// Stand-in for the platform's record services (Plat.Registos): runs a prepared command on the company database.
+namespace StdPlatBS100
+{
+    using System;
+    using System.Data.Common;
+
+    public class StdBSRegistos
+    {
+        private readonly StdPlatBS plataforma;
+
+        public StdBSRegistos(StdPlatBS plataforma)
+        {
+            this.plataforma = plataforma;
+        }
+
+        public int ExecutaComando(DbCommand comando)
+        {
+            if (plataforma.BaseDados == null)
+                throw new InvalidOperationException("The platform has no database.");
+            return plataforma.BaseDados.ExecutaComando(comando);
+        }
+    }
+}

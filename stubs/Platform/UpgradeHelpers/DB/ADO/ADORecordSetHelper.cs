@@ -1,0 +1,30 @@
+// Stand-in for the migration library's ADO-style recordset: a disconnected recordset built column by column.
+namespace UpgradeHelpers.DB.ADO
+{
+    using System.Data.Common;
+
+    public enum CursorLocationEnum
+    {
+        adUseServer = 2,
+        adUseClient = 3
+    }
+
+    public class ADORecordSetHelper : RecordSetHelper
+    {
+        public ADORecordSetHelper(string nome)
+        {
+            Tabela.TableName = nome ?? "";
+        }
+
+        public CursorLocationEnum CursorLocation { get; set; } = CursorLocationEnum.adUseServer;
+
+        public DbConnection ActiveConnection { get; set; }
+
+        public LockTypeEnum LockType { get; set; } = LockTypeEnum.adLockReadOnly;
+
+        public void Open()
+        {
+            MoveFirst();
+        }
+    }
+}

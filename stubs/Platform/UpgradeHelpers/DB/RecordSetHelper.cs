@@ -1,0 +1,170 @@
+// Stand-in for the migration library's recordset: rows of a DataTable read through a current position.
+namespace UpgradeHelpers.DB
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Data;
+
+    public class RecordSetHelper
+    {
+        private int posicao;
+
+        public RecordSetHelper() : this(new DataTable())
+        {
+        }
+
+        public RecordSetHelper(DataTable tabela)
+        {
+            Tabela = tabela ?? new DataTable();
+            posicao = 0;
+        }
+
+        public DataTable Tabela { get; protected set; }
+
+        public int RecordCount { get { return Tabela.Rows.Count; } }
+
+        public bool EOF { get { return posicao >= Tabela.Rows.Count; } }
+
+        public bool BOF { get { return posicao < 0 || Tabela.Rows.Count == 0; } }
+
+        public FieldsHelper Fields { get { return new FieldsHelper(this); } }
+
+        public List<FieldMetadata> FieldsMetadata
+        {
+            get
+            {
+                var lista = new List<FieldMetadata>();
+                foreach (DataColumn coluna in Tabela.Columns)
+                    lista.Add(new FieldMetadata(coluna));
+                return lista;
+            }
+        }
+
+        internal DataRow LinhaActual
+        {
+            get { return (posicao >= 0 && posicao < Tabela.Rows.Count) ? Tabela.Rows[posicao] : null; }
+        }
+
+        public object this[string coluna]
+        {
+            get
+            {
+                DataRow linha = LinhaActual;
+                if (linha == null)
+                    throw new InvalidOperationException("No current record.");
+                return linha[coluna];
+            }
+            set
+            {
+                DataRow linha = LinhaActual;
+                if (linha == null)
+                    throw new InvalidOperationException("No current record.");
+                DataColumn col = Tabela.Columns[coluna];
+                if (col == null)
+                    throw new ArgumentException("Column '" + coluna + "' does not exist.");
+                linha[col] = Converte(value, col.DataType);
+            }
+        }
+
+        public void MoveFirst() { posicao = 0; }
+
+        public void MoveNext() { if (posicao < Tabela.Rows.Count) posicao++; }
+
+        public void AddNew()
+        {
+            DataRow linha = Tabela.NewRow();
+            Tabela.Rows.Add(linha);
+            posicao = Tabela.Rows.Count - 1;
+        }
+
+        internal static object Converte(object valor, Type tipo)
+        {
+            if (valor == null || valor is DBNull)
+                return DBNull.Value;
+            if (tipo == typeof(string))
+                return Convert.ToString(valor, System.Globalization.CultureInfo.InvariantCulture);
+            if (tipo.IsInstanceOfType(valor))
+                return valor;
+            return Convert.ChangeType(valor, tipo, System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+
+    public class FieldMetadata
+    {
+        public FieldMetadata(DataColumn coluna)
+        {
+            ColumnName = coluna.ColumnName;
+            DataType = coluna.DataType;
+        }
+
+        public string ColumnName { get; }
+
+        public Type DataType { get; }
+    }
+
+    public class FieldHelper
+    {
+        private readonly RecordSetHelper recordset;
+
+        internal FieldHelper(RecordSetHelper recordset, DataColumn coluna)
+        {
+            this.recordset = recordset;
+            FieldMetadata = new FieldMetadata(coluna);
+        }
+
+        public FieldMetadata FieldMetadata { get; }
+
+        public object Value
+        {
+            get { return recordset[FieldMetadata.ColumnName]; }
+            set { recordset[FieldMetadata.ColumnName] = value; }
+        }
+    }
+
+    public class FieldsHelper : IEnumerable<FieldHelper>
+    {
+        private readonly RecordSetHelper recordset;
+
+        internal FieldsHelper(RecordSetHelper recordset)
+        {
+            this.recordset = recordset;
+        }
+
+        public int Count { get { return recordset.Tabela.Columns.Count; } }
+
+        public void Append(string nome, DbType tipo)
+        {
+            recordset.Tabela.Columns.Add(nome, TipoClr(tipo));
+        }
+
+        private static Type TipoClr(DbType tipo)
+        {
+            switch (tipo)
+            {
+                case DbType.Boolean: return typeof(bool);
+                case DbType.Byte: return typeof(byte);
+                case DbType.Int16: return typeof(short);
+                case DbType.Int32: return typeof(int);
+                case DbType.Int64: return typeof(long);
+                case DbType.Single: return typeof(float);
+                case DbType.Double: return typeof(double);
+                case DbType.Decimal:
+                case DbType.Currency: return typeof(decimal);
+                case DbType.Date:
+                case DbType.DateTime:
+                case DbType.DateTime2: return typeof(DateTime);
+                case DbType.Guid: return typeof(Guid);
+                default: return typeof(string);
+            }
+        }
+
+        public IEnumerator<FieldHelper> GetEnumerator()
+        {
+            foreach (DataColumn coluna in recordset.Tabela.Columns)
+                yield return new FieldHelper(recordset, coluna);
+        }
+
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for the migration library's string helper: numeric conversion that never throws.
+namespace UpgradeHelpers.Helpers
+{
+    using System;
+    using System.Globalization;
+
+    public static class StringsHelper
+    {
+        public static double ToDoubleSafe(object valor)
+        {
+            if (valor == null || valor is DBNull)
+                return 0;
+            if (valor is IConvertible && !(valor is string))
+            {
+                try { return Convert.ToDouble(valor, CultureInfo.InvariantCulture); }
+                catch (Exception) { return 0; }
+            }
+            string texto = Convert.ToString(valor, CultureInfo.InvariantCulture).Trim();
+            if (double.TryParse(texto, NumberStyles.Any, CultureInfo.CurrentCulture, out double resultado))
+                return resultado;
+            if (double.TryParse(texto, NumberStyles.Any, CultureInfo.InvariantCulture, out resultado))
+                return resultado;
+            return 0;
+        }
+    }
+}

@@ -155,13 +155,13 @@ namespace CctBS100
             return m_objCache.Interface_DaValorAtributoLock(Atributo);
         }
 
-        public StdBE100.StdBECampos DaValorAtributos(string Contrato, params object[] Atributos)
+        public StdBE100.StdBECampos DaValorAtributos(string Contrato, params string[] Atributos)
         {
             m_objCache.AddKey(Contrato);
             return m_objCache.Interface_DaValorAtributos(Atributos);
         }
 
-        public StdBE100.StdBECampos DaValorAtributosLock(string Contrato, params object[] Atributos)
+        public StdBE100.StdBECampos DaValorAtributosLock(string Contrato, params string[] Atributos)
         {
             m_objCache.AddKey(Contrato);
             return m_objCache.Interface_DaValorAtributosLock(Atributos);

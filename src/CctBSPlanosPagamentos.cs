@@ -4,6 +4,7 @@ using StdPlatBS100;
 using System.Linq;
 using Microsoft.VisualBasic;
 using PrimaveraSupportNetSupport.PInvoke;
+using SafeNative = PrimaveraSupportNetSupport.PInvoke.SafeNative;
 using Primavera.Platform.Collections;
 using Primavera.Platform.Exceptions;
 using Primavera.Extensibility.Extensions;

@@ -6,6 +6,7 @@ using ICmpBS100;
 using StdBE100;
 using StdPlatBS100;
 using PrimaveraSupportNetSupport.PInvoke;
+using SafeNative = PrimaveraSupportNetSupport.PInvoke.SafeNative;
 using PrimaveraSupportNetSupport;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;

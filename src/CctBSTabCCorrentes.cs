@@ -121,7 +121,7 @@ namespace CctBS100
             CctBE100.CctBETabCCorrentes tmpEdita = null;
             m_objErpBSO.Extensibility.TriggerEvent(this, ModuloActual, "AntesDeEditar", Documento);
             m_objCache.AddKey(Documento);
-            tmpEdita = m_objCache.Interface_Edita(true);
+            tmpEdita = (CctBE100.CctBETabCCorrentes)m_objCache.Interface_Edita(true);
 
             if (!ReferenceEquals(tmpEdita, null))
             {

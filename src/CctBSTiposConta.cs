@@ -424,7 +424,7 @@ namespace CctBS100
 		{
 			m_objCache.AddKey(TipoConta);
 			// The true argument is passed on to the cache's Edita.
-			return m_objCache.Interface_Edita(true);
+			return (CctBE100.CctBETipoConta)m_objCache.Interface_Edita(true);
 		}
 
 		/// <summary>

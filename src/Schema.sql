@@ -75,12 +75,11 @@ CREATE TABLE B2BTransaccoes (ID TEXT PRIMARY KEY, Estado INTEGER, UltEstadoRec I
 CREATE TABLE MotivosEstorno (Motivo TEXT PRIMARY KEY, Descricao TEXT);
 -- ParametrosComunicacaoDocs
 CREATE TABLE ParametrosComunicacaoDocs (CodComunicacao TEXT NOT NULL, Modulo TEXT NOT NULL, TipoDoc TEXT NOT NULL, PRIMARY KEY (CodComunicacao, Modulo, TipoDoc));
-
 -- ===== Current-account module: data services and the module's own SQL (helper "data-services") =====
 -- CategoriaItem
 CREATE TABLE CategoriaItem (Categoria TEXT COLLATE NOCASE);
 -- DescritivosCC
-CREATE TABLE DescritivosCC (Descritivo TEXT COLLATE NOCASE, DataUltimaActualizacao DATETIME, Descricao TEXT COLLATE NOCASE, IVA TEXT COLLATE NOCASE);
+CREATE TABLE DescritivosCC (DataUltimaActualizacao DATETIME, Descricao TEXT COLLATE NOCASE, IVA TEXT COLLATE NOCASE);
 -- RubricasCCT
 CREATE TABLE RubricasCCT (DataUltimaActualizacao DATETIME, Descricao TEXT COLLATE NOCASE, IDProjecto TEXT COLLATE NOCASE, IVA TEXT COLLATE NOCASE, Natureza TEXT COLLATE NOCASE, Rubrica TEXT COLLATE NOCASE, RubricaNatInversa TEXT COLLATE NOCASE, WBSItem TEXT COLLATE NOCASE);
 -- AcRubricas
@@ -100,11 +99,11 @@ CREATE TABLE ContasBancariasEntidades (TipoEntidade TEXT COLLATE NOCASE, Entidad
 -- ContratosFactoring
 CREATE TABLE ContratosFactoring (Contrato TEXT COLLATE NOCASE, DataFinalPrazo DATETIME, DataInicialPrazo DATETIME, Entidade TEXT COLLATE NOCASE, EntidadeFactor TEXT COLLATE NOCASE, Inativo BIT DEFAULT 0, TipoEntidade TEXT COLLATE NOCASE, TipoEntidadeFactor TEXT COLLATE NOCASE);
 -- TiposConta
-CREATE TABLE TiposConta (Conta TEXT COLLATE NOCASE, Bancos BIT DEFAULT 0, Clientes BIT DEFAULT 0, Consultores BIT DEFAULT 0, CredoresSubscricoesNaoLiberadas BIT DEFAULT 0, DataUltimaActualizacao DATETIME, EntidadesPublicas BIT DEFAULT 0, Fornecedores BIT DEFAULT 0, FornecedoresImobilizado BIT DEFAULT 0, Funcionarios BIT DEFAULT 0, Independentes BIT DEFAULT 0, Obrigacionistas BIT DEFAULT 0, OutrosCredores BIT DEFAULT 0, OutrosDevedores BIT DEFAULT 0, Sindicatos BIT DEFAULT 0, Socios BIT DEFAULT 0, SubscritoresCapital BIT DEFAULT 0);
+CREATE TABLE TiposConta (Conta TEXT COLLATE NOCASE, TipoConta TEXT COLLATE NOCASE, Bancos BIT DEFAULT 0, Clientes BIT DEFAULT 0, Consultores BIT DEFAULT 0, CredoresSubscricoesNaoLiberadas BIT DEFAULT 0, DataUltimaActualizacao DATETIME, EntidadesPublicas BIT DEFAULT 0, Fornecedores BIT DEFAULT 0, FornecedoresImobilizado BIT DEFAULT 0, Funcionarios BIT DEFAULT 0, Independentes BIT DEFAULT 0, Obrigacionistas BIT DEFAULT 0, OutrosCredores BIT DEFAULT 0, OutrosDevedores BIT DEFAULT 0, Sindicatos BIT DEFAULT 0, Socios BIT DEFAULT 0, SubscritoresCapital BIT DEFAULT 0);
 -- EstadosConta
 CREATE TABLE EstadosConta (TipoConta TEXT COLLATE NOCASE, Estado TEXT COLLATE NOCASE, RejeicaoRemessa BIT DEFAULT 0, Descricao TEXT COLLATE NOCASE, Responsabilidade BIT DEFAULT 0);
 -- DocumentosCCT
-CREATE TABLE DocumentosCCT (Documento TEXT COLLATE NOCASE, CalculaRetencoesEmFalta BIT DEFAULT 0, ControlaPagDivida BIT DEFAULT 0, PermiteAltAposExp BIT DEFAULT 0, PermiteDocNegativo BIT DEFAULT 0, PropostaPagamento BIT DEFAULT 0, RemessaBancaria BIT DEFAULT 0, RespeitaNaturezaRemessa BIT DEFAULT 0, LigaBNC BIT DEFAULT 0, LigaCBL BIT DEFAULT 0, MostraCBL BIT DEFAULT 0, Formato TEXT COLLATE NOCASE, TipoDocumento INTEGER DEFAULT 0, Bancos BIT DEFAULT 0, Clientes BIT DEFAULT 0, CodigoCenario TEXT COLLATE NOCASE, Consultores BIT DEFAULT 0, CredoresSubscricoesNaoLiberadas BIT DEFAULT 0, DocLiqIvaCativo BIT DEFAULT 0, DocumentoAGerar TEXT COLLATE NOCASE, DocumentoEstorno TEXT COLLATE NOCASE, DocumentoLiquidacaoRetencao TEXT COLLATE NOCASE, DocumentoLiquidacaoRetencaoGarantia TEXT COLLATE NOCASE, EntidadesPublicas BIT DEFAULT 0, Estado TEXT COLLATE NOCASE, FormatoExportacao TEXT COLLATE NOCASE, Fornecedores BIT DEFAULT 0, FornecedoresImobilizado BIT DEFAULT 0, Funcionarios BIT DEFAULT 0, Independentes BIT DEFAULT 0, LiquidaRetencaoGarantiaIntroducao BIT DEFAULT 0, LiquidaRetencaoIntroducao BIT DEFAULT 0, ManterTipoContaOrigem BIT DEFAULT 0, Natureza TEXT COLLATE NOCASE, Obrigacionistas BIT DEFAULT 0, OutrosCredores BIT DEFAULT 0, OutrosDevedores BIT DEFAULT 0, PermiteEstorno BIT DEFAULT 0, SAFTTipoDocumento TEXT COLLATE NOCASE, SerieDocEstorno TEXT COLLATE NOCASE, Sindicatos BIT DEFAULT 0, Socios BIT DEFAULT 0, SubscritoresCapital BIT DEFAULT 0, SujeitoIvaCativo BIT DEFAULT 0, SujeitoRetencao BIT DEFAULT 0, SujeitoRetencaoGarantia BIT DEFAULT 0, TipoConta TEXT COLLATE NOCASE, TipoTerceiroDestino TEXT COLLATE NOCASE, TransfereTipoTerceiro BIT DEFAULT 0);
+CREATE TABLE DocumentosCCT (Documento TEXT COLLATE NOCASE, CalculaRetencoesEmFalta BIT DEFAULT 0, ControlaPagDivida BIT DEFAULT 0, PermiteAltAposExp BIT DEFAULT 0, PermiteDocNegativo BIT DEFAULT 0, PropostaPagamento BIT DEFAULT 0, RemessaBancaria BIT DEFAULT 0, RespeitaNaturezaRemessa BIT DEFAULT 0, LigaBNC BIT DEFAULT 0, LigaCBL BIT DEFAULT 0, MostraCBL BIT DEFAULT 0, Formato TEXT COLLATE NOCASE, TipoDocumento INTEGER DEFAULT 0, Bancos BIT DEFAULT 0, Clientes BIT DEFAULT 0, CodigoCenario TEXT COLLATE NOCASE, Consultores BIT DEFAULT 0, CredoresSubscricoesNaoLiberadas BIT DEFAULT 0, DocLiqIvaCativo TEXT COLLATE NOCASE, DocumentoAGerar TEXT COLLATE NOCASE, DocumentoEstorno TEXT COLLATE NOCASE, DocumentoLiquidacaoRetencao TEXT COLLATE NOCASE, DocumentoLiquidacaoRetencaoGarantia TEXT COLLATE NOCASE, EntidadesPublicas BIT DEFAULT 0, Estado TEXT COLLATE NOCASE, FormatoExportacao TEXT COLLATE NOCASE, Fornecedores BIT DEFAULT 0, FornecedoresImobilizado BIT DEFAULT 0, Funcionarios BIT DEFAULT 0, Independentes BIT DEFAULT 0, LiquidaRetencaoGarantiaIntroducao BIT DEFAULT 0, LiquidaRetencaoIntroducao BIT DEFAULT 0, ManterTipoContaOrigem BIT DEFAULT 0, Natureza TEXT COLLATE NOCASE, Obrigacionistas BIT DEFAULT 0, OutrosCredores BIT DEFAULT 0, OutrosDevedores BIT DEFAULT 0, PermiteEstorno BIT DEFAULT 0, SAFTTipoDocumento TEXT COLLATE NOCASE, SerieDocEstorno TEXT COLLATE NOCASE, Sindicatos BIT DEFAULT 0, Socios BIT DEFAULT 0, SubscritoresCapital BIT DEFAULT 0, SujeitoIvaCativo BIT DEFAULT 0, SujeitoRetencao BIT DEFAULT 0, SujeitoRetencaoGarantia BIT DEFAULT 0, TipoConta TEXT COLLATE NOCASE, TipoTerceiroDestino TEXT COLLATE NOCASE, TransfereTipoTerceiro BIT DEFAULT 0);
 -- DocumentosCCContaEstado
 CREATE TABLE DocumentosCCContaEstado (Documento TEXT COLLATE NOCASE, Estado TEXT COLLATE NOCASE, TipoConta TEXT COLLATE NOCASE);
 -- PeriodosDocumentosCCT
@@ -142,8 +141,24 @@ CREATE TABLE PendentesPlanosPagamentos (IdPlano TEXT COLLATE NOCASE, NumPagament
 -- LinhasTesouraria
 CREATE TABLE LinhasTesouraria (Id TEXT COLLATE NOCASE, IdCabecTesouraria TEXT COLLATE NOCASE);
 -- Movimentos
-CREATE TABLE Movimentos (Id TEXT COLLATE NOCASE, IdCabec TEXT COLLATE NOCASE, Valor FLOAT DEFAULT 0, IdHistPendenteCCT TEXT COLLATE NOCASE, IdApuraMBase TEXT COLLATE NOCASE, IdApuraMAlt TEXT COLLATE NOCASE, Natureza TEXT COLLATE NOCASE);
+CREATE TABLE Movimentos (Id TEXT COLLATE NOCASE, IdCabec TEXT COLLATE NOCASE, Valor FLOAT DEFAULT 0, IdHistPendenteCCT TEXT COLLATE NOCASE, IdApuraMBase TEXT COLLATE NOCASE, IdApuraMAlt TEXT COLLATE NOCASE);
 -- CabecDocPagamentos
 CREATE TABLE CabecDocPagamentos (DocID TEXT COLLATE NOCASE);
 -- ContasCorrentesRHP
 CREATE TABLE ContasCorrentesRHP (Pendente TEXT COLLATE NOCASE);
+-- LinhasDoc
+CREATE TABLE LinhasDoc (Id TEXT COLLATE NOCASE, IdCabecDoc TEXT COLLATE NOCASE, IdLinhaEstorno TEXT COLLATE NOCASE);
+-- CabecDocStatus
+CREATE TABLE CabecDocStatus (IdCabecDoc TEXT COLLATE NOCASE, Estado TEXT COLLATE NOCASE);
+-- LinhasCompras
+CREATE TABLE LinhasCompras (Id TEXT COLLATE NOCASE, IdCabecCompras TEXT COLLATE NOCASE, IdLinhaEstorno TEXT COLLATE NOCASE);
+-- CabecComprasStatus
+CREATE TABLE CabecComprasStatus (IdCabecCompras TEXT COLLATE NOCASE, Estado TEXT COLLATE NOCASE);
+-- CabecStk
+CREATE TABLE CabecStk (Id TEXT COLLATE NOCASE, IDCabecMovCBL TEXT COLLATE NOCASE);
+-- FechosMesCabec
+CREATE TABLE FechosMesCabec (Id TEXT COLLATE NOCASE, IDCabecMovCBL TEXT COLLATE NOCASE);
+-- CabecInternos
+CREATE TABLE CabecInternos (Id TEXT COLLATE NOCASE, IDCabecMovCBL TEXT COLLATE NOCASE);
+-- V_SEPATotalPorEntidade
+CREATE VIEW V_SEPATotalPorEntidade AS SELECT l.Mandato, l.TipoEntidade, l.Entidade, l.ValorRec AS ValorTotal, l.ValorDesconto, l.ValorRetencao, l.ValorRetencaoGarantia FROM LinhasLiq l INNER JOIN CabLiq c ON c.Id = l.IdCabLiq WHERE IFNULL(l.Mandato, '') <> '' AND l.PendenteGerado = 1 AND IFNULL(c.Anulado, 0) = 0;

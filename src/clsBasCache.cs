@@ -328,7 +328,7 @@ namespace CctBS100
             }
         }
 
-        internal object MotorDS
+        internal dynamic MotorDS
         {
             get
             {

@@ -2,7 +2,7 @@ namespace CctBE100
 {
     using System;
 
-    // Header of a bill-acceptance document (table CabAceites).
+    // Header of a bill-acceptance document.
     public class CctBEDocumentoAceite
     {
         public string Avalista { get; set; } = "";

@@ -14,8 +14,8 @@ namespace ICctBS100
         StdBE100.StdBEDefCamposUtil DaDefCamposUtil();
         object DaValorAtributo(string Contrato, string Atributo);
         object DaValorAtributoLock(string Contrato, string Atributo);
-        StdBE100.StdBECampos DaValorAtributos(string Contrato, params object[] Atributos);
-        StdBE100.StdBECampos DaValorAtributosLock(string Contrato, params object[] Atributos);
+        StdBE100.StdBECampos DaValorAtributos(string Contrato, params string[] Atributos);
+        StdBE100.StdBECampos DaValorAtributosLock(string Contrato, params string[] Atributos);
         CctBE100.CctBEContratoFactoring Edita(string Contrato);
         bool Existe(string Contrato);
         StdBE100.StdBELista LstContratos();

@@ -58,6 +58,12 @@ namespace ICctDS100
                     extra["Entidade"] = LePropriedade(doc, "EntidadeDestino");
                 }
             }
+            foreach (string c in new[] { "TipoEntidade", "Entidade" })
+            {
+                string prop;
+                if (!DefLinhas[0].Alias.TryGetValue(c, out prop)) prop = c;
+                if (!extra.ContainsKey(c) && Convert.ToString(LePropriedade(linha, prop)) == "") extra[c] = LePropriedade(doc, c);
+            }
             Insere(linha, "LinhasLiq", extra, DefLinhas[0].Alias);
         }
 

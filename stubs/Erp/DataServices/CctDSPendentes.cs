@@ -20,6 +20,7 @@ namespace ICctDS100
         public CctBEPendente Edita(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, int NumPrestacao, int NumTransferencia) { return Edita_<CctBEPendente>(Filial, Modulo, TipoDoc, Serie, NumDoc, NumPrestacao, NumTransferencia); }
         public CctBEPendente EditaID(string IdHistorico) { return LeReg<CctBEPendente>(Tabela, ChaveID, IdHistorico); }
         public CctBEPendente EditaPendenteEstado(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, string Estado, int NumTransferencia, int NumPrestacao) { return LeReg<CctBEPendente>(Tabela, ChavesEstado, Filial, Modulo, TipoDoc, Serie, NumDoc, Estado, NumTransferencia, NumPrestacao); }
+        public CctBEPendente EditaPendenteEstadoID(string IdHistorico, string Estado) { return LeReg<CctBEPendente>(Tabela, Lista("IdHistorico, Estado"), IdHistorico, Estado); }
         public bool ExistePendenteEstadoID(string IdHistorico, string Estado) { return ExisteReg(Tabela, Lista("IdHistorico, Estado"), IdHistorico, Estado); }
         public void Actualiza(CctBEPendente Pendente) { GravaEntidade(Pendente, Tabela, ChavesEstado, DefLinhas); }
         public void Remove(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, string Estado, int NumTransferencia, int NumPrestacao) { ApagaReg(Tabela, ChavesEstado, Filial, Modulo, TipoDoc, Serie, NumDoc, Estado, NumTransferencia, NumPrestacao); }

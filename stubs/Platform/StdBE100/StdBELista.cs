@@ -1,4 +1,4 @@
-// Stand-in for the platform's query result list: rows of a DataTable read through a current position.
+// Stand-in for the platform's query result list: rows of its first table read through a current position.
 namespace StdBE100
 {
     using System.Data;
@@ -11,6 +11,16 @@ namespace StdBE100
         public StdBELista(DataTable tabela)
         {
             dataSet = new RecordSetHelper(tabela);
+        }
+
+        // A list over several tables (e.g. headers and their lines); rows are read from the first one.
+        public StdBELista(DataSet tabelas)
+        {
+            var lista = new DataTable[tabelas.Tables.Count];
+            tabelas.Tables.CopyTo(lista, 0);
+            foreach (DataTable tabela in lista)
+                tabelas.Tables.Remove(tabela);
+            dataSet = new RecordSetHelper(lista);
         }
 
         public RecordSetHelper DataSet

@@ -20,7 +20,7 @@ namespace StdPlatBS100
             Saco(estaticos, nome, true);
         }
 
-        public string BuildKey(object empresa, string item, string funcao)
+        public string BuildKey(object empresa, object item, object funcao)
         {
             return empresa + "|" + item + "|" + funcao + "|";
         }

@@ -1,4 +1,4 @@
-// Stand-in for the migration library's recordset: rows of a DataTable read through a current position.
+// Stand-in for the migration library's recordset: a DataSet whose first table is read through a current position.
 namespace UpgradeHelpers.DB
 {
     using System;
@@ -6,27 +6,24 @@ namespace UpgradeHelpers.DB
     using System.Collections.Generic;
     using System.Data;
 
-    public class RecordSetHelper
+    public class RecordSetHelper : DataSet
     {
         private int posicao;
 
-        public RecordSetHelper() : this(new DataTable())
+        public RecordSetHelper(params DataTable[] tabelas)
         {
-        }
-
-        public RecordSetHelper(DataTable tabela)
-        {
-            Tabela = tabela ?? new DataTable();
+            foreach (DataTable tabela in tabelas ?? new DataTable[0])
+                Tables.Add(tabela.DataSet == null ? tabela : tabela.Copy());
+            if (Tables.Count == 0)
+                Tables.Add(new DataTable());
             posicao = 0;
         }
 
-        public DataTable Tabela { get; protected set; }
+        public DataTable Tabela { get { return Tables[0]; } }
 
         public int RecordCount { get { return Tabela.Rows.Count; } }
 
         public bool EOF { get { return posicao >= Tabela.Rows.Count; } }
-
-        public bool BOF { get { return posicao < 0 || Tabela.Rows.Count == 0; } }
 
         public FieldsHelper Fields { get { return new FieldsHelper(this); } }
 
@@ -130,8 +127,6 @@ namespace UpgradeHelpers.DB
         {
             this.recordset = recordset;
         }
-
-        public int Count { get { return recordset.Tabela.Columns.Count; } }
 
         public void Append(string nome, DbType tipo)
         {

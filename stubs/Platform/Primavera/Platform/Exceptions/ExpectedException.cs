@@ -13,14 +13,6 @@ namespace Primavera.Platform.Exceptions
             HResult = errorNumber;
         }
 
-        public ExpectedException(int errorNumber, string source, string description, Exception innerException)
-            : base(description, innerException)
-        {
-            ErrorNumber = errorNumber;
-            Source = source;
-            HResult = errorNumber;
-        }
-
         public int ErrorNumber { get; }
     }
 }

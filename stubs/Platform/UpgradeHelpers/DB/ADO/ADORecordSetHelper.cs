@@ -1,6 +1,7 @@
 // Stand-in for the migration library's ADO-style recordset: a disconnected recordset built column by column.
 namespace UpgradeHelpers.DB.ADO
 {
+    using System.Data;
     using System.Data.Common;
 
     public enum CursorLocationEnum
@@ -12,8 +13,8 @@ namespace UpgradeHelpers.DB.ADO
     public class ADORecordSetHelper : RecordSetHelper
     {
         public ADORecordSetHelper(string nome)
+            : base(new DataTable(nome ?? ""))
         {
-            Tabela.TableName = nome ?? "";
         }
 
         public CursorLocationEnum CursorLocation { get; set; } = CursorLocationEnum.adUseServer;

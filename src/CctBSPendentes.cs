@@ -104,10 +104,26 @@ namespace CctBS100
         }
 
         /// <summary>
-        /// A pending item that a transfer gives to another account or entity: written as it stands.
+        /// A pending item that a transfer gives to another account or entity: written with a history
+        /// record of its own transfer number (the document's, with the item's account, entity and value).
         /// </summary>
         public void ActualizaTransferencia(CctBEPendente Pendente, string StrAviso)
         {
+            CctBEHistorico objHistorico = m_objErpBSO.DSO.PagamentosRecebimentos.Historico.EditaID(Pendente.IDHistorico);
+            if (objHistorico != null && objHistorico.NumTransferencia != Pendente.NumTransferencia)
+            {
+                objHistorico.ID = m_objErpBSO.DSO.Plat.FuncoesGlobais.CriaGuid(true);
+                objHistorico.NumTransferencia = Pendente.NumTransferencia;
+                objHistorico.TipoConta = Pendente.TipoConta;
+                objHistorico.TipoEntidade = Pendente.TipoEntidade;
+                objHistorico.Entidade = Pendente.Entidade;
+                objHistorico.ValorTotal = Pendente.ValorPendente;
+                objHistorico.ValorRetencao = Pendente.ValorRetencao;
+                objHistorico.ValorRetencaoGarantia = Pendente.ValorRetencaoGarantia;
+                objHistorico.EmModoEdicao = false;
+                m_objErpBSO.DSO.PagamentosRecebimentos.Historico.Actualiza(objHistorico);
+                Pendente.IDHistorico = objHistorico.ID;
+            }
             Actualiza(Pendente);
         }
 
@@ -136,11 +152,16 @@ namespace CctBS100
 
         /// <summary>
         /// Removes the pending item that the document (FilialGer, TipoDocGer, SerieGer, NumDocGer)
-        /// generated; the item is found by its own key.
+        /// generated; the item is found by its own key. The history record of a transfer number goes
+        /// with the last item of that number.
         /// </summary>
         public void RemovePendenteGerado(string FilialGer, string TipoDocGer, string SerieGer, int NumDocGer, string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, string Estado, int NumTransferencia, int NumPrestacao)
         {
             RemovePendente(Filial, Modulo, TipoDoc, Serie, NumDoc, Estado, NumTransferencia, NumPrestacao);
+            if (NumTransferencia > 0 && !Existe(Filial, Modulo, TipoDoc, Serie, NumDoc, NumPrestacao, NumTransferencia))
+            {
+                m_objErpBSO.DSO.PagamentosRecebimentos.Historico.Remove(Filial, Modulo, TipoDoc, Serie, NumDoc, NumPrestacao, NumTransferencia);
+            }
         }
 
         public object DaValorAtributo(string Modulo, string TipoDoc, int NumDoc, int NumPrestacao, string Serie, string Filial, string Estado, int NumTransferencia, string Atributo)

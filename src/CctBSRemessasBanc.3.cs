@@ -240,6 +240,8 @@ namespace CctBS100
             objSL.ID = m_objErpBSO.DSO.Plat.FuncoesGlobais.CriaGuid(true);
             objSL.ValorRetencao = objPendente.ValorRetencao;
             objSL.ValorRetencaoGarantia = objPendente.ValorRetencaoGarantia;
+            objSL.ValorRec = ValorRec;
+            objSL.IDHistorico = objPendente.IDHistorico;
 
             objLinha = objSL;
             objSL = null;

@@ -48,7 +48,7 @@ namespace CctBS100
             rsMoeda = m_objErpBSO.Base.Moedas.DaValorAtributos(objHistorico.Moeda, "Venda", "PertenceUEM");
             if ((rsMoeda != null))
             {
-                objHistorico.MoedaDaUEM = m_objErpBSO.DSO.Plat.Utils.FBool(rsMoeda["MoedaDaUEM"].Valor);
+                objHistorico.MoedaDaUEM = m_objErpBSO.DSO.Plat.Utils.FBool(rsMoeda["PertenceUEM"].Valor);
                 objHistorico.Cambio = objRemessaBanc.Cambio;
                 objHistorico.CambioMAlt = objRemessaBanc.CambioMAlt;
                 objHistorico.CambioMBase = objRemessaBanc.CambioMBase;

@@ -601,7 +601,7 @@ namespace CctBS100
 			{
 				// A cached StdBECampos is stored and read as a value here, through SetCacheValue
 				// and GetCacheValue.
-				DaValorAtributosEstadosRet = (StdBE100.StdBECampos)(m_objCache.GetCacheValue(strKeyExistencia));
+				DaValorAtributosEstadosRet = m_objCache.GetCacheValue(strKeyExistencia) as StdBE100.StdBECampos;
 			}
 			
 			if (ReferenceEquals(DaValorAtributosEstadosRet, null))

@@ -39,17 +39,22 @@ namespace CctBS100.Tests
         // The company's setup for moving purchases to and from the factor: entities, currency, document types and parameters.
         private static void Configuracao(Host host)
         {
+            host.Erp.Contexto.MoedaBase = "EUR";
+            host.Insere("Filiais", "Filial", "000", "Local", 1);
             host.Insere("Moedas", "Moeda", "EUR", "DecArredonda", 2, "Compra", 1.0, "Venda", 1.0);
             host.Insere("Fornecedores", "Fornecedor", "F1", "Moeda", "EUR");
             host.Insere("Fornecedores", "Fornecedor", "FAC1", "Moeda", "EUR");
+            host.Insere("TiposConta", "Conta", "CF", "Fornecedores", 1);
+            host.Insere("EstadosConta", "TipoConta", "CF", "Estado", "PEND");
+            host.Insere("EstadosConta", "TipoConta", "CF", "Estado", "FACT");
             host.Insere("DocumentosCompra", "Documento", "VFA", "TipoDocumento", 4, "LigaCC", 1, "TipoConta", "CF", "Estado", "PEND");
-            host.Insere("DocumentosCCT", "Documento", "TF", "TipoConta", "CF", "Estado", "FACT", "Fornecedores", 1);
-            host.Insere("DocumentosCCT", "Documento", "RF", "TipoConta", "CF", "Estado", "PEND", "Fornecedores", 1);
-            host.Insere("DocumentosCCContaEstado", "Documento", "RF", "TipoConta", "CF", "Estado", "FACT");
-            host.Insere("SeriesCCT", "TipoDoc", "TF", "Serie", "2024", "Numerador", 0, "NumeracaoAutomatica", 1, "SeriePorDefeito", 1,
-                "DataInicial", new DateTime(2000, 1, 1), "DataFinal", new DateTime(2099, 12, 31));
-            host.Insere("SeriesCCT", "TipoDoc", "RF", "Serie", "2024", "Numerador", 0, "NumeracaoAutomatica", 1, "SeriePorDefeito", 1,
-                "DataInicial", new DateTime(2000, 1, 1), "DataFinal", new DateTime(2099, 12, 31));
+            foreach (var (documento, estadoOrigem, estadoDestino) in new[] { ("TF", "PEND", "FACT"), ("RF", "FACT", "PEND") })
+            {
+                host.Insere("DocumentosCCT", "Documento", documento, "TipoDocumento", (int)CctBETipos.CctTipoDocumento.ccTipoTransf, "TipoConta", "CF", "Estado", estadoDestino, "Fornecedores", 1);
+                host.Insere("DocumentosCCContaEstado", "Documento", documento, "TipoConta", "CF", "Estado", estadoOrigem);
+                host.Insere("SeriesCCT", "TipoDoc", documento, "Serie", "2024", "Numerador", 0, "NumeracaoAutomatica", 1, "SeriePorDefeito", 1,
+                    "DataInicial", new DateTime(2000, 1, 1), "DataFinal", new DateTime(2099, 12, 31));
+            }
             host.Insere("ParametrosCCT", "TipoDocTransfFactoring", "TF", "TipoDocReversaoFactoring", "RF");
         }
 
@@ -259,7 +264,7 @@ namespace CctBS100.Tests
             Assert.False(host.Cct.ContratosFactoring.ValidaCancelarContrato("C1", ref erro));
 
             Assert.Contains("O pendente VFA 1/2024 não tem um módulo válido para a reversão.", erro);
-            Assert.Contains("A entidade do pendente VFA 1/2024 (F F1) não corresponde à entidade do contrato (F F1).", erro);
+            Assert.Contains("O pendente VFA 1/2024 é de F F1 e não do factor do contrato de F F1.", erro);
             Assert.Contains("A prestação 0 do pendente VFA 1/2024 está no plano de pagamentos 7.", erro);
             Assert.Contains("Os parâmetros de factoring não estão definidos.", erro);
         }
@@ -280,6 +285,7 @@ namespace CctBS100.Tests
             var pendente = host.BaseDados.ConsultaParametros("SELECT Entidade, Estado, IFNULL(ContratoFactoring, ''), ValorPendente FROM Pendentes WHERE ValorPendente <> 0").Rows;
             Assert.Single(pendente.Cast<System.Data.DataRow>());
             Assert.Equal(new object[] { "F1", "PEND", "", 200.0 }, pendente[0].ItemArray);
+            Assert.Equal(0, host.Cct.ContratosFactoring.DaNumeroPendentesDoContrato("C1"));
         }
 
         [Fact]
@@ -320,6 +326,8 @@ namespace CctBS100.Tests
             var pendente = host.BaseDados.ConsultaParametros("SELECT Entidade, Estado, ContratoFactoring, ValorPendente FROM Pendentes WHERE ValorPendente <> 0").Rows;
             Assert.Single(pendente.Cast<System.Data.DataRow>());
             Assert.Equal(new object[] { "FAC1", "FACT", "C1", 200.0 }, pendente[0].ItemArray);
+            Assert.Equal(1, host.Cct.ContratosFactoring.DaNumeroPendentesDoContrato("C1"));
+            Assert.Equal(1, host.Cct.ContratosFactoring.DaNumeroMovimentosDoContrato("C1"));
             string id = host.Cct.ContratosFactoring.DaIDTransferenciaFactoring("C", "000", "VFA", 1, "2024");
             Assert.Equal("C1", host.Valor("SELECT ContratoFactoring FROM CabLiq WHERE Id = @p1", id));
         }

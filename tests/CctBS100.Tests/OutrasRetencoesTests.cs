@@ -73,7 +73,7 @@ namespace CctBS100.Tests
             Assert.Contains("GCP 9832:", erro.Message);
             Assert.Contains("GCP 9840:", erro.Message);
             Assert.Contains("A entidade E9 (Entidade Pública) não existe.", erro.Message);
-            Assert.Equal(0L, host.Valor("SELECT COUNT(*) FROM OutrasRetencoes"));
+            Assert.Equal(0, System.Convert.ToInt32(host.Valor("SELECT COUNT(*) FROM OutrasRetencoes")));
         }
 
         [Fact]
@@ -122,7 +122,7 @@ namespace CctBS100.Tests
 
             host.Cct.OutrasRetencoes.RemoveEntidade("F", "F1");
 
-            Assert.Equal(0L, host.Valor("SELECT COUNT(*) FROM OutrasRetencoes WHERE Entidade = 'F1'"));
+            Assert.Equal(0, System.Convert.ToInt32(host.Valor("SELECT COUNT(*) FROM OutrasRetencoes WHERE Entidade = 'F1'")));
             Assert.True(host.Cct.OutrasRetencoes.Existe("F", "F2", "E", "E1"));
         }
 

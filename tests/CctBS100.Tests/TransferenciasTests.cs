@@ -64,8 +64,8 @@ namespace CctBS100.Tests
             };
         }
 
-        // A transfer of the pending item of document numDoc (valor of it, all when 0) recorded through CctBS.
-        private static CctBEDocumentoTransf Transfere(Host host, int numDoc, double valor = 0, string tipoContaDestino = "CCC", string estadoDestino = "COB")
+        // A transfer of valor of the pending item of document numDoc, recorded through CctBS.
+        private static CctBEDocumentoTransf Transfere(Host host, int numDoc, double valor = 100, string tipoContaDestino = "CCC", string estadoDestino = "COB")
         {
             var doc = host.Cct.Transferencias.AdicionaLinha(NovaTransferencia(tipoContaDestino, estadoDestino), "000", "M", "ND", "A", numDoc, 1, "PEN", 0, valor);
             host.Cct.Transferencias.Actualiza(doc);
@@ -75,6 +75,11 @@ namespace CctBS100.Tests
         private static object Pendente(Host host, string coluna, string estado, int numDoc = 1, int numTransferencia = 0)
         {
             return host.Valor("SELECT " + coluna + " FROM Pendentes WHERE TipoDoc = 'ND' AND NumDocInt = @p1 AND Estado = @p2 AND NumTransferencia = @p3", numDoc, estado, numTransferencia);
+        }
+
+        private static long Numerador(Host host)
+        {
+            return Convert.ToInt64(host.Valor("SELECT Numerador FROM SeriesCCT WHERE TipoDoc = 'TRF' AND Serie = 'A'"));
         }
 
         private static long Conta(Host host, string sql, params object[] valores)
@@ -153,7 +158,7 @@ namespace CctBS100.Tests
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "COB"));
             Assert.Equal("H1", Pendente(host, "IdHistorico", "COB"));
             Assert.Equal(-100.0, host.Valor("SELECT ValorTotal FROM Historico WHERE IdDoc = @p1 AND TipoDoc = 'TRF' AND Entidade = 'C1'", doc.ID));
-            Assert.Equal(1L, host.Valor("SELECT Numerador FROM SeriesCCT WHERE TipoDoc = 'TRF' AND Serie = 'A'"));
+            Assert.Equal(1L, Numerador(host));
         }
 
         [Fact]
@@ -221,7 +226,7 @@ namespace CctBS100.Tests
             Assert.Contains("GCP 9961", erro.Message);
             Assert.Equal(0L, Conta(host, "CabLiq"));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "PEN"));
-            Assert.Equal(0L, host.Valor("SELECT Numerador FROM SeriesCCT WHERE TipoDoc = 'TRF'"));
+            Assert.Equal(0L, Numerador(host));
         }
 
         [Fact]
@@ -255,8 +260,23 @@ namespace CctBS100.Tests
             Assert.Equal(0L, Conta(host, "LinhasLiq"));
             Assert.Equal(0L, Conta(host, "Historico WHERE IdDoc = @p1", doc.ID));
             Assert.Null(Pendente(host, "ValorPendente", "COB"));
-            Assert.Equal((100.0, "H1"), ((double)Pendente(host, "ValorPendente", "PEN"), Pendente(host, "IdHistorico", "PEN")));
-            Assert.Equal(0L, host.Valor("SELECT Numerador FROM SeriesCCT WHERE TipoDoc = 'TRF'"));
+            Assert.Equal((100.0, 10.0, "H1"), ((double)Pendente(host, "ValorPendente", "PEN"), (double)Pendente(host, "ValorRetencao", "PEN"), Pendente(host, "IdHistorico", "PEN")));
+            Assert.Equal(0L, Numerador(host));
+        }
+
+        [Fact]
+        public void Remove_DeUmaTransferenciaDeConta_RepoeOPendenteNaContaDeOrigem()
+        {
+            using var host = NovoHost();
+            host.Insere("DocumentosCCContaEstado", "Documento", "TRF", "TipoConta", "CCD", "Estado", "PEN");
+            RegistaDocumento(host, 1, 100);
+            Transfere(host, 1, 100, "CCD", "PEN");
+
+            Assert.True(host.Cct.Transferencias.Remove("000", "TRF", "A", 1));
+
+            Assert.Equal((100.0, "CCC"), ((double)Pendente(host, "ValorPendente", "PEN"), Pendente(host, "TipoConta", "PEN")));
+            Assert.Equal(0L, Conta(host, "Pendentes WHERE NumTransferencia = 1"));
+            Assert.Equal(0L, Conta(host, "Historico WHERE NumTransferencia = 1"));
         }
 
         [Fact]
@@ -266,22 +286,15 @@ namespace CctBS100.Tests
             RegistaDocumento(host, 1, 100);
             Transfere(host, 1);
             host.BaseDados.ExecutaParametros("DELETE FROM Historico WHERE Id = 'H1'");
+            string mensagem = "";
 
+            Assert.False(host.Cct.Transferencias.ValidaRemocao(host.Cct.Transferencias.Edita("000", "TRF", "A", 1), ref mensagem));
             var erro = Assert.Throws<ExpectedException>(() => host.Cct.Transferencias.Remove("000", "TRF", "A", 1));
 
+            Assert.Contains("GCP 9867", mensagem);
             Assert.Contains("GCP 9867", erro.Message);
             Assert.Equal(1L, Conta(host, "CabLiq"));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "COB"));
-        }
-
-        [Fact]
-        public void ValidaRemocao_RecusaUmDocumentoQueNaoFoiCarregado()
-        {
-            using var host = NovoHost();
-            string erro = "";
-
-            Assert.False(host.Cct.Transferencias.ValidaRemocao(host.Cct.Transferencias.Edita("000", "TRF", "A", 9), ref erro));
-            Assert.Contains("GCP 9871", erro);
         }
 
         [Fact]

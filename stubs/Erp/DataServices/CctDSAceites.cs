@@ -9,7 +9,16 @@ namespace ICctDS100
         public CctDSAceites(ErpDS100.ErpDSO dso) : base(dso, "ACE", "DocumentosAceites", "IdCabLiq=IDCabAc, NumDocOrigInt=NumDocOrig, NumPrestacao=NumPrestacaoOrig") { }
 
         public bool Existe(string Filial, string TipoDoc, string Serie, int Numdoc) { return Existe_(Filial, TipoDoc, Serie, Numdoc); }
-        public CctBEDocumentoAceite Edita(string Filial, string TipoDoc, string Serie, int Numdoc) { return EditaDoc<CctBEDocumentoAceite>(Filial, TipoDoc, Serie, Numdoc); }
+        // The document with its own lines (the lines of the pending items it generated are not the document's).
+        public CctBEDocumentoAceite Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
+        {
+            CctBEDocumentoAceite doc = EditaDoc<CctBEDocumentoAceite>(Filial, TipoDoc, Serie, Numdoc);
+            for (int i = doc == null ? 0 : doc.DocumentosAceites.NumItens; i >= 1; i--)
+            {
+                if (doc.DocumentosAceites.GetEdita(i).PendenteGerado) doc.DocumentosAceites.Remove(i);
+            }
+            return doc;
+        }
         public object DaValorAtributo(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
         public object DaValorAtributoLock(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
         public StdBECampos DaValorAtributos(string Filial, string TipoDoc, string Serie, int Numdoc, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }

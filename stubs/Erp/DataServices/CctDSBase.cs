@@ -368,6 +368,8 @@ namespace ICctDS100
             {
                 object item = Activator.CreateInstance(tipo);
                 Preenche(item, def.Tabela, r, def.Alias);
+                PropertyInfo pe = Propriedade(item, "EmModoEdicao");
+                if (pe != null && pe.CanWrite && pe.PropertyType == typeof(bool)) pe.SetValue(item, true);
                 foreach (Linhas sub in def.Sub) CarregaLinhas(item, sub);
                 insere.Invoke(col, new[] { item });
             }

@@ -9,7 +9,16 @@ namespace ICctDS100
         public CctDSDescontos(ErpDS100.ErpDSO dso) : base(dso, "DES", "DocumentosDescontados", "IdCabLiq=IDCabDesc, NumDocOrigInt=NumDocOrig, NumPrestacao=NumPrestacaoOrig") { }
 
         public bool Existe(string Filial, string TipoDoc, string Serie, int Numdoc) { return Existe_(Filial, TipoDoc, Serie, Numdoc); }
-        public CctBEDocumentoDesconto Edita(string Filial, string TipoDoc, string Serie, int Numdoc) { return EditaDoc<CctBEDocumentoDesconto>(Filial, TipoDoc, Serie, Numdoc); }
+        // The document with its own lines (the lines of the pending items it generated are not the document's).
+        public CctBEDocumentoDesconto Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
+        {
+            CctBEDocumentoDesconto doc = EditaDoc<CctBEDocumentoDesconto>(Filial, TipoDoc, Serie, Numdoc);
+            for (int i = doc == null ? 0 : doc.DocumentosDescontados.NumItens; i >= 1; i--)
+            {
+                if (doc.DocumentosDescontados.GetEdita(i).PendenteGerado) doc.DocumentosDescontados.Remove(i);
+            }
+            return doc;
+        }
         public object DaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
         public object DaValorAtributoLock(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
         public StdBECampos DaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }

@@ -65,6 +65,19 @@ namespace ICctDS100
                 if (!extra.ContainsKey(c) && Convert.ToString(LePropriedade(linha, prop)) == "") extra[c] = LePropriedade(doc, c);
             }
             Insere(linha, "LinhasLiq", extra, DefLinhas[0].Alias);
+            MarcaContratoFactoring(doc, linha, origem);
+        }
+
+        // A factoring transfer: the document's history carries its contract, and the pending item a line generated carries the line's.
+        private void MarcaContratoFactoring(object doc, object linha, bool origem)
+        {
+            string contrato = Convert.ToString(LePropriedade(doc, "ContratoFactoring"));
+            if (!string.IsNullOrEmpty(contrato)) Executa("UPDATE Historico SET ContratoFactoring = @p1 WHERE IdDoc = @p2", contrato, LePropriedade(doc, "ID"));
+            object contratoLinha = LePropriedade(linha, "ContratoFactoring");
+            if (origem || contratoLinha == null) return;
+            Executa("UPDATE Pendentes SET ContratoFactoring = @p1 WHERE Filial = @p2 AND Modulo = @p3 AND TipoDoc = @p4 AND Serie = @p5 AND NumDocInt = @p6 AND NumPrestacao = @p7 AND NumTransferencia = @p8 AND Estado = @p9",
+                contratoLinha, LePropriedade(linha, "FilialOrig"), LePropriedade(linha, "ModuloOrig"), LePropriedade(linha, "TipoDocOrig"), LePropriedade(linha, "SerieOrig"),
+                LePropriedade(linha, "NumDocOrigInt"), LePropriedade(linha, "NumPrestacaoOrig"), LePropriedade(linha, "NumTransferencia"), LePropriedade(doc, "EstadoDestino"));
         }
 
         // Writes (inserts or updates by Id) a line that carries its own header link and generated flag.

@@ -19,7 +19,8 @@ namespace ICctDS100
             DefLinhas = new[] { new Linhas("Observacoes", "HistoricoPropostaPagamentoLinhas", "IdHistoricoProposta=ID") };
         }
 
-        public bool Existe(string Id) { return Existe_(Id); }
+        // A history step with this Id, or a proposal (IdCabLiq) with history.
+        public bool Existe(string Id) { return Escalar("SELECT 1 FROM HistoricoPropostaPagamento WHERE Id = @p1 OR IdCabLiq = @p1 LIMIT 1", Id) != null; }
         public CctBEHistoricoPropostaPagamento Edita(string Id) { return Edita_<CctBEHistoricoPropostaPagamento>(Id); }
         public void Actualiza(CctBEHistoricoPropostaPagamento obj) { Actualiza_(obj); }
         public void Remove(string Id) { Remove_(Id); }
@@ -57,9 +58,15 @@ namespace ICctDS100
             return ultimo != null && ultimo.NumTranferencia > 0 && string.IsNullOrEmpty(ultimo.MotivoRejeicao);
         }
 
+        // The proposal's history steps (first table) and the notes of those steps (second table).
         public StdBELista DaHistorico(string strIdProposta)
         {
-            return Lista(Consulta("SELECT * FROM HistoricoPropostaPagamento WHERE IdCabLiq = @p1 ORDER BY NumTranferencia, rowid", strIdProposta));
+            var tabelas = new DataSet();
+            tabelas.Tables.Add(Consulta("SELECT * FROM HistoricoPropostaPagamento WHERE IdCabLiq = @p1 ORDER BY NumTranferencia, rowid", strIdProposta));
+            tabelas.Tables[0].TableName = "HistoricoPropostaPagamento";
+            tabelas.Tables.Add(Consulta("SELECT l.* FROM HistoricoPropostaPagamentoLinhas l INNER JOIN HistoricoPropostaPagamento h ON h.Id = l.IdHistoricoProposta WHERE h.IdCabLiq = @p1", strIdProposta));
+            tabelas.Tables[1].TableName = "HistoricoPropostaPagamentoLinhas";
+            return new StdBELista(tabelas);
         }
 
         public StdBELista DaHistoricoLinhas(string IdProposta, string IdHistoricoPendente)
@@ -79,14 +86,12 @@ namespace ICctDS100
             return Escalar("SELECT 1" + PendentesProposta + " WHERE p.Estado = @p2 LIMIT 1", IdProposta, Estado) != null;
         }
 
-        // Moves the proposal's pending items still in the previous step's account/state (the remittance's destination for the first step) to the step's account and state.
+        // Moves the proposal's pending items still in a state the proposal or one of its other steps put them in to the step's account and state.
         public void AtualizaContaEstado_PendentesHistorico(CctBEHistoricoPropostaPagamento obj)
         {
-            var anterior = Passo(" AND NumTranferencia < @p2 ORDER BY NumTranferencia DESC, rowid DESC", obj.IdCabLiq, obj.NumTranferencia);
-            string conta = anterior != null ? anterior.ContaDestino : Convert.ToString(Escalar("SELECT TipoContaDestino FROM CabLiq WHERE Id = @p1", obj.IdCabLiq));
-            string estado = anterior != null ? anterior.EstadoDestino : Convert.ToString(Escalar("SELECT EstadoDestino FROM CabLiq WHERE Id = @p1", obj.IdCabLiq));
             Executa("UPDATE Pendentes SET TipoConta = CASE WHEN @p2 = '' THEN TipoConta ELSE @p2 END, Estado = @p3 WHERE rowid IN (SELECT p.rowid" + PendentesProposta
-                + " WHERE (@p4 = '' OR p.Estado = @p4) AND (@p5 = '' OR p.TipoConta = @p5))", obj.IdCabLiq, obj.ContaDestino ?? "", obj.EstadoDestino, estado, conta);
+                + " WHERE p.Estado IN (SELECT EstadoDestino FROM CabLiq WHERE Id = @p1 UNION SELECT EstadoDestino FROM HistoricoPropostaPagamento WHERE IdCabLiq = @p1 AND Id <> @p4))",
+                obj.IdCabLiq, obj.ContaDestino ?? "", obj.EstadoDestino, obj.ID);
         }
 
         // The proposal (not cancelled) with the origin document instalment among its lines, when its last step is in approval.

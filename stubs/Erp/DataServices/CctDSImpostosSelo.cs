@@ -25,7 +25,7 @@ namespace ICctDS100
         public CctBEImpostosSelo ListaImpostosSelo(string TipoEntidade, string Entidade)
         {
             var lista = new CctBEImpostosSelo();
-            foreach (var i in LeRegs<CctBEImpostoSelo>(Registos(Tabela, Lista("TipoEntidade, Entidade"), new object[] { TipoEntidade, Entidade }, "Conta"), Tabela)) lista.Insere(i);
+            foreach (var i in LeRegs<CctBEImpostoSelo>(Registos(Tabela, Lista("TipoEntidade, Entidade"), new object[] { TipoEntidade, Entidade }, "ContaBancaria"), Tabela)) lista.Insere(i);
             return lista;
         }
     }

@@ -10,11 +10,11 @@ namespace ICctDS100
 
         public object DaValorAtributo(string TipoDoc, int NumDoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, NumDoc); }
 
-        // A (not cancelled) document settles the origin document instalment transfer.
+        // A document (cancelled ones too: a cancellation checks its own lines) settles the origin document instalment transfer.
         public bool ExisteLiquidacao(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, int NumTransferencia, int NumPrestacao)
         {
             return Escalar("SELECT 1 FROM LinhasLiq l INNER JOIN CabLiq c ON c.Id = l.IdCabLiq WHERE l.FilialOrig = @p1 AND l.ModuloOrig = @p2 AND l.TipoDocOrig = @p3 AND l.SerieOrig = @p4 AND l.NumDocOrigInt = @p5"
-                + " AND l.NumTransferencia = @p6 AND l.NumPrestacao = @p7 AND IFNULL(l.PendenteGerado, 0) = 0 AND IFNULL(c.Anulado, 0) = 0 LIMIT 1", Filial, Modulo, TipoDoc, Serie, NumDoc, NumTransferencia, NumPrestacao) != null;
+                + " AND l.NumTransferencia = @p6 AND l.NumPrestacao = @p7 AND IFNULL(l.PendenteGerado, 0) = 0 LIMIT 1", Filial, Modulo, TipoDoc, Serie, NumDoc, NumTransferencia, NumPrestacao) != null;
         }
 
         // Highest transfer number recorded for the document instalment.

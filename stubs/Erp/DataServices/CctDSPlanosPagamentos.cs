@@ -48,9 +48,10 @@ namespace ICctDS100
         public void ActualizaValorAtributosIDLinha(string IdPlano, int NumPagamento, StdBECampos Atributos) { GravaValores("LinhasPlanosPagamentos", ChavesLinha, new object[] { IdPlano, NumPagamento }, Atributos); }
         public void ActualizaValorAtributoIDPendente(string IdPlano, int NumPagamento, string IDDocumento, int NumPrestacao, int NumTransferencia, string Atributo, object Valor) { GravaValor("PendentesPlanosPagamentos", ChavesPendente, new object[] { IdPlano, NumPagamento, IDDocumento, NumPrestacao, NumTransferencia }, Atributo, Valor); }
 
+        // The pending value recorded on the plan's item for the document instalment.
         public void ActualizaValorPendenteDocPlano(string IdDocumento, string IdPlanoPagamento, int NumTransferencia, int NumPrestacao, double ValorPendente)
         {
-            GravaValor("DocsPlanosPagamentos", ChavesDoc, new object[] { IdPlanoPagamento, IdDocumento, NumPrestacao, NumTransferencia }, "ValorPendente", ValorPendente);
+            GravaValor("PendentesPlanosPagamentos", ChavesDoc, new object[] { IdPlanoPagamento, IdDocumento, NumPrestacao, NumTransferencia }, "ValorPendente", ValorPendente);
         }
 
         public StdBEDefCamposUtil DaDefCamposUtil() { return DefCamposUtil(Tabela); }
@@ -73,11 +74,11 @@ namespace ICctDS100
                 Filial, Modulo, TipoDoc, Serie, NumDoc, NumPrestacao, CarregarPlanoCancelado ? 1 : 0) ?? -1);
         }
 
-        // Number of the executed plan holding the document; -1 when none.
+        // Number of the processed (no longer unassociated) plan holding the document; -1 when none.
         public int DaNumPlanoPagamentosProcessadoDoc(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc)
         {
-            return Convert.ToInt32(Escalar("SELECT c.NumPlano" + DocsPlanos + " AND c.Estado = @p6 AND IFNULL(c.Cancelado, 0) = 0 ORDER BY c.NumPlano DESC LIMIT 1",
-                Filial, Modulo, TipoDoc, Serie, NumDoc, (int)CctBEPlanoPagamentos.EstadoPlanoPagamento.EPlanoPagamentoExecutado) ?? -1);
+            return Convert.ToInt32(Escalar("SELECT c.NumPlano" + DocsPlanos + " AND c.Estado <> @p6 AND IFNULL(c.Cancelado, 0) = 0 ORDER BY c.NumPlano DESC LIMIT 1",
+                Filial, Modulo, TipoDoc, Serie, NumDoc, (int)CctBEPlanoPagamentos.EstadoPlanoPagamento.ePPNaoAssociado) ?? -1);
         }
 
         public bool ExistePlanoPagamentosDoc(string Filial, string Modulo, string TipoDoc, string Serie, int Numdoc)
@@ -106,15 +107,18 @@ namespace ICctDS100
             return Convert.ToDouble(Escalar("SELECT IFNULL(SUM(ValorTotal - ValorPendente), 0) FROM PendentesPlanosPagamentos WHERE IdPlano = @p1", IdPlanoPagamento));
         }
 
+        private const string PendenteGerado = "SELECT IFNULL(SUM(p.ValorPendente), 0) FROM PendentesPlanosPagamentos pp INNER JOIN Pendentes p ON p.IdHistorico = pp.IdHistorico WHERE pp.IdPlano = @p1 AND pp.IdDocumento = @p2 ";
+
+        // What is still pending on the open item the plan generated for this document instalment.
         public double DaValorPendenteDocPlano(string IdDocumento, string IdPlanoPagamento, int NumTransferencia, int NumPrestacao)
         {
-            return Convert.ToDouble(ValorReg("DocsPlanosPagamentos", ChavesDoc, new object[] { IdPlanoPagamento, IdDocumento, NumPrestacao, NumTransferencia }, "ValorPendente") ?? 0.0);
+            return Convert.ToDouble(Escalar(PendenteGerado + "AND pp.NumPrestacao = @p3 AND pp.NumTransferencia = @p4", IdPlanoPagamento, IdDocumento, NumPrestacao, NumTransferencia));
         }
 
-        // Pending value of the document instalment as it stood before the plan (its previous instalment/transfer numbers).
+        // What is still pending on the open items the plan generated from the document instalment it took (its previous instalment/transfer numbers).
         public double DaValorPendenteDocPlanoAnterior(string IdDocumento, string IdPlanoPagamento, int NumTransferenciaAnterior, int NumPrestacaoAnterior)
         {
-            return DaValorPendenteDocPlano(IdDocumento, IdPlanoPagamento, NumTransferenciaAnterior, NumPrestacaoAnterior);
+            return Convert.ToDouble(Escalar(PendenteGerado + "AND pp.NumPrestacaoAnt = @p3 AND pp.NumTransferenciaAnt = @p4", IdPlanoPagamento, IdDocumento, NumPrestacaoAnterior, NumTransferenciaAnterior));
         }
 
         // Unlinks the plan lines from the cheques of a treasury document.

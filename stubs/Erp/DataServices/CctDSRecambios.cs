@@ -9,7 +9,20 @@ namespace ICctDS100
         public CctDSRecambios(ErpDS100.ErpDSO dso) : base(dso, "REC", "LinhasRecambio", "IdCabLiq=IDCabRec") { }
 
         public bool Existe(string Filial, string TipoDoc, string Serie, int Numdoc) { return Existe_(Filial, TipoDoc, Serie, Numdoc); }
-        public CctBEDocumentoRecambio Edita(string Filial, string TipoDoc, string Serie, int Numdoc) { return EditaDoc<CctBEDocumentoRecambio>(Filial, TipoDoc, Serie, Numdoc); }
+        // The document with the lines it settles; the lines of the pending items it generated give PendentesGerar (those still there).
+        public CctBEDocumentoRecambio Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
+        {
+            CctBEDocumentoRecambio doc = EditaDoc<CctBEDocumentoRecambio>(Filial, TipoDoc, Serie, Numdoc);
+            for (int i = doc == null ? 0 : doc.LinhasRecambio.NumItens; i >= 1; i--)
+            {
+                CctBELinhaRecambio l = doc.LinhasRecambio.GetEdita(i);
+                if (!l.PendenteGerado) continue;
+                doc.LinhasRecambio.Remove(i);
+                CctBEPendente p = DSO.PagamentosRecebimentos.Pendentes.Edita(l.FilialOrig, l.ModuloOrig, l.TipoDocOrig, l.SerieOrig, l.NumDocOrigInt, l.NumPrestacao, l.NumTransferencia);
+                if (p != null) doc.PendentesGerar.Insere(p);
+            }
+            return doc;
+        }
         public void Actualiza(CctBEDocumentoRecambio ClsDocRec) { GravaCab(ClsDocRec); }
         public void ActualizaLinhaRecambio(CctBELinhaRecambio LinhaRec, string Filial, string TipoDoc, string Serie, int NumDoc) { GravaLinhaDoc(LinhaRec, LinhaRec.IDCabRec, Filial, TipoDoc, Serie, NumDoc); }
         public void Remove(string Filial, string TipoDoc, string Serie, int Numdoc) { RemoveCab(Filial, TipoDoc, Serie, Numdoc); }

@@ -9,7 +9,20 @@ namespace ICctDS100
         public CctDSReformas(ErpDS100.ErpDSO dso) : base(dso, "REF", "LinhasReforma", "IdCabLiq=IDCabRef") { }
 
         public bool Existe(string Filial, string TipoDoc, string Serie, int Numdoc) { return Existe_(Filial, TipoDoc, Serie, Numdoc); }
-        public CctBEDocumentoReforma Edita(string Filial, string TipoDoc, string Serie, int Numdoc) { return EditaDoc<CctBEDocumentoReforma>(Filial, TipoDoc, Serie, Numdoc); }
+        // The document with the lines it settles; the lines of the bills it generated give TitulosGerar (those still there).
+        public CctBEDocumentoReforma Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
+        {
+            CctBEDocumentoReforma doc = EditaDoc<CctBEDocumentoReforma>(Filial, TipoDoc, Serie, Numdoc);
+            for (int i = doc == null ? 0 : doc.LinhasReforma.NumItens; i >= 1; i--)
+            {
+                CctBELinhaReforma l = doc.LinhasReforma.GetEdita(i);
+                if (!l.PendenteGerado) continue;
+                doc.LinhasReforma.Remove(i);
+                CctBETitulo t = DSO.PagamentosRecebimentos.Titulos.Edita(l.FilialOrig, l.TipoDocOrig, l.SerieOrig, l.NumDocOrigInt, l.TipoEntidade);
+                if (t != null) doc.TitulosGerar.Insere(t);
+            }
+            return doc;
+        }
         public void Actualiza(CctBEDocumentoReforma ClsDocRef) { GravaCab(ClsDocRef); }
         public void ActualizaLinhaReforma(CctBELinhaReforma clsLinha, string Filial, string TipoDoc, string Serie, int NumDoc) { GravaLinhaDoc(clsLinha, clsLinha.IDCabRef, Filial, TipoDoc, Serie, NumDoc); }
         public void Remove(string Filial, string TipoDoc, string Serie, int Numdoc) { RemoveCab(Filial, TipoDoc, Serie, Numdoc); }

@@ -53,11 +53,11 @@ namespace ICctDS100
         public void ActualizaValorAtributos(string Modulo, string TipoEntidade, string TipoDoc, int NumDocInt, int NumPrestacao, string Serie, string Filial, int NumTransferencia, StdBECampos Atributos) { GravaValores(Tabela, ChavesValor, new object[] { Modulo, TipoEntidade, TipoDoc, NumDocInt, NumPrestacao, Serie, Filial, NumTransferencia }, Atributos); }
         public StdBEDefCamposUtil DaDefCamposUtil() { return DefCamposUtil(Tabela); }
 
-        // Internal number of the entity's bill with that external number (0 when none).
+        // Internal number of the entity's bill with that external number (-1 when none).
         public int NumInterno(string Filial, string TipoDoc, string Serie, int Numdoc, string TipoEntidade, string Entidade)
         {
             return Convert.ToInt32(Escalar("SELECT NumDocInt FROM Historico WHERE Filial = @p1 AND TipoDoc = @p2 AND Serie = @p3 AND NumDoc = @p4 AND TipoEntidade = @p5 AND Entidade = @p6 ORDER BY NumPrestacao, NumTransferencia LIMIT 1",
-                Filial, TipoDoc, Serie, Numdoc.ToString(), TipoEntidade, Entidade) ?? 0);
+                Filial, TipoDoc, Serie, Numdoc.ToString(), TipoEntidade, Entidade) ?? -1);
         }
 
         // The bill instalment generated a pending item through a charges-debit document (kind 6), which is named in StrErro.

@@ -1,4 +1,4 @@
-// Stand-in for the platform's text formatting (Plat.Strings): fills the @1@, @2@, ... placeholders of a message.
+// Stand-in for the platform's text formatting (Plat.Strings): fills the @1@, @2@, ... and {0}, {1}, ... placeholders of a message.
 namespace StdPlatBS100
 {
     using System.Globalization;
@@ -6,7 +6,7 @@ namespace StdPlatBS100
 
     public class StdBSStrings
     {
-        private static readonly Regex Marcador = new Regex("@([0-9]+)@");
+        private static readonly Regex Marcador = new Regex(@"@([0-9]+)@|\{([0-9]+)\}");
         private static readonly StdBSUtils Utils = new StdBSUtils();
 
         // Placeholders without a value are removed.
@@ -15,7 +15,7 @@ namespace StdPlatBS100
             valores = valores ?? new object[0];
             return Marcador.Replace(texto ?? "", m =>
             {
-                int indice = int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
+                int indice = m.Groups[1].Success ? int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) : int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) + 1;
                 return indice >= 1 && indice <= valores.Length ? Utils.FStr(valores[indice - 1]) : "";
             });
         }

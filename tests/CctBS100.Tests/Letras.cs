@@ -1,0 +1,68 @@
+using System;
+using CctBE100;
+
+namespace CctBS100.Tests
+{
+    /// <summary>
+    /// Shared set-up of the tests of operations on bills (acceptances, discounts, redraws, renewals): the
+    /// company rows they need and bills ("LET" documents of customer C1, account CCC, state PEN) recorded
+    /// through CctBS.
+    /// </summary>
+    internal static class Letras
+    {
+        public static readonly DateTime DataLetra = new DateTime(2024, 3, 1);
+        public static readonly DateTime DataOperacao = new DateTime(2024, 3, 10);
+
+        // The host with the local branch, the euro, customer C1 (terms 30 days, salesperson V1), account CCC and the bill type LET with series A.
+        public static Host NovoHost()
+        {
+            var host = new Host();
+            host.Erp.Contexto.MoedaBase = "EUR";
+            host.Erp.Contexto.MoedaEuro = "EUR";
+            host.Insere("Filiais", "Filial", "000", "Local", 1);
+            host.Insere("Moedas", "Moeda", "EUR", "DecArredonda", 2, "Compra", 1.0, "Venda", 1.0, "PertenceUEM", 1);
+            host.Insere("Clientes", "Cliente", "C1", "Moeda", "EUR", "ModoPag", "NUM", "CondPag", "30", "Vendedor", "V1", "TotalDeb", 0.0);
+            host.Insere("CondPag", "CondPag", "30", "Dias", 30);
+            host.Insere("Vendedores", "Vendedor", "V1");
+            host.Insere("TiposConta", "Conta", "CCC", "Clientes", 1);
+            host.Insere("EstadosConta", "TipoConta", "CCC", "Estado", "PEN");
+            host.Insere("DocumentosCCT", "Documento", "LET", "TipoDocumento", 1, "Clientes", 1, "TipoConta", "CCC", "Estado", "PEN");
+            host.Insere("SeriesCCT", "TipoDoc", "LET", "Serie", "A", "Numerador", 0, "NumeracaoAutomatica", 1, "SeriePorDefeito", 1);
+            return host;
+        }
+
+        // A document type of the given kind (CctBETipos.CctTipoDocumento) that takes bills of CCC/PEN and moves them to estadoDestino.
+        public static void TipoDocumento(Host host, string documento, int tipoDocumento, string estadoDestino, string documentoAGerar = "")
+        {
+            if (estadoDestino != "PEN") host.Insere("EstadosConta", "TipoConta", "CCC", "Estado", estadoDestino);
+            host.Insere("DocumentosCCT", "Documento", documento, "TipoDocumento", tipoDocumento, "Clientes", 1, "TipoConta", "CCC", "Estado", estadoDestino,
+                "DocumentoAGerar", documentoAGerar);
+            host.Insere("DocumentosCCContaEstado", "Documento", documento, "TipoConta", "CCC", "Estado", "PEN");
+            host.Insere("SeriesCCT", "TipoDoc", documento, "Serie", "A", "Numerador", 0, "NumeracaoAutomatica", 1, "SeriePorDefeito", 1);
+        }
+
+        // A bill of customer C1 for the value, recorded through CctBS.Titulos; answers its number.
+        public static int Regista(Host host, double valor, double totalIva = 0)
+        {
+            var titulo = new CctBETitulo
+            {
+                Modulo = "M", Filial = "000", Tipodoc = "LET", Serie = "A", NumPrestacao = 1, TipoEntidade = "C", Entidade = "C1", TipoConta = "CCC", Estado = "PEN",
+                DataDoc = DataLetra, DataVenc = DataLetra.AddDays(60), Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1, MoedaDaUEM = true,
+                ValorTotal = valor, ValorPendente = valor, TotalIva = totalIva, ContaBancaria = "BCO1"
+            };
+            host.Cct.Titulos.Actualiza(titulo);
+            return titulo.NumDocInt;
+        }
+
+        public static object Pendente(Host host, string coluna, int numDoc)
+        {
+            return host.Valor("SELECT " + coluna + " FROM Pendentes WHERE TipoDoc = 'LET' AND NumDocInt = @p1", numDoc);
+        }
+
+        // The number of rows a query with parameters @p1..@pN counts.
+        public static int Conta(Host host, string sql, params object[] valores)
+        {
+            return Convert.ToInt32(host.Valor(sql, valores));
+        }
+    }
+}

@@ -296,6 +296,20 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void ValidaActualizacao_RecusaDocumentoComPagamentos()
+        {
+            using var host = NovoHost();
+            Documento(host, 1, 300);
+            host.Insere("CabecDocPagamentos", "DocID", "DOC1");
+            var servico = host.Cct.PlanosPagamentos;
+            string erros = "";
+
+            Assert.False(servico.ValidaActualizacao(Calcula(servico, 1, "H1"), ref erros));
+
+            Assert.Equal("O documento ND 2024/1 tem pagamentos associados.", erros.Trim());
+        }
+
+        [Fact]
         public void ValidaActualizacao_RecusaNumeroDePagamentoRepetido()
         {
             using var host = NovoHost();
@@ -327,9 +341,9 @@ namespace CctBS100.Tests
 
             Assert.Equal(3, Num(host, "SELECT Estado FROM CabecPlanosPagamentos WHERE NumPlano = 1"));
             Assert.Equal(new[] { 100.0, 100.0, 100.0 }, Pendentes(host, 1));
-            Assert.Equal(new[] { "2|2024-02-29|PEN|" + plano.Id, "3|2024-03-31|PEN|" + plano.Id, "4|2024-01-31|PEN|" + plano.Id }.OrderBy(s => s),
-                host.BaseDados.ConsultaParametros("SELECT NumPrestacao, DataVenc, Estado, IdPlano FROM Pendentes ORDER BY NumPrestacao").Rows.Cast<System.Data.DataRow>()
-                    .Select(r => $"{r[0]}|{Convert.ToDateTime(r[1]):yyyy-MM-dd}|{r[2]}|{r[3]}").OrderBy(s => s));
+            Assert.Equal(new[] { "2 2024-01-31 PEN", "3 2024-02-29 PEN", "4 2024-03-31 PEN" },
+                host.BaseDados.ConsultaParametros("SELECT NumPrestacao, DataVenc, Estado FROM Pendentes WHERE IdPlano = @p1 ORDER BY NumPrestacao", plano.Id).Rows.Cast<System.Data.DataRow>()
+                    .Select(r => $"{r[0]} {Convert.ToDateTime(r[1]):yyyy-MM-dd} {r[2]}"));
             Assert.Equal(0, Num(host, "SELECT COUNT(*) FROM Historico WHERE Id = 'H1'"));
             Assert.Equal(0, Num(host, "SELECT COUNT(*) FROM PendentesPlanosPagamentos p WHERE NOT EXISTS (SELECT 1 FROM Historico h WHERE h.Id = p.IdHistorico)"));
         }

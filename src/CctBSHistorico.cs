@@ -562,9 +562,9 @@ namespace CctBS100
 					// amounts are used.
 					if (Moeda == FuncoesComunsDS.FuncoesUtilsDS.MoedasTodas)
 					{                   
-						ValorTotal = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("ValorTotal")), double.Parse(rsListaLinhas.Valor("Cambio")), rsListaLinhas.Valor("CambioMbase"), double.Parse(rsListaLinhas.Valor("CambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
-						ValorDesconto = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("ValorDesconto")), double.Parse(rsListaLinhas.Valor("cambio")), rsListaLinhas.Valor("cambiombase"), double.Parse(rsListaLinhas.Valor("cambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
-						ValorAdiantato = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("TotalAdiantamentosCC")), double.Parse(rsListaLinhas.Valor("cambio")), rsListaLinhas.Valor("cambiombase"), double.Parse(rsListaLinhas.Valor("cambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
+						ValorTotal = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("ValorTotal")), double.Parse(rsListaLinhas.Valor("Cambio")), double.Parse(rsListaLinhas.Valor("CambioMbase")), double.Parse(rsListaLinhas.Valor("CambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
+						ValorDesconto = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("ValorDesconto")), double.Parse(rsListaLinhas.Valor("cambio")), double.Parse(rsListaLinhas.Valor("cambiombase")), double.Parse(rsListaLinhas.Valor("cambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
+						ValorAdiantato = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("TotalAdiantamentosCC")), double.Parse(rsListaLinhas.Valor("cambio")), double.Parse(rsListaLinhas.Valor("cambiombase")), double.Parse(rsListaLinhas.Valor("cambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
 						if (MoedaTrab == m_objErpBSO.Contexto.MoedaBase)
 						{
 							DifCambioMov = double.Parse(rsListaLinhas.Valor("DifCambio"));
@@ -579,8 +579,8 @@ namespace CctBS100
 						}
 						else
 						{
-							DifCambioMov = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("DifCambio")), double.Parse(rsListaLinhas.Valor("cambiombase")), rsListaLinhas.Valor("cambiombase"), double.Parse(rsListaLinhas.Valor("cambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
-							DifArrMov = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("DifArredondamento")), double.Parse(rsListaLinhas.Valor("cambiombase")), rsListaLinhas.Valor("cambiombase"), double.Parse(rsListaLinhas.Valor("cambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
+							DifCambioMov = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("DifCambio")), double.Parse(rsListaLinhas.Valor("cambiombase")), double.Parse(rsListaLinhas.Valor("cambiombase")), double.Parse(rsListaLinhas.Valor("cambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
+							DifArrMov = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("DifArredondamento")), double.Parse(rsListaLinhas.Valor("cambiombase")), double.Parse(rsListaLinhas.Valor("cambiombase")), double.Parse(rsListaLinhas.Valor("cambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
 							VarMovCM = 0;
 						}
 					}
@@ -604,7 +604,7 @@ namespace CctBS100
 					{
 						if (Moeda == FuncoesComunsDS.FuncoesUtilsDS.MoedasTodas)
 						{
-							ValorExtracto = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("ValorTotal") + rsListaLinhas.Valor("ValorDesconto")), double.Parse(rsListaLinhas.Valor("cambio")), rsListaLinhas.Valor("cambiombase"), double.Parse(rsListaLinhas.Valor("cambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
+							ValorExtracto = STDPriAPIDivisas.TransfMOrigMTrb(double.Parse(rsListaLinhas.Valor("ValorTotal")) + double.Parse(rsListaLinhas.Valor("ValorDesconto")), double.Parse(rsListaLinhas.Valor("cambio")), double.Parse(rsListaLinhas.Valor("cambiombase")), double.Parse(rsListaLinhas.Valor("cambioMalt")), STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor);
 						}
 						else
 						{

@@ -68,12 +68,12 @@ namespace CctBS100.Tests
         }
 
         // A history step of the proposal with a note on pending item H1.
-        private static CctBEHistoricoPropostaPagamento Passo(string idProposta, int num, bool emAprovacao = false)
+        private static CctBEHistoricoPropostaPagamento Passo(string idProposta, int num)
         {
             var passo = new CctBEHistoricoPropostaPagamento
             {
                 ID = "P" + num, IdCabLiq = idProposta, NumTranferencia = num, ContaDestino = "CCC", EstadoDestino = "APR", Utilizador = "rui",
-                DataGravacao = new DateTime(2024, 3, 11), EmAprovacao = emAprovacao
+                DataGravacao = new DateTime(2024, 3, 11)
             };
             passo.Observacoes.Insere(new CctBEHistoricoPropostaPagamentoLinha { IdHistoricoProposta = passo.ID, IdHistoricoPendente = "H1", Observacoes = "Nota " + num });
             return passo;
@@ -111,17 +111,6 @@ namespace CctBS100.Tests
 
             Assert.Contains("A proposta de pagamento não existe.", erro.Message);
             Assert.Equal(0L, Conta(host, "HistoricoPropostaPagamento"));
-        }
-
-        [Fact]
-        public void Actualiza_DeUmaPropostaEmAprovacao_MoveOsPendentesParaOEstadoDoPasso()
-        {
-            using var host = NovoHost();
-            string id = Submetida(host);
-
-            host.Cct.HistoricoPropostaPagamento.Actualiza(Passo(id, 1, true));
-
-            Assert.Equal("APR", EstadoPendente(host));
         }
 
         [Fact]

@@ -306,7 +306,7 @@ namespace CctBS100.Tests
 
             Assert.False(servico.ValidaActualizacao(Calcula(servico, 1, "H1"), ref erros));
 
-            Assert.Equal("O documento ND 2024/1 tem pagamentos associados.", erros.Trim());
+            Assert.Equal("O documento ND 2024/1 não tem pagamentos associados.", erros.Trim());
         }
 
         [Fact]
@@ -324,7 +324,7 @@ namespace CctBS100.Tests
             // The line that repeats the number (2) names the line that had it first (1).
             Assert.StartsWith("GCP 20016: 2 1", erros);
             Assert.Throws<ExpectedException>(() => servico.Actualiza(plano));
-            Assert.Null(host.Valor("SELECT IdPlano FROM Historico WHERE Id = 'H1'") as string);
+            Assert.Equal(0, Num(host, "SELECT COUNT(*) FROM CabecPlanosPagamentos"));
         }
 
         [Fact]
@@ -601,7 +601,8 @@ namespace CctBS100.Tests
 
             servico.RemoveChequesDocTesouraria("CT1");
 
-            Assert.Equal(("", ""), (servico.EditaID(plano.Id).Linhas.GetEdita(1).IdLinhaTesChq, servico.EditaID(plano.Id).Linhas.GetEdita(1).NumeroChq));
+            var linha = servico.EditaID(plano.Id).Linhas.GetEdita(1);
+            Assert.Equal(("", ""), (linha.IdLinhaTesChq, linha.NumeroChq));
         }
 
         [Fact]

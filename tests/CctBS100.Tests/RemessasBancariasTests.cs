@@ -108,6 +108,13 @@ namespace CctBS100.Tests
             return host.Valor("SELECT " + coluna + " FROM Pendentes WHERE TipoDoc = 'ND' AND NumDocInt = @p1 AND Estado = @p2", numDoc, estado);
         }
 
+        private static StdBECampos Campos(string nome, object valor)
+        {
+            var campos = new StdBECampos();
+            campos.Insere(new StdBECampo { Nome = nome, Valor = valor });
+            return campos;
+        }
+
         private static int NumeradorRemessas(Host host)
         {
             return Convert.ToInt32(host.Valor("SELECT NumeradorRemessas FROM ContasBancarias WHERE Banco = 'BCO1'"));
@@ -516,13 +523,6 @@ namespace CctBS100.Tests
             Assert.Equal("Nota", r.DaValorAtributosLock("000", "REM", "A", 1, "Observacoes")["Observacoes"].Valor);
             Assert.Equal(5, r.DaValorAtributosID(rem.ID, "NumRemessa")["NumRemessa"].Valor);
             Assert.Equal("BCO1", r.DaValorAtributosIDLock(rem.ID, "ContaBancaria")["ContaBancaria"].Valor);
-        }
-
-        private static StdBECampos Campos(string nome, object valor)
-        {
-            var campos = new StdBECampos();
-            campos.Insere(new StdBECampo { Nome = nome, Valor = valor });
-            return campos;
         }
 
         [Fact]

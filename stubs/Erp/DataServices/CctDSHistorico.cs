@@ -2,6 +2,9 @@
 namespace ICctDS100
 {
     using System;
+    using System.Data;
+    using System.Globalization;
+    using System.Linq;
     using CctBE100;
     using StdBE100;
 
@@ -95,13 +98,21 @@ namespace ICctDS100
         }
 
         // Statement lines of the entities up to the end date (earlier lines carry the opening balance); TipoData 1 dates by document, otherwise by statement date.
+        // The values come as text in the current culture, as the caller parses them.
         public StdBELista LstExtracto(string TipoEntidade, string EntidadeInicial, string EntidadeFinal, string TipoConta, string Moeda, string Obra, int TipoData, DateTime DataIni, DateTime DataFim)
         {
             string data = TipoData == 1 ? "DataDoc" : "DataExtracto";
             bool todas = string.IsNullOrEmpty(Moeda) || Moeda == FuncoesComunsDS.FuncoesUtilsDS.MoedasTodas;
-            return Lista(Consulta("SELECT *, TotalAdiantamentos AS TotalAdiantamentosCC, IdObra AS ObraID FROM Historico WHERE TipoEntidade = @p1 AND Entidade >= @p2 AND Entidade <= @p3"
+            DataTable dt = Consulta("SELECT *, TotalAdiantamentos AS TotalAdiantamentosCC, IdObra AS ObraID FROM Historico WHERE TipoEntidade = @p1 AND Entidade >= @p2 AND Entidade <= @p3"
                 + " AND (@p4 = '' OR TipoConta = @p4) AND (@p5 = 1 OR Moeda = @p6) AND (@p7 = '' OR IdObra = @p7) AND date(" + data + ") <= date(@p8) ORDER BY " + data + ", DataDoc, rowid",
-                TipoEntidade, EntidadeInicial, EntidadeFinal, TipoConta ?? "", todas ? 1 : 0, Moeda, Obra ?? "", DataFim));
+                TipoEntidade, EntidadeInicial, EntidadeFinal, TipoConta ?? "", todas ? 1 : 0, Moeda, Obra ?? "", DataFim);
+            var texto = new DataTable();
+            foreach (DataColumn c in dt.Columns) texto.Columns.Add(c.ColumnName, typeof(string));
+            foreach (DataRow r in dt.Rows)
+            {
+                texto.Rows.Add(dt.Columns.Cast<DataColumn>().Select(c => (object)Convert.ToString(ValorBD(r[c], Colunas(Tabela).TryGetValue(c.ColumnName, out string tipo) ? tipo : null), CultureInfo.CurrentCulture)).ToArray());
+            }
+            return Lista(texto);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace CctBS100
         }
 
         /// <summary>
-        /// True when a settlement that is not cancelled has a line on that instalment of the document.
+        /// True when a settlement (a cancelled one too) has a line on that instalment of the document.
         /// </summary>
         public bool ExisteLiquidacao(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, int NumTransferencia, int NumPrestacao)
         {
@@ -47,7 +47,7 @@ namespace CctBS100
         }
 
         /// <summary>
-        /// True when a settlement that is not cancelled has a line on that pending item.
+        /// True when a settlement (a cancelled one too) has a line on that pending item.
         /// </summary>
         public bool PendenteGeradoComLiquidacao(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, int NumPrestacao, int NumTransferencia, string TipoEntidade)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using CctBE100;
 using Primavera.Platform.Exceptions;
 using StdBE100;
@@ -285,6 +286,15 @@ namespace CctBS100.Tests
             Assert.Equal("CHQ", host.Cct.Historico.DaValorAtributosIDDoc(id, 1, "ModoPag")["ModoPag"].Valor);
             Assert.Equal(100.0, host.Cct.Historico.DaValorAtributosIDDocLock(id, 1, "ValorTotal")["ValorTotal"].Valor);
             Assert.Null(host.Cct.Historico.DaValorAtributoIDDoc(id, 2, "NumDoc"));
+        }
+
+        [Fact]
+        public void DaDefCamposUtil_DaOsCamposDoUtilizadorDoHistorico()
+        {
+            using var host = NovoHost();
+            host.BaseDados.Executa("ALTER TABLE Historico ADD COLUMN CDU_Obs TEXT");
+
+            Assert.Equal(new[] { "CDU_Obs" }, host.Cct.Historico.DaDefCamposUtil().Cast<StdBEDefCampoUtil>().Select(c => c.Nome).ToArray());
         }
 
         [Fact]

@@ -21,7 +21,6 @@ namespace ICctDS100
         public CctBEPendente EditaID(string IdHistorico) { return LeReg<CctBEPendente>(Tabela, ChaveID, IdHistorico); }
         public CctBEPendente EditaPendenteEstado(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, string Estado, int NumTransferencia, int NumPrestacao) { return LeReg<CctBEPendente>(Tabela, ChavesEstado, Filial, Modulo, TipoDoc, Serie, NumDoc, Estado, NumTransferencia, NumPrestacao); }
         public CctBEPendente EditaPendenteEstadoID(string IdHistorico, string Estado) { return LeReg<CctBEPendente>(Tabela, Lista("IdHistorico, Estado"), IdHistorico, Estado); }
-        public bool ExistePendenteEstadoID(string IdHistorico, string Estado) { return ExisteReg(Tabela, Lista("IdHistorico, Estado"), IdHistorico, Estado); }
         public void Actualiza(CctBEPendente Pendente) { GravaEntidade(Pendente, Tabela, ChavesEstado, DefLinhas); }
         public void Remove(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, string Estado, int NumTransferencia, int NumPrestacao) { ApagaReg(Tabela, ChavesEstado, Filial, Modulo, TipoDoc, Serie, NumDoc, Estado, NumTransferencia, NumPrestacao); }
         public StdBECampos DaValorAtributos(string Modulo, string TipoDoc, int NumDoc, int NumPrestacao, string Serie, string Filial, string Estado, int NumTransferencia, params string[] Atributos) { return ValoresReg(Tabela, ChavesValor, new object[] { Modulo, TipoDoc, NumDoc, NumPrestacao, Serie, Filial, Estado, NumTransferencia }, Atributos); }

@@ -56,7 +56,7 @@ CREATE TABLE ConfiguracaoTabCBL (TipoTabela INTEGER, Entidade TEXT);
 -- DiariosReservas
 CREATE TABLE DiariosReservas (Ano INTEGER, Diario TEXT, NumDiario INTEGER);
 -- CabecMovCBL
-CREATE TABLE CabecMovCBL (ID TEXT PRIMARY KEY, Ano INTEGER, Diario TEXT, NumDiario INTEGER, Modulo TEXT, Anulado BIT, IdDocOrig TEXT);
+CREATE TABLE CabecMovCBL (ID TEXT PRIMARY KEY, Ano INTEGER, Diario TEXT, NumDiario INTEGER, Anulado BIT, IdDocOrig TEXT);
 -- ParametrosCBL
 CREATE TABLE ParametrosCBL (TipoLancamentoBase TEXT, PlanoOficial TEXT);
 -- PlanoSelo

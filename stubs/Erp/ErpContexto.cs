@@ -22,21 +22,16 @@ namespace ErpBS100
         /// <summary>Kind of installation of the platform the company runs on.</summary>
         public int TipoPlataforma { get; set; }
 
-        private string m_strMBaseCambioCompra;
-        private string m_strMAltCambioCompra;
-
-        /// <summary>Currency whose rate gives the base-currency exchange of a document; the base currency unless set.</summary>
+        /// <summary>Currency whose rate gives the base-currency exchange of a document: the base currency.</summary>
         public string MBaseCambioCompra
         {
-            get { return m_strMBaseCambioCompra ?? MoedaBase; }
-            set { m_strMBaseCambioCompra = value; }
+            get { return MoedaBase; }
         }
 
-        /// <summary>Currency whose rate gives the alternative-currency exchange of a document; the alternative currency unless set.</summary>
+        /// <summary>Currency whose rate gives the alternative-currency exchange of a document: the alternative currency.</summary>
         public string MAltCambioCompra
         {
-            get { return m_strMAltCambioCompra ?? MoedaAlternativa; }
-            set { m_strMAltCambioCompra = value; }
+            get { return MoedaAlternativa; }
         }
     }
 }

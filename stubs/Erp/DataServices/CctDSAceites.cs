@@ -13,10 +13,7 @@ namespace ICctDS100
         public CctBEDocumentoAceite Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
         {
             CctBEDocumentoAceite doc = EditaDoc<CctBEDocumentoAceite>(Filial, TipoDoc, Serie, Numdoc);
-            for (int i = doc == null ? 0 : doc.DocumentosAceites.NumItens; i >= 1; i--)
-            {
-                if (doc.DocumentosAceites.GetEdita(i).PendenteGerado) doc.DocumentosAceites.Remove(i);
-            }
+            if (doc != null) TiraLinhasGeradas(doc.DocumentosAceites, x => x.PendenteGerado);
             return doc;
         }
         public object DaValorAtributo(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }

@@ -18,7 +18,7 @@ namespace ICctDS100
             public string Propriedade, Tabela;
             public string[] Colunas, Campos;
             public Dictionary<string, string> Alias;
-            public Linhas[] Sub = new Linhas[0];
+            public Linhas[] Sub;
 
             // alias: "Column=ItemProperty" pairs for item properties stored under another column name.
             public Linhas(string propriedade, string tabela, string ligacao, string alias = "", params Linhas[] sub)
@@ -69,11 +69,7 @@ namespace ICctDS100
             Dictionary<string, string> cols;
             if (!m_colunas.TryGetValue(tabela, out cols))
             {
-                cols = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                foreach (DataRow r in BD.ConsultaParametros("PRAGMA table_info(" + tabela + ")").Rows)
-                {
-                    cols[Convert.ToString(r["name"])] = Convert.ToString(r["type"]).ToUpperInvariant();
-                }
+                cols = BD.Colunas(tabela);
                 m_colunas[tabela] = cols;
             }
             return cols;
@@ -97,18 +93,19 @@ namespace ICctDS100
             return valores.Select(ValorParametro).ToArray();
         }
 
-        // Raw SQLite value -> the .NET type the column's declared type stands for.
+        // Raw SQLite value -> the .NET type the column's declared type (one of the schema's) stands for.
         protected static object ValorBD(object valor, string tipo)
         {
             if (valor == null || valor is DBNull) return null;
-            tipo = tipo ?? "";
-            if (tipo.Contains("BIT") || tipo.Contains("BOOL")) return Converte(valor, typeof(bool));
-            if (tipo.Contains("DATE") || tipo.Contains("TIME")) return Converte(valor, typeof(DateTime));
-            if (tipo.Contains("BIGINT")) return Converte(valor, typeof(long));
-            if (tipo.Contains("INT")) return Converte(valor, typeof(int));
-            if (tipo.Contains("FLOAT") || tipo.Contains("REAL") || tipo.Contains("DOUB") || tipo.Contains("NUM") || tipo.Contains("DEC")) return Converte(valor, typeof(double));
-            if (tipo.Contains("CHAR") || tipo.Contains("TEXT") || tipo.Contains("CLOB")) return Convert.ToString(valor, CultureInfo.InvariantCulture);
-            return valor;
+            switch (tipo)
+            {
+                case "BIT": return Converte(valor, typeof(bool));
+                case "DATETIME": return Converte(valor, typeof(DateTime));
+                case "INTEGER": return Converte(valor, typeof(int));
+                case "FLOAT": return Converte(valor, typeof(double));
+                case "TEXT": return Convert.ToString(valor, CultureInfo.InvariantCulture);
+                default: return valor;
+            }
         }
 
         protected static object Converte(object valor, Type tipo)
@@ -137,7 +134,6 @@ namespace ICctDS100
                 return DateTime.FromOADate(Convert.ToDouble(valor, CultureInfo.InvariantCulture));
             }
             if (tipo.IsEnum) return Enum.ToObject(tipo, Convert.ToInt32(valor, CultureInfo.InvariantCulture));
-            if (tipo == typeof(Guid)) return Guid.Parse(Convert.ToString(valor));
             if (valor is string && string.IsNullOrEmpty((string)valor) && tipo.IsValueType) return Activator.CreateInstance(tipo);
             return Convert.ChangeType(valor, tipo, CultureInfo.InvariantCulture);
         }
@@ -230,20 +226,11 @@ namespace ICctDS100
         protected StdBEDefCamposUtil DefCamposUtil(string tabela)
         {
             var def = new StdBEDefCamposUtil();
-            foreach (var c in Colunas(tabela).Where(c => c.Key.StartsWith("CDU_", StringComparison.OrdinalIgnoreCase)))
+            foreach (string c in Colunas(tabela).Keys.Where(c => c.StartsWith("CDU_", StringComparison.OrdinalIgnoreCase)))
             {
-                def.Insere(new StdBEDefCampoUtil { Nome = c.Key, Tipo = TipoCampo(c.Value) });
+                def.Insere(new StdBEDefCampoUtil { Nome = c });
             }
             return def;
-        }
-
-        private static StdBETipos.EnumTipoCampo TipoCampo(string tipo)
-        {
-            if (tipo.Contains("BIT") || tipo.Contains("BOOL")) return StdBETipos.EnumTipoCampo.logico;
-            if (tipo.Contains("DATE") || tipo.Contains("TIME")) return StdBETipos.EnumTipoCampo.DataHora;
-            if (tipo.Contains("INT")) return StdBETipos.EnumTipoCampo.ClngPrimavera_Tipo_Integer;
-            if (tipo.Contains("FLOAT") || tipo.Contains("REAL") || tipo.Contains("DOUB") || tipo.Contains("NUM") || tipo.Contains("DEC")) return StdBETipos.EnumTipoCampo.e_Numerico;
-            return StdBETipos.EnumTipoCampo.cmpString;
         }
 
         // The user fields (CDU_*) of a table, with no values.
@@ -260,7 +247,7 @@ namespace ICctDS100
         private static bool Simples(Type t)
         {
             t = Nullable.GetUnderlyingType(t) ?? t;
-            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(DateTime) || t == typeof(decimal) || t == typeof(Guid);
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(DateTime);
         }
 
         private static IEnumerable<PropertyInfo> Propriedades(Type t)
@@ -388,13 +375,13 @@ namespace ICctDS100
         }
 
         // Inserts a row with the object's properties that are columns of the table, its user fields and the extra values.
-        protected void Insere(object o, string tabela, IDictionary<string, object> extra = null, IDictionary<string, string> alias = null)
+        protected void Insere(object o, string tabela, IDictionary<string, object> extra, IDictionary<string, string> alias = null)
         {
             var valores = ValoresObjecto(o, tabela, extra, alias);
             Executa("INSERT INTO [" + tabela + "] (" + string.Join(", ", valores.Keys.Select(k => "[" + k + "]")) + ") VALUES (" + ListaIn(1, valores.Count) + ")", valores.Values.ToArray());
         }
 
-        private Dictionary<string, object> ValoresObjecto(object o, string tabela, IDictionary<string, object> extra, IDictionary<string, string> alias = null)
+        private Dictionary<string, object> ValoresObjecto(object o, string tabela, IDictionary<string, object> extra, IDictionary<string, string> alias)
         {
             var cols = Colunas(tabela);
             var valores = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);

@@ -13,10 +13,7 @@ namespace ICctDS100
         public CctBEDocumentoDesconto Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
         {
             CctBEDocumentoDesconto doc = EditaDoc<CctBEDocumentoDesconto>(Filial, TipoDoc, Serie, Numdoc);
-            for (int i = doc == null ? 0 : doc.DocumentosDescontados.NumItens; i >= 1; i--)
-            {
-                if (doc.DocumentosDescontados.GetEdita(i).PendenteGerado) doc.DocumentosDescontados.Remove(i);
-            }
+            if (doc != null) TiraLinhasGeradas(doc.DocumentosDescontados, x => x.PendenteGerado);
             return doc;
         }
         public object DaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }

@@ -23,6 +23,20 @@ namespace ICctDS100
         protected T EditaDoc<T>(string Filial, string TipoDoc, string Serie, object NumDoc) where T : new() { return LeReg<T>(Tabela, Chaves, Filial, TipoDoc, Serie, NumDoc); }
         protected T EditaDocID<T>(string Id) where T : new() { return LeReg<T>(Tabela, ChaveID, Id); }
 
+        // Takes out of a document's lines those of the pending items it generated (they are not the document's); answers them, last first.
+        protected static List<TL> TiraLinhasGeradas<TL>(StdBEColeccao<TL> linhas, Func<TL, bool> pendenteGerado)
+        {
+            var geradas = new List<TL>();
+            for (int i = linhas.NumItens; i >= 1; i--)
+            {
+                TL l = linhas.GetEdita(i);
+                if (!pendenteGerado(l)) continue;
+                linhas.Remove(i);
+                geradas.Add(l);
+            }
+            return geradas;
+        }
+
         // Writes the header only (the lines are written one by one).
         protected void GravaCab(object doc)
         {

@@ -27,12 +27,12 @@ namespace ICctDS100
             Remove_(strMandato);
         }
 
-        public DataTable DaHistoricoDt(string strMandato, string strCamposSelect = "*")
+        public DataTable DaHistoricoDt(string strMandato, string strCamposSelect)
         {
             return Consulta("SELECT " + (string.IsNullOrEmpty(strCamposSelect) ? "*" : strCamposSelect) + " FROM HistoricoMandatos WHERE Mandato = @p1 ORDER BY Data, rowid", strMandato);
         }
 
-        public StdBELista DaHistorico(string strMandato, string strCamposSelect = "*")
+        public StdBELista DaHistorico(string strMandato, string strCamposSelect)
         {
             return Lista(DaHistoricoDt(strMandato, strCamposSelect));
         }

@@ -13,11 +13,9 @@ namespace ICctDS100
         public CctBEDocumentoRecambio Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
         {
             CctBEDocumentoRecambio doc = EditaDoc<CctBEDocumentoRecambio>(Filial, TipoDoc, Serie, Numdoc);
-            for (int i = doc == null ? 0 : doc.LinhasRecambio.NumItens; i >= 1; i--)
+            if (doc == null) return null;
+            foreach (CctBELinhaRecambio l in TiraLinhasGeradas(doc.LinhasRecambio, x => x.PendenteGerado))
             {
-                CctBELinhaRecambio l = doc.LinhasRecambio.GetEdita(i);
-                if (!l.PendenteGerado) continue;
-                doc.LinhasRecambio.Remove(i);
                 CctBEPendente p = DSO.PagamentosRecebimentos.Pendentes.Edita(l.FilialOrig, l.ModuloOrig, l.TipoDocOrig, l.SerieOrig, l.NumDocOrigInt, l.NumPrestacao, l.NumTransferencia);
                 if (p != null) doc.PendentesGerar.Insere(p);
             }

@@ -13,11 +13,9 @@ namespace ICctDS100
         public CctBEDocumentoReforma Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
         {
             CctBEDocumentoReforma doc = EditaDoc<CctBEDocumentoReforma>(Filial, TipoDoc, Serie, Numdoc);
-            for (int i = doc == null ? 0 : doc.LinhasReforma.NumItens; i >= 1; i--)
+            if (doc == null) return null;
+            foreach (CctBELinhaReforma l in TiraLinhasGeradas(doc.LinhasReforma, x => x.PendenteGerado))
             {
-                CctBELinhaReforma l = doc.LinhasReforma.GetEdita(i);
-                if (!l.PendenteGerado) continue;
-                doc.LinhasReforma.Remove(i);
                 CctBETitulo t = DSO.PagamentosRecebimentos.Titulos.Edita(l.FilialOrig, l.TipoDocOrig, l.SerieOrig, l.NumDocOrigInt, l.TipoEntidade);
                 if (t != null) doc.TitulosGerar.Insere(t);
             }

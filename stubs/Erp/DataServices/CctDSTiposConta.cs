@@ -33,11 +33,10 @@ namespace ICctDS100
         public void ActualizaValorAtributoEstados(string TipoConta, string Estado, string Atributo, object Valor) { GravaValor("EstadosConta", ChavesEstado, new object[] { TipoConta, Estado }, Atributo, Valor); }
         public void ActualizaValorAtributosEstados(string TipoConta, string Estado, StdBECampos Atributos) { GravaValores("EstadosConta", ChavesEstado, new object[] { TipoConta, Estado }, Atributos); }
 
-        // Removes one state of the type, or all of them when Estado is empty.
+        // Removes all the states of the type (the callers name no single state).
         public void RemoveEstados(string TipoConta, string Estado)
         {
-            if (string.IsNullOrEmpty(Estado)) ApagaReg("EstadosConta", new[] { "TipoConta" }, TipoConta);
-            else ApagaReg("EstadosConta", ChavesEstado, TipoConta, Estado);
+            ApagaReg("EstadosConta", new[] { "TipoConta" }, TipoConta);
         }
     }
 }

@@ -11,13 +11,10 @@ namespace FuncoesComuns100
         public FuncoesBS(ErpBS100.ErpBusiness objErpBSO, string Modulo)
         {
             m_objErpBSO = objErpBSO;
-            this.Modulo = Modulo;
             Utils = new clsBSUtils(objErpBSO);
             Entidades = new clsBSEntidades(objErpBSO);
-            Documentos = new clsBSDocumentos(objErpBSO, Entidades, Utils);
+            Documentos = new clsBSDocumentos(objErpBSO, Entidades);
         }
-
-        public string Modulo { get; private set; }
 
         public clsBSEntidades Entidades { get; private set; }
 

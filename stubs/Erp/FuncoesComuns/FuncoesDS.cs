@@ -18,13 +18,10 @@ namespace FuncoesComuns100
 
         public FuncoesDS(ErpDS100.ErpDSO objDSO, string Modulo)
         {
-            this.Modulo = Modulo;
             FuncoesUtilsDS = new clsFuncoesUtilsDS(objDSO);
             s_objActualThread = FuncoesUtilsDS;
             s_objActual = FuncoesUtilsDS;
         }
-
-        public string Modulo { get; private set; }
 
         public clsFuncoesUtilsDS FuncoesUtilsDS { get; private set; }
     }

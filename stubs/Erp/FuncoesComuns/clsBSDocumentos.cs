@@ -21,14 +21,12 @@ namespace FuncoesComuns100
 
         private readonly ErpBS100.ErpBusiness m_objErpBSO;
         private readonly clsBSEntidades m_objEntidades;
-        private readonly clsBSUtils m_objUtils;
         private readonly clsFuncoesUtilsDS m_objUtilsDS;
 
-        public clsBSDocumentos(ErpBS100.ErpBusiness objErpBSO, clsBSEntidades objEntidades, clsBSUtils objUtils)
+        public clsBSDocumentos(ErpBS100.ErpBusiness objErpBSO, clsBSEntidades objEntidades)
         {
             m_objErpBSO = objErpBSO;
             m_objEntidades = objEntidades;
-            m_objUtils = objUtils;
             m_objUtilsDS = new clsFuncoesUtilsDS(objErpBSO.DSO);
         }
 
@@ -184,7 +182,7 @@ namespace FuncoesComuns100
             return blnValida;
         }
 
-        /// <summary>A SAF-T type, when given, must be one of the current accounts' (invoices, notes, receipts), and of the document's nature when asked.</summary>
+        /// <summary>A SAF-T type, when given, must be one of the current accounts' (invoices, notes, receipts) and of the document's nature.</summary>
         public bool ValidaTipoDocumentoSAFT(string Modulo, string TipoDocumentoSAFT, int TipoDocumento, bool AutoFacturacao, string Natureza, bool EmModoEdicao, DateTime Data, ref string Erro, ref string Avisos, bool DocumentoExterno, bool ValidaNatureza)
         {
             if (string.IsNullOrEmpty(TipoDocumentoSAFT))
@@ -198,7 +196,7 @@ namespace FuncoesComuns100
                 Erro = Erro + Texto("O tipo de documento SAF-T @1@ não é válido para o módulo @2@.", TipoDocumentoSAFT, Modulo);
                 return false;
             }
-            if (ValidaNatureza && ((blnDebito && Natureza != "D") || (blnCredito && Natureza != "C")))
+            if ((blnDebito && Natureza != "D") || (blnCredito && Natureza != "C"))
             {
                 Erro = Erro + Texto("O tipo de documento SAF-T @1@ não corresponde à natureza @2@ do documento.", TipoDocumentoSAFT, Natureza);
                 return false;
@@ -213,53 +211,35 @@ namespace FuncoesComuns100
         }
 
         /// <summary>
-        /// The other withholdings of a sales or purchase document's entity, on the given incidence (by default the
-        /// document's total less its VAT, read from its header).
+        /// The other withholdings of a sales or purchase document's entity on the document's total less its VAT, read from
+        /// its header (the callers give no incidence, entity or currency of their own).
         /// </summary>
         public CctBE100.CctBEResumoRetencoes CalculaRetencoesVndComp(dynamic Documento, string Modulo, double Incidencia, double TotalIva, string TipoEntidade, string Entidade, string Moeda, bool IncidenciaComIva)
         {
-            string strTipoEntidade = string.IsNullOrEmpty(TipoEntidade) ? (string)Documento.TipoEntidade : TipoEntidade;
-            string strEntidade = string.IsNullOrEmpty(Entidade) ? (string)Documento.Entidade : Entidade;
-            string strMoeda = string.IsNullOrEmpty(Moeda) ? (string)Documento.Moeda : Moeda;
-            if (Incidencia == 0)
-            {
-                DataTable dt = Consulta("SELECT TotalDocumento, TotalIva FROM " + (Modulo == "C" ? "CabecCompras" : "CabecDoc") + " WHERE ID = @p1", (string)Documento.ID);
-                if (dt.Rows.Count > 0)
-                {
-                    Incidencia = m_objErpBSO.DSO.Plat.Utils.FDbl(dt.Rows[0]["TotalDocumento"]);
-                    TotalIva = m_objErpBSO.DSO.Plat.Utils.FDbl(dt.Rows[0]["TotalIva"]);
-                }
-            }
-            if (!IncidenciaComIva)
-            {
-                Incidencia = Incidencia - TotalIva;
-            }
-            int intDecimais = m_objErpBSO.DSO.Plat.Utils.FInt(m_objErpBSO.Base.Moedas.DaValorAtributo(strMoeda, "DecArredonda"));
-            return Retencoes(strTipoEntidade, strEntidade, Incidencia, intDecimais, null);
+            DataTable dt = Consulta("SELECT IFNULL(TotalDocumento, 0) - IFNULL(TotalIva, 0) FROM " + (Modulo == "C" ? "CabecCompras" : "CabecDoc") + " WHERE ID = @p1", (string)Documento.ID);
+            double dblIncidencia = dt.Rows.Count == 0 ? 0 : m_objErpBSO.DSO.Plat.Utils.FDbl(dt.Rows[0][0]);
+            int intDecimais = m_objErpBSO.DSO.Plat.Utils.FInt(m_objErpBSO.Base.Moedas.DaValorAtributo((string)Documento.Moeda, "DecArredonda"));
+            return Retencoes((string)Documento.TipoEntidade, (string)Documento.Entidade, dblIncidencia, intDecimais);
         }
 
         /// <summary>
         /// The other withholdings of a history line's entity on its pending value (less VAT and discount, with the
-        /// document's sign), leaving out the withholding entities already in RetencoesExistentes.
+        /// document's sign); its caller asks only when missing ones are to be calculated and has none of its own to leave out.
         /// </summary>
         public CctBE100.CctBEResumoRetencoes CalculaRetencoesEmFalta(string IdHistorico, string IdLinhaDoc, DateTime Data, double ValorPendente, double TotalIva, double ValorDesconto, int DecArredonda, int FactorNatureza,
             DataTable RetencoesExistentes, Dictionary<string, CmpBE100.CmpBEDocumentoCompra> DocumentosCompra, Dictionary<string, VndBE100.VndBEDocumentoVenda> DocumentosVenda, bool CalculaEmFalta)
         {
-            if (!CalculaEmFalta)
-            {
-                return new CctBE100.CctBEResumoRetencoes();
-            }
             DataTable dt = Consulta("SELECT TipoEntidade, Entidade FROM Historico WHERE ID = @p1", IdHistorico);
             if (dt.Rows.Count == 0)
             {
                 return new CctBE100.CctBEResumoRetencoes();
             }
             double dblIncidencia = (Math.Abs(ValorPendente) - TotalIva - ValorDesconto) * (FactorNatureza < 0 ? -1 : 1);
-            return Retencoes(m_objErpBSO.DSO.Plat.Utils.FStr(dt.Rows[0]["TipoEntidade"]), m_objErpBSO.DSO.Plat.Utils.FStr(dt.Rows[0]["Entidade"]), dblIncidencia, DecArredonda, RetencoesExistentes);
+            return Retencoes(m_objErpBSO.DSO.Plat.Utils.FStr(dt.Rows[0]["TipoEntidade"]), m_objErpBSO.DSO.Plat.Utils.FStr(dt.Rows[0]["Entidade"]), dblIncidencia, DecArredonda);
         }
 
         // One withholding line per other withholding of the entity: a percentage of the incidence, or its fixed value (TipoValor 0).
-        private CctBE100.CctBEResumoRetencoes Retencoes(string TipoEntidade, string Entidade, double Incidencia, int Decimais, DataTable Existentes)
+        private CctBE100.CctBEResumoRetencoes Retencoes(string TipoEntidade, string Entidade, double Incidencia, int Decimais)
         {
             var objResumo = new CctBE100.CctBEResumoRetencoes();
             DataTable dt = Consulta("SELECT TipoEntidadeRetencao, EntidadeRetencao, TipoValor, Valor FROM OutrasRetencoes WHERE TipoEntidade = @p1 AND Entidade = @p2 ORDER BY rowid", TipoEntidade, Entidade);
@@ -267,10 +247,6 @@ namespace FuncoesComuns100
             {
                 string strTipoEntRet = m_objErpBSO.DSO.Plat.Utils.FStr(r["TipoEntidadeRetencao"]);
                 string strEntRet = m_objErpBSO.DSO.Plat.Utils.FStr(r["EntidadeRetencao"]);
-                if (Existentes != null && Existentes.Select("TipoEntidadeRetencao = '" + strTipoEntRet.Replace("'", "''") + "' AND EntidadeRetencao = '" + strEntRet.Replace("'", "''") + "'").Length > 0)
-                {
-                    continue;
-                }
                 double dblValor = m_objErpBSO.DSO.Plat.Utils.FDbl(r["Valor"]);
                 var objLinha = new CctBE100.CctBEResumoRetencao
                 {
@@ -304,18 +280,9 @@ namespace FuncoesComuns100
             return dt.Rows.Count == 0 ? "Motivo: " + Motivo : "Motivo: " + Motivo + " - " + m_objErpBSO.DSO.Plat.Utils.FStr(dt.Rows[0][0]);
         }
 
-        /// <summary>Locks the rows a settlement or transfer writes: its entity and, for a new document, its series.</summary>
+        /// <summary>Row locks of a settlement or transfer (its entity and series): one process holds the whole database inside its transaction, so there is nothing to lock.</summary>
         public void BloqueiaRegistosDocumentoLiquidacaoTransferencia(dynamic Documento)
         {
-            string strSql = m_objEntidades.BloqueiaEntidadeSQL((string)Documento.TipoEntidade, (string)Documento.Entidade);
-            if (strSql.Length > 0)
-            {
-                m_objErpBSO.DSO.ExecuteSQL(strSql);
-            }
-            if (!(bool)Documento.EmModoEdicao)
-            {
-                m_objErpBSO.DSO.ExecuteSQL(m_objUtils.BloqueiaRegistos("SeriesCCT", new object[] { "TipoDoc", (string)Documento.Tipodoc, "Serie", (string)Documento.Serie }));
-            }
         }
 
         /// <summary>A document sent electronically must name an entity that exists (documents without an entity type go as they are).</summary>

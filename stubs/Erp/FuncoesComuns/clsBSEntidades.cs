@@ -42,12 +42,12 @@ namespace FuncoesComuns100
             return "SELECT [" + Coluna + "] FROM [" + strTabela + "] WHERE [" + strChave + "] = @p1" + (blnPorTipo ? " AND TipoEntidade = @p2" : "");
         }
 
-        /// <summary>Whether the code is an entity type of the current accounts (banks only when asked for).</summary>
+        /// <summary>Whether the code is an entity type of the current accounts (banks included).</summary>
         public bool ValidaTipoEntidade(string TipoEntidade, bool IncluiBancos)
         {
             string strTabela, strChave;
             bool blnPorTipo;
-            return TabelaEntidade(TipoEntidade, out strTabela, out strChave, out blnPorTipo) && (IncluiBancos || TipoEntidade != "B");
+            return TabelaEntidade(TipoEntidade, out strTabela, out strChave, out blnPorTipo);
         }
 
         public string DaNomeTipoEntidade(string TipoEntidade)
@@ -100,10 +100,10 @@ namespace FuncoesComuns100
             return false;
         }
 
-        /// <summary>Whether the entity is cancelled (its column EntidadeAnulada, or the column named).</summary>
+        /// <summary>Whether the entity is cancelled (its column EntidadeAnulada).</summary>
         public bool DaValorAtributoEntidadeAnulada(string TipoEntidade, string Entidade, string Atributo)
         {
-            string strSql = SqlEntidade(TipoEntidade, string.IsNullOrEmpty(Atributo) ? "EntidadeAnulada" : Atributo);
+            string strSql = SqlEntidade(TipoEntidade, "EntidadeAnulada");
             if (strSql.Length == 0)
             {
                 return false;

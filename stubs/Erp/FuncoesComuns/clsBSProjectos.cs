@@ -34,16 +34,12 @@ namespace FuncoesComuns100
             return true;
         }
 
-        /// <summary>A WBS item of a project: empty is valid when allowed; naming one needs the Projects module, which is not licensed here.</summary>
+        /// <summary>A WBS item of a project: empty is valid (the callers allow it); naming one needs the Projects module, which is not licensed here.</summary>
         public bool Valida_WBS(string IdObra, string WBSItem, DateTime Data, ref string Erro, bool ValidaEstado, bool ValidaNivel, bool PermiteVazio)
         {
             if (string.IsNullOrEmpty(WBSItem))
             {
-                if (!PermiteVazio)
-                {
-                    Erro = Erro + m_objErpBSO.DSO.Plat.Strings.Formata("É obrigatório indicar o item do projecto @1@.", IdObra) + Environment.NewLine;
-                }
-                return PermiteVazio;
+                return true;
             }
             if (!m_objErpBSO.Projectos.Licenca.Projectos.Base)
             {

@@ -60,10 +60,6 @@ namespace FuncoesComuns100
         /// <summary>The T-SQL that locks the row of a table with these field/value pairs (it rewrites the key onto itself).</summary>
         public string BloqueiaRegistos(string Tabela, object[] CamposValores)
         {
-            if (CamposValores == null || CamposValores.Length < 2)
-            {
-                return "";
-            }
             string strCampo = Convert.ToString(CamposValores[0]);
             string strSql = "UPDATE [" + Tabela + "] SET [" + strCampo + "] = [" + strCampo + "] WHERE ";
             object[] valores = new object[CamposValores.Length / 2];

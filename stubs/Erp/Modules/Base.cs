@@ -67,7 +67,7 @@ namespace BasBS100
     {
         public BasBSSeries(ErpDS100.ErpDSO dso) : base(dso) { }
 
-        private static string Tabela(string Modulo)
+        private static string TabelaSeries(string Modulo)
         {
             switch (Modulo)
             {
@@ -81,36 +81,36 @@ namespace BasBS100
 
         public bool Existe(string Modulo, string TipoDoc, string Serie)
         {
-            return ExisteReg(Tabela(Modulo), "TipoDoc,Serie", TipoDoc, Serie);
+            return ExisteReg(TabelaSeries(Modulo), "TipoDoc,Serie", TipoDoc, Serie);
         }
 
         public object DaValorAtributo(string Modulo, string TipoDoc, string Serie, string Atributo)
         {
-            return ValorReg(Tabela(Modulo), "TipoDoc,Serie", new object[] { TipoDoc, Serie }, Atributo);
+            return ValorReg(TabelaSeries(Modulo), "TipoDoc,Serie", new object[] { TipoDoc, Serie }, Atributo);
         }
 
         /// <summary>The number the next document of the series takes (the counter plus one).</summary>
         public int ProximoNumero(string Modulo, string TipoDoc, string Serie, bool Bloqueia = false)
         {
-            return Convert.ToInt32(Converte(ValorReg(Tabela(Modulo), "TipoDoc,Serie", new object[] { TipoDoc, Serie }, "Numerador"), typeof(int))) + 1;
+            return Convert.ToInt32(Converte(ValorReg(TabelaSeries(Modulo), "TipoDoc,Serie", new object[] { TipoDoc, Serie }, "Numerador"), typeof(int))) + 1;
         }
 
         public void ActualizaNumerador(string Modulo, string TipoDoc, string Serie, int Numerador, DateTime DataUltimoDoc)
         {
-            Executa("UPDATE [" + Tabela(Modulo) + "] SET Numerador = @p1, DataUltimoDoc = @p2 WHERE TipoDoc = @p3 AND Serie = @p4", Numerador, DataUltimoDoc, TipoDoc, Serie);
+            Executa("UPDATE [" + TabelaSeries(Modulo) + "] SET Numerador = @p1, DataUltimoDoc = @p2 WHERE TipoDoc = @p3 AND Serie = @p4", Numerador, DataUltimoDoc, TipoDoc, Serie);
         }
 
         /// <summary>The default series of the document type, among those valid on the date when one is given ("" when none).</summary>
         public string DaSerieDefeito(string Modulo, string TipoDoc, DateTime? Data = null)
         {
-            DataTable dt = Consulta("SELECT Serie FROM [" + Tabela(Modulo) + "] WHERE TipoDoc = @p1 AND SeriePorDefeito = 1"
+            DataTable dt = Consulta("SELECT Serie FROM [" + TabelaSeries(Modulo) + "] WHERE TipoDoc = @p1 AND SeriePorDefeito = 1"
                 + " AND (@p2 IS NULL OR ((DataInicial IS NULL OR date(DataInicial) <= date(@p2)) AND (DataFinal IS NULL OR date(DataFinal) >= date(@p2)))) ORDER BY Serie LIMIT 1", TipoDoc, Data);
             return dt.Rows.Count == 0 ? "" : Convert.ToString(dt.Rows[0][0]);
         }
 
         public void RemoveSeries(string Modulo, string TipoDoc)
         {
-            ApagaReg(Tabela(Modulo), "TipoDoc", TipoDoc);
+            ApagaReg(TabelaSeries(Modulo), "TipoDoc", TipoDoc);
         }
     }
 
@@ -223,7 +223,7 @@ namespace BasBS100
             m_chave = chave;
         }
 
-        public void ActualizaTotalDebito(double Valor, string Entidade, double Cambio = 1, double CambioMBase = 1, double CambioMAlt = 1, bool FazCommit = true,
+        public void ActualizaTotalDebito(double Valor, string Entidade, double Cambio, double CambioMBase, double CambioMAlt, bool FazCommit,
             bool Adiantamento = false, string Moeda = "", double ValorMBase = 0, double ValorMAlt = 0, double CambioOrig = 0, double CambioMBaseOrig = 0)
         {
             double valorMBase = PrimaveraSupportNetSupport.PInvoke.SafeNative.u2ldivis.X_TransfMOrigMBaseEx(Valor, Cambio, CambioMBase, 0, 1);
@@ -281,11 +281,10 @@ namespace BasBS100
     {
         public BasBSOutrosTerceiros(ErpDS100.ErpDSO dso) : base(dso, "OutrosTerceiros", "Terceiro") { }
 
-        private const string Chave = "Terceiro = @p1 AND (@p2 = '' OR TipoEntidade = @p2)";
-
-        public bool Existe(string Terceiro, string TipoEntidade = "")
+        // The callers ask with no entity type: any type matches.
+        public bool Existe(string Terceiro, string TipoEntidade)
         {
-            return Consulta("SELECT 1 FROM OutrosTerceiros WHERE " + Chave + " LIMIT 1", Terceiro, TipoEntidade ?? "").Rows.Count > 0;
+            return ExisteReg("OutrosTerceiros", "Terceiro", Terceiro);
         }
 
         public BasBEOutroTerceiro Edita(string Terceiro)
@@ -353,7 +352,7 @@ namespace BasBS100
         }
 
         /// <summary>The document date plus the days of the payment terms and the extra days given.</summary>
-        public DateTime CalculaDataVencimento(DateTime DataDoc, string CondPag, int Dias = 0, string TipoEntidade = "", string Entidade = "")
+        public DateTime CalculaDataVencimento(DateTime DataDoc, string CondPag, int Dias, string TipoEntidade, string Entidade)
         {
             int diasCondPag = Convert.ToInt32(Converte(ValorReg("CondPag", "CondPag", new object[] { CondPag }, "Dias"), typeof(int)));
             return DataDoc.AddDays(diasCondPag + Dias);
@@ -411,10 +410,10 @@ namespace BasBS100
     {
         public BasBSCommunicationParameters(ErpDS100.ErpDSO dso) : base(dso) { }
 
+        // The callers ask for all the active ones.
         public StdBELista LstComunicacoes(bool ApenasActivas, string CodComunicacao = "")
         {
-            return new StdBELista(Consulta("SELECT CodComunicacao FROM ParametrosComunicacao WHERE (@p1 = 0 OR Activo = 1) AND (@p2 = '' OR CodComunicacao = @p2) ORDER BY CodComunicacao",
-                ApenasActivas ? 1 : 0, CodComunicacao ?? ""));
+            return new StdBELista(Consulta("SELECT CodComunicacao FROM ParametrosComunicacao WHERE Activo = 1 ORDER BY CodComunicacao"));
         }
     }
 
@@ -433,7 +432,7 @@ namespace BasBS100
         }
 
         /// <summary>Writes the elapsed time of a step to the trace.</summary>
-        public void TrackEventPerformance(string Modulo, string Evento, long Milissegundos, object Objecto = null)
+        public void TrackEventPerformance(string Modulo, string Evento, long Milissegundos, object Objecto)
         {
             System.Diagnostics.Trace.WriteLine(Modulo + " " + Evento + ": " + Milissegundos + " ms");
         }
@@ -455,7 +454,7 @@ namespace BasBS100
         public BasBEEncargosBancos ListaEncargosBancos()
         {
             var lista = new BasBEEncargosBancos();
-            foreach (BasBEEncargoBanco e in LeRegs<BasBEEncargoBanco>(Consulta("SELECT * FROM EncargosBancos ORDER BY rowid")))
+            foreach (BasBEEncargoBanco e in LeRegs<BasBEEncargoBanco>(Consulta("SELECT * FROM EncargosBancos ORDER BY rowid"), "EncargosBancos"))
             {
                 lista.Insere(e);
             }

@@ -79,7 +79,7 @@ namespace CblBS100
         public CblBSDocumentos(ErpDS100.ErpDSO dso) : base(dso) { }
 
         /// <summary>The accounting document with this id marked as cancelled, ready to be saved (null when there is none).</summary>
-        public CblBEDocumento PreencheDadosDocumentoAnuladoID(string ID, string ModuloOrigem = "M")
+        public CblBEDocumento PreencheDadosDocumentoAnuladoID(string ID, string ModuloOrigem)
         {
             CblBEDocumento documento = LeReg<CblBEDocumento>("CabecMovCBL", "ID", ID);
             if (documento != null) documento.Anulado = true;
@@ -91,7 +91,7 @@ namespace CblBS100
             GravaReg("CabecMovCBL", "ID", Documento);
         }
 
-        public void Remove(int Ano, string Diario, int NumDiario, bool RemoveLigacoes = true, string Avisos = null, string Origem = null)
+        public void Remove(int Ano, string Diario, int NumDiario, bool RemoveLigacoes, string Avisos, string Origem)
         {
             ApagaReg("CabecMovCBL", "Ano,Diario,NumDiario", Ano, Diario, NumDiario);
         }

@@ -84,7 +84,7 @@ namespace TesBS100
         public TesBECustosBancos ListaCustosBancos(string Documento)
         {
             var lista = new TesBECustosBancos();
-            foreach (TesBECustoBanco c in LeRegs<TesBECustoBanco>(Consulta("SELECT * FROM CustosBancosCCT WHERE Documento = @p1 ORDER BY rowid", Documento)))
+            foreach (TesBECustoBanco c in LeRegs<TesBECustoBanco>(Consulta("SELECT * FROM CustosBancosCCT WHERE Documento = @p1 ORDER BY rowid", Documento), "CustosBancosCCT"))
             {
                 lista.Insere(c);
             }

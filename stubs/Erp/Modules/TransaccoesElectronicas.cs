@@ -25,7 +25,7 @@ namespace TTEBS100
         public TTEBERegistoComunicacoes DaListaRegistos(string IdCabec, string CodComunicacao)
         {
             var lista = new TTEBERegistoComunicacoes();
-            foreach (TTEBERegistoComunicacao r in LeRegs<TTEBERegistoComunicacao>(Consulta("SELECT * FROM RegistoComunicacoes WHERE IdCabec = @p1 AND CodComunicacao = @p2 ORDER BY rowid", IdCabec, CodComunicacao)))
+            foreach (TTEBERegistoComunicacao r in LeRegs<TTEBERegistoComunicacao>(Consulta("SELECT * FROM RegistoComunicacoes WHERE IdCabec = @p1 AND CodComunicacao = @p2 ORDER BY rowid", IdCabec, CodComunicacao), "RegistoComunicacoes"))
             {
                 lista.Insere(r);
             }

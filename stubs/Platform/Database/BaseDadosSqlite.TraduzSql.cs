@@ -26,23 +26,14 @@ namespace StdPlatBS100
         {
             public string Sql;
             public string Procedimento;
-            public object[] Argumentos;
+            public string[] Argumentos;
         }
 
-        static readonly HashSet<string> Dicas = new(StringComparer.OrdinalIgnoreCase)
-        { "NOLOCK", "UPDLOCK", "ROWLOCK", "HOLDLOCK", "READPAST", "XLOCK", "TABLOCK", "TABLOCKX", "PAGLOCK", "READUNCOMMITTED", "READCOMMITTED", "REPEATABLEREAD", "SERIALIZABLE", "NOWAIT" };
-
         static readonly HashSet<string> IniciosInstrucao = new(StringComparer.OrdinalIgnoreCase)
-        { "SELECT", "INSERT", "UPDATE", "DELETE", "IF", "ELSE", "EXEC", "EXECUTE", "DECLARE", "BEGIN", "END", "CREATE", "DROP", "ALTER", "MERGE", "TRUNCATE" };
+        { "SELECT", "INSERT", "UPDATE", "DELETE", "IF", "ELSE", "EXEC", "END", "ALTER" };
 
         static readonly HashSet<string> PalavrasJuncao = new(StringComparer.OrdinalIgnoreCase)
         { "ON", "INNER", "LEFT", "RIGHT", "FULL", "OUTER", "CROSS", "JOIN", "WHERE", "SET", "GROUP", "ORDER", "UNION", "APPLY" };
-
-        /// <summary>Rewrites a T-SQL batch into SQLite text (statements joined by ';').</summary>
-        public static string TraduzSql(string tsql)
-        {
-            return string.Join(";\n", Traduz(tsql).Select(i => i.Sql));
-        }
 
         internal static List<Instrucao> Traduz(string tsql)
         {
@@ -71,9 +62,6 @@ namespace StdPlatBS100
             {
                 char c = s[i];
                 if (char.IsWhiteSpace(c)) { i++; continue; }
-                if (c == '-' && i + 1 < n && s[i + 1] == '-') { while (i < n && s[i] != '\n' && s[i] != '\r') i++; continue; }
-                if (c == '/' && i + 1 < n && s[i + 1] == '*') { int f = s.IndexOf("*/", i + 2, StringComparison.Ordinal); i = f < 0 ? n : f + 2; continue; }
-                if ((c == 'N' || c == 'n') && i + 1 < n && s[i + 1] == '\'') { i++; continue; }
                 if (c == '\'')
                 {
                     int j = i + 1;
@@ -184,14 +172,14 @@ namespace StdPlatBS100
 
         // ---------- rewrites that do not depend on the statement ----------
 
-        // "WITH (NOLOCK)", "(NOLOCK)", "WITH(UPDLOCK, ROWLOCK)" after a table or alias are dropped.
+        // "WITH (NOLOCK)" and "(NOLOCK)" after a table or alias are dropped.
         static void TiraDicas(List<Tok> l)
         {
             for (int i = 0; i < l.Count; i++)
             {
                 var t = l[i];
                 if (t.Tipo != TipoTok.Grupo) continue;
-                if (t.Filhos.Count > 0 && t.Filhos.All(f => f.Simb(",") || (f.Tipo == TipoTok.Palavra && Dicas.Contains(f.Texto))) && t.Filhos.Any(f => f.Tipo == TipoTok.Palavra) && i > 0)
+                if (t.Filhos.Count == 1 && t.Filhos[0].E("NOLOCK") && i > 0)
                 {
                     if (l[i - 1].E("WITH")) { l.RemoveRange(i - 1, 2); i -= 2; }
                     else if (l[i - 1].Tipo == TipoTok.Palavra || l[i - 1].Tipo == TipoTok.Identificador) { l.RemoveAt(i); i--; }
@@ -211,13 +199,13 @@ namespace StdPlatBS100
             }
         }
 
-        // CROSS|OUTER APPLY (SELECT TOP 1 * FROM T [a] WHERE ...) X -> [LEFT] JOIN T X ON X.rowid = (SELECT [a|T].rowid FROM T [a] WHERE ... LIMIT 1)
+        // CROSS APPLY (SELECT TOP 1 * FROM T [a] WHERE ...) X -> JOIN T X ON X.rowid = (SELECT [a|T].rowid FROM T [a] WHERE ... LIMIT 1)
         static void TrocaApply(List<Tok> l)
         {
             for (int i = 0; i < l.Count; i++)
             {
                 if (l[i].Tipo == TipoTok.Grupo) { TrocaApply(l[i].Filhos); continue; }
-                if (!((l[i].E("CROSS") || l[i].E("OUTER")) && i + 1 < l.Count && l[i + 1].E("APPLY"))) continue;
+                if (!(l[i].E("CROSS") && i + 1 < l.Count && l[i + 1].E("APPLY"))) continue;
                 if (i + 3 >= l.Count || l[i + 2].Tipo != TipoTok.Grupo)
                     throw new NotSupportedException("APPLY não suportado: " + Escreve(l));
                 var sub = l[i + 2].Filhos;
@@ -230,9 +218,7 @@ namespace StdPlatBS100
                 var refInterna = sub.Count > 6 && Nome(sub[6]) ? sub[6] : tabela;
                 var novaSub = new List<Tok> { Pal("SELECT"), Pal("TOP"), new Tok(TipoTok.Numero, "1"), refInterna, new Tok(TipoTok.Simbolo, "."), Pal("rowid") };
                 novaSub.AddRange(sub.Skip(4));
-                var novo = new List<Tok>();
-                if (l[i].E("OUTER")) novo.Add(Pal("LEFT"));
-                novo.AddRange(new[] { Pal("JOIN"), tabela, alias, Pal("ON"), alias, new Tok(TipoTok.Simbolo, "."), Pal("rowid"), new Tok(TipoTok.Simbolo, "="), Grupo(novaSub) });
+                var novo = new List<Tok> { Pal("JOIN"), tabela, alias, Pal("ON"), alias, new Tok(TipoTok.Simbolo, "."), Pal("rowid"), new Tok(TipoTok.Simbolo, "="), Grupo(novaSub) };
                 l.RemoveRange(i, k - i + 1);
                 l.InsertRange(i, novo);
                 i += novo.Count - 1;
@@ -285,7 +271,7 @@ namespace StdPlatBS100
                 if (t.E("END") && casosAbertos > 0) { casosAbertos--; pos++; continue; }
                 if (IniciaInstrucao(t) && casosAbertos == 0)
                 {
-                    bool continua = t.E("SELECT") && ((tipo.E("INSERT") && !temSelect) || l[pos - 1].E("UNION") || l[pos - 1].E("ALL") || l[pos - 1].E("EXCEPT") || l[pos - 1].E("INTERSECT"));
+                    bool continua = t.E("SELECT") && ((tipo.E("INSERT") && !temSelect) || l[pos - 1].E("UNION"));
                     if (!continua) break;
                 }
                 if (t.E("SELECT") || t.E("VALUES")) temSelect = true;
@@ -297,15 +283,12 @@ namespace StdPlatBS100
 
         static Instrucao TraduzInstrucao(List<Tok> toks)
         {
-            if (toks[0].E("EXEC") || toks[0].E("EXECUTE"))
+            if (toks[0].E("EXEC"))
             {
                 if (toks.Count < 2 || !Nome(toks[1])) throw new NotSupportedException("EXEC não suportado: " + Escreve(toks));
-                var args = new List<object>();
+                var args = new List<string>();
                 foreach (var a in DivideVirgulas(toks, 2, toks.Count).Where(a => a.Count > 0))
-                {
-                    var v = a.Count >= 3 && a[0].Tipo == TipoTok.Parametro && a[1].Simb("=") ? a.Skip(2).ToList() : a;
-                    args.Add(Literal(v));
-                }
+                    args.Add(Literal(a));
                 return new Instrucao { Sql = Escreve(toks), Procedimento = NomeSimples(toks[1]), Argumentos = args.ToArray() };
             }
             TrataSelects(toks);
@@ -315,12 +298,10 @@ namespace StdPlatBS100
             return new Instrucao { Sql = Escreve(toks) };
         }
 
-        static object Literal(List<Tok> v)
+        // The procedures take text arguments only.
+        static string Literal(List<Tok> v)
         {
             if (v.Count == 1 && v[0].Tipo == TipoTok.Texto) return v[0].Texto.Substring(1, v[0].Texto.Length - 2).Replace("''", "'");
-            if (v.Count == 1 && v[0].E("NULL")) return null;
-            if (v.Count == 1 && v[0].Tipo == TipoTok.Numero) return double.Parse(v[0].Texto, CultureInfo.InvariantCulture);
-            if (v.Count == 2 && v[0].Simb("-") && v[1].Tipo == TipoTok.Numero) return -double.Parse(v[1].Texto, CultureInfo.InvariantCulture);
             throw new NotSupportedException("Argumento de EXEC não suportado: " + Escreve(v));
         }
 
@@ -334,21 +315,20 @@ namespace StdPlatBS100
                 if (!l[i].E("SELECT")) continue;
                 int fim = l.Count;
                 for (int j = i + 1; j < l.Count; j++)
-                    if (l[j].E("UNION") || l[j].E("EXCEPT") || l[j].E("INTERSECT") || (IniciaInstrucao(l[j]) && !l[j].E("SELECT") && !l[j].E("END"))) { fim = j; break; }
+                    if (l[j].E("UNION") || (IniciaInstrucao(l[j]) && !l[j].E("SELECT") && !l[j].E("END"))) { fim = j; break; }
                 int p = i + 1;
-                if (p < fim && (l[p].E("DISTINCT") || l[p].E("ALL"))) p++;
+                if (p < fim && l[p].E("DISTINCT")) p++;
                 if (p < fim && l[p].E("TOP"))
                 {
                     if (p + 1 >= fim) throw new NotSupportedException("TOP sem valor");
                     var n = l[p + 1];
-                    if (fim < l.Count && (l[fim].E("UNION") || l[fim].E("EXCEPT") || l[fim].E("INTERSECT")))
+                    if (fim < l.Count && l[fim].E("UNION"))
                         throw new NotSupportedException("TOP em SELECT composto não suportado: " + Escreve(l));
                     l.RemoveRange(p, 2);
                     fim -= 2;
                     l.Insert(fim, Pal("LIMIT"));
                     l.Insert(fim + 1, n);
                     fim += 2;
-                    if (p < fim && l[p].E("DISTINCT")) p++;
                 }
                 int de = Procura(l, p, fim, "FROM");
                 if (de < 0) de = fim;
@@ -398,7 +378,7 @@ namespace StdPlatBS100
                 return r;
             }
 
-            // FROM: refs joined by comma, [INNER] JOIN ... ON or CROSS JOIN; ON conditions go to WHERE.
+            // FROM: refs joined by [INNER] JOIN ... ON; ON conditions go to WHERE.
             var refs = new List<(Tok tabela, Tok alias)>();
             var condicoes = new List<Tok>();
             int fimDe = onde >= 0 ? onde : t.Count;
@@ -406,20 +386,17 @@ namespace StdPlatBS100
             refs.Add(LeReferencia(t, ref i, fimDe));
             while (i < fimDe)
             {
-                if (t[i].Simb(",")) { i++; refs.Add(LeReferencia(t, ref i, fimDe)); continue; }
-                bool cruzado = false;
                 while (i < fimDe && !t[i].E("JOIN"))
                 {
-                    if (t[i].E("CROSS")) cruzado = true;
-                    else if (!t[i].E("INNER")) throw new NotSupportedException("UPDATE ... FROM só com INNER JOIN: " + Escreve(t));
+                    if (!t[i].E("INNER")) throw new NotSupportedException("UPDATE ... FROM só com INNER JOIN: " + Escreve(t));
                     i++;
                 }
                 i++;
                 refs.Add(LeReferencia(t, ref i, fimDe));
-                if (!cruzado && i < fimDe && t[i].E("ON"))
+                if (i < fimDe && t[i].E("ON"))
                 {
                     int ini = ++i;
-                    while (i < fimDe && !IniciaJuncao(t, i)) i++;
+                    while (i < fimDe && !t[i].E("INNER") && !t[i].E("JOIN")) i++;
                     condicoes.Add(Grupo(t.GetRange(ini, i - ini)));
                 }
             }
@@ -463,10 +440,6 @@ namespace StdPlatBS100
             return (tabela, alias);
         }
 
-        static bool IniciaJuncao(List<Tok> t, int i) =>
-            t[i].Simb(",") || t[i].E("INNER") || t[i].E("JOIN") || t[i].E("CROSS") || t[i].E("OUTER")
-            || ((t[i].E("LEFT") || t[i].E("RIGHT") || t[i].E("FULL")) && !(i + 1 < t.Count && t[i + 1].Tipo == TipoTok.Grupo));
-
         // DELETE T WHERE ... -> DELETE FROM T WHERE ...
         static List<Tok> TraduzDelete(List<Tok> t)
         {
@@ -501,32 +474,13 @@ namespace StdPlatBS100
             }
         }
 
-        // Guard of an IF branch: the statement runs only when the condition holds.
+        // Guard of an IF branch (an UPDATE or an INSERT ... SELECT): the statement runs only when the condition holds.
         static Instrucao Guarda(Instrucao ins, List<Tok> guarda)
         {
-            if (ins.Procedimento != null) throw new NotSupportedException("EXEC dentro de IF não suportado");
             var t = Agrupa(Tokeniza(ins.Sql));
-            if (t[0].E("UPDATE") || t[0].E("DELETE"))
-            {
-                AcrescentaCondicao(t, 1, t.Count, guarda);
-            }
-            else if (t[0].E("INSERT"))
-            {
-                int s = Procura(t, 1, t.Count, "SELECT");
-                int v = Procura(t, 1, t.Count, "VALUES");
-                if (s >= 0) AcrescentaCondicao(t, s + 1, t.Count, guarda);
-                else if (v >= 0 && v + 2 == t.Count && t[v + 1].Tipo == TipoTok.Grupo)
-                {
-                    var valores = t[v + 1].Filhos;
-                    t.RemoveRange(v, 2);
-                    t.Add(Pal("SELECT"));
-                    t.AddRange(valores);
-                    t.Add(Pal("WHERE"));
-                    t.AddRange(guarda);
-                }
-                else throw new NotSupportedException("INSERT dentro de IF não suportado: " + ins.Sql);
-            }
-            else if (t[0].E("SELECT")) AcrescentaCondicao(t, 1, t.Count, guarda);
+            int s = Procura(t, 1, t.Count, "SELECT");
+            if (t[0].E("UPDATE")) AcrescentaCondicao(t, 1, t.Count, guarda);
+            else if (t[0].E("INSERT") && s >= 0) AcrescentaCondicao(t, s + 1, t.Count, guarda);
             else throw new NotSupportedException("Instrução dentro de IF não suportada: " + ins.Sql);
             return new Instrucao { Sql = Escreve(t) };
         }

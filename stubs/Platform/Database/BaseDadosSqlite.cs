@@ -23,7 +23,6 @@ namespace StdPlatBS100
 
         public SqliteConnection Conexao { get; }
         public DbTransaction Transaccao => transaccao;
-        public bool EmTransaccao => transaccao != null;
 
         BaseDadosSqlite(string ligacao)
         {
@@ -143,6 +142,15 @@ namespace StdPlatBS100
             return instrucoes.Count == 0 ? new DataTable() : ConsultaTexto(instrucoes[instrucoes.Count - 1].Sql, valores);
         }
 
+        /// <summary>Column name -> declared type (upper case) of a table; empty when the table does not exist.</summary>
+        public Dictionary<string, string> Colunas(string tabela)
+        {
+            var colunas = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (DataRow r in ConsultaTexto("SELECT name, type FROM pragma_table_info(@p1)", new object[] { tabela }).Rows)
+                colunas[Convert.ToString(r[0], CultureInfo.InvariantCulture)] = Convert.ToString(r[1], CultureInfo.InvariantCulture).ToUpperInvariant();
+            return colunas;
+        }
+
         public void Dispose()
         {
             DesfazTransaccao();
@@ -204,7 +212,7 @@ namespace StdPlatBS100
         }
 
         // The result as SQL Server's provider would type it: declared column types give the .NET type
-        // (DATETIME -> DateTime, BIT -> bool, FLOAT -> double, INT -> int, ...); computed columns take the type of their values.
+        // (DATETIME -> DateTime, BIT -> bool, FLOAT -> double, INTEGER -> int, TEXT -> string); computed columns take the type of their values.
         static DataTable LeTabela(SqliteDataReader r)
         {
             int n = r.FieldCount;
@@ -239,24 +247,16 @@ namespace StdPlatBS100
             return tabela;
         }
 
+        // The column types of the schema (src/Schema.sql) and the .NET type each stands for.
         static Type TipoDeclarado(string declarado)
         {
-            string d = declarado.ToUpperInvariant();
-            int p = d.IndexOf('(');
-            if (p >= 0) d = d.Substring(0, p);
-            d = d.Trim();
-            switch (d)
+            switch (declarado.ToUpperInvariant())
             {
-                case "BIT": case "BOOL": case "BOOLEAN": return typeof(bool);
-                case "TINYINT": return typeof(byte);
-                case "SMALLINT": return typeof(short);
-                case "INT": case "INTEGER": return typeof(int);
-                case "BIGINT": return typeof(long);
-                case "FLOAT": case "REAL": case "DOUBLE": case "DOUBLE PRECISION": return typeof(double);
-                case "DECIMAL": case "NUMERIC": case "MONEY": case "SMALLMONEY": return typeof(decimal);
-                case "DATE": case "DATETIME": case "SMALLDATETIME": case "DATETIME2": return typeof(DateTime);
-                case "CHAR": case "NCHAR": case "VARCHAR": case "NVARCHAR": case "TEXT": case "NTEXT": case "UNIQUEIDENTIFIER": case "CLOB": return typeof(string);
-                case "BLOB": case "VARBINARY": case "BINARY": case "IMAGE": return typeof(byte[]);
+                case "BIT": return typeof(bool);
+                case "INTEGER": return typeof(int);
+                case "FLOAT": return typeof(double);
+                case "DATETIME": return typeof(DateTime);
+                case "TEXT": return typeof(string);
                 default: return null;
             }
         }
@@ -269,7 +269,6 @@ namespace StdPlatBS100
             if (valores.All(v => v is long || v is double)) return typeof(double);
             if (valores.All(v => v is string s && DataIso.IsMatch(s))) return typeof(DateTime);
             if (valores.All(v => v is string)) return typeof(string);
-            if (valores.All(v => v is byte[])) return typeof(byte[]);
             return typeof(object);
         }
 
@@ -296,7 +295,6 @@ namespace StdPlatBS100
                     else resultado = Convert.ToDouble(v, CultureInfo.InvariantCulture) != 0;
                 }
                 else if (tipo == typeof(string)) resultado = v is double x ? x.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(v, CultureInfo.InvariantCulture);
-                else if (tipo == typeof(byte[])) return false;
                 else resultado = Convert.ChangeType(v is string s2 && s2.Trim().Length == 0 ? 0 : v, tipo, CultureInfo.InvariantCulture);
                 return true;
             }

@@ -1,8 +1,6 @@
 // Stand-in for the Base module's entity types (currencies, entities, payment terms, withholdings, cache keys).
 namespace BasBE100
 {
-    using System;
-
     public static class BasBETiposGcp
     {
         public enum TE_DocCCorrentes { }
@@ -30,7 +28,6 @@ namespace BasBE100
 
     public class BasBEMoeda
     {
-        public string Moeda { get; set; } = "";
         public double Compra { get; set; }
         public bool PertenceUEM { get; set; }
         public int DecArredonda { get; set; }
@@ -38,13 +35,10 @@ namespace BasBE100
 
     public class BasBECondPagamento
     {
-        public string CondPag { get; set; } = "";
-        public int Dias { get; set; }
     }
 
     public class BasBECliente
     {
-        public string Cliente { get; set; } = "";
         public string Moeda { get; set; } = "";
         public string ModoPag { get; set; } = "";
         public string CondPag { get; set; } = "";
@@ -52,7 +46,6 @@ namespace BasBE100
 
     public class BasBEFornecedor
     {
-        public string Fornecedor { get; set; } = "";
         public string Moeda { get; set; } = "";
         public string ModoPag { get; set; } = "";
         public string CondPag { get; set; } = "";
@@ -60,8 +53,6 @@ namespace BasBE100
 
     public class BasBEOutroTerceiro
     {
-        public string Terceiro { get; set; } = "";
-        public string TipoEntidade { get; set; } = "";
         public string Moeda { get; set; } = "";
         public string ModoPag { get; set; } = "";
         public string CondPag { get; set; } = "";

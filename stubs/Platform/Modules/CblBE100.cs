@@ -4,7 +4,6 @@ namespace CblBE100
     public class CblBEDocumento
     {
         public string ID { get; set; } = "";
-        public string Modulo { get; set; } = "";
         public bool Anulado { get; set; }
     }
 

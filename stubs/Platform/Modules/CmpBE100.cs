@@ -19,7 +19,6 @@ namespace CmpBE100
 
     public class CmpBETabCompra
     {
-        public string Documento { get; set; } = "";
         public string TipoConta { get; set; } = "";
         public string Estado { get; set; } = "";
     }

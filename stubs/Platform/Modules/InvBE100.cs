@@ -3,9 +3,6 @@ namespace InvBE100
 {
     public class InvBETipoOrigem
     {
-        public string Origem { get; set; } = "";
-        public string Modulo { get; set; } = "";
-        public string TipoDocumento { get; set; } = "";
         public string CodigoCenario { get; set; } = "";
     }
 }

@@ -3,6 +3,5 @@ namespace RhpBE100
 {
     public class RhpBEFuncionario
     {
-        public string Funcionario { get; set; } = "";
     }
 }

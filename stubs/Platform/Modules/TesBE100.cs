@@ -5,7 +5,6 @@ namespace TesBE100
 
     public class TesBEDocumentoTesouraria
     {
-        public string ID { get; set; } = "";
         public string Filial { get; set; } = "";
         public string Tipodoc { get; set; } = "";
         public string Serie { get; set; } = "";
@@ -27,7 +26,6 @@ namespace TesBE100
 
     public class TesBEBanco
     {
-        public string Banco { get; set; } = "";
         public string Moeda { get; set; } = "";
         public string ModoPag { get; set; } = "";
         public string CondPag { get; set; } = "";

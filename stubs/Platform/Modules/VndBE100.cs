@@ -1,18 +1,11 @@
 // Stand-in for the Sales module's entity types (sales documents).
 namespace VndBE100
 {
-    using System;
-
     public class VndBEDocumentoVenda
     {
         public string ID { get; set; } = "";
-        public string Filial { get; set; } = "";
-        public string Tipodoc { get; set; } = "";
-        public string Serie { get; set; } = "";
-        public int NumDoc { get; set; }
         public string TipoEntidade { get; set; } = "";
         public string Entidade { get; set; } = "";
-        public DateTime DataDoc { get; set; } = new DateTime(1899, 12, 30);
         public string Moeda { get; set; } = "";
         public object Retencoes { get; set; }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the platform's field collection: fields found by 1-based position or by name (case-insensitive).
+// Stand-in for the platform's field collection: fields found by name (case-insensitive).
 namespace StdBE100
 {
     using System;
@@ -16,11 +16,6 @@ namespace StdBE100
                 }
                 throw new ArgumentException("Field '" + nome + "' does not exist.");
             }
-        }
-
-        public StdBECampo this[int indice]
-        {
-            get { return GetEdita(indice); }
         }
 
         public bool Existe(string nome)

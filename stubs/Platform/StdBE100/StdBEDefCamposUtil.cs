@@ -4,8 +4,6 @@ namespace StdBE100
     public class StdBEDefCampoUtil
     {
         public string Nome { get; set; } = "";
-
-        public StdBETipos.EnumTipoCampo Tipo { get; set; }
     }
 
     public class StdBEDefCamposUtil : StdBEColeccao<StdBEDefCampoUtil>

@@ -28,7 +28,7 @@ namespace StdBE100
             get { return dataSet; }
             set
             {
-                dataSet = value ?? new RecordSetHelper();
+                dataSet = value;
                 dataSet.MoveFirst();
             }
         }

@@ -18,8 +18,6 @@ namespace StdBE100
 
         public enum EnumSentidoCambios
         {
-            MoedaPorUnidadeReferencia = 0,
-            ReferenciaPorUnidadeMoeda = 1
         }
 
         public enum EnumLocalizacaoSede

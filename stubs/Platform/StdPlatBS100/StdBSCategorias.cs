@@ -1,24 +1,14 @@
 // Stand-in for the platform's collection helpers (Plat.Categorias): whether a key exists in a keyed collection.
 namespace StdPlatBS100
 {
-    using System.Collections;
     using Primavera.Platform.Collections;
 
     public class StdBSCategorias
     {
+        // The module's keyed collections are ordered dictionaries.
         public bool VerificaExisteCollection(object chave, object coleccao)
         {
-            switch (coleccao)
-            {
-                case null:
-                    return false;
-                case PrimaveraOrderedDictionary dicionario:
-                    return dicionario.Contains(chave);
-                case IDictionary dicionario:
-                    return chave != null && dicionario.Contains(chave);
-                default:
-                    return false;
-            }
+            return coleccao is PrimaveraOrderedDictionary dicionario && dicionario.Contains(chave);
         }
     }
 }

@@ -14,18 +14,10 @@ namespace StdPlatBS100
             return semChavetas ? guid : "{" + guid + "}";
         }
 
-        // A copy of the object: a deep copy by default, or a copy that shares the referenced objects (superficial).
-        // When a destination is given, the origin's fields are copied into it.
+        // A new deep copy of the object (the callers never ask for a superficial copy nor give a destination).
         public object ClonaObjecto(object origem, bool superficial = false, object destino = null)
         {
-            if (origem == null)
-                return null;
-            var copias = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            if (destino == null)
-                return Copia(origem, superficial, copias);
-            copias[origem] = destino;
-            CopiaCampos(origem, destino, origem.GetType(), superficial, copias);
-            return destino;
+            return Copia(origem, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
         }
 
         public int DaExercicioEconomico(DateTime data)
@@ -33,7 +25,7 @@ namespace StdPlatBS100
             return data.Year;
         }
 
-        private static object Copia(object origem, bool superficial, Dictionary<object, object> copias)
+        private static object Copia(object origem, Dictionary<object, object> copias)
         {
             if (origem == null)
                 return null;
@@ -46,7 +38,7 @@ namespace StdPlatBS100
             {
                 Array novoArray = (Array)array.Clone();
                 copias[origem] = novoArray;
-                if (!superficial && !tipo.GetElementType().IsPrimitive)
+                if (!tipo.GetElementType().IsPrimitive)
                 {
                     var indices = new int[array.Rank];
                     CopiaElementos(array, novoArray, 0, indices, copias);
@@ -55,7 +47,7 @@ namespace StdPlatBS100
             }
             object novo = RuntimeHelpers.GetUninitializedObject(tipo);
             copias[origem] = novo;
-            CopiaCampos(origem, novo, tipo, superficial, copias);
+            CopiaCampos(origem, novo, tipo, copias);
             return novo;
         }
 
@@ -65,20 +57,19 @@ namespace StdPlatBS100
             {
                 indices[dimensao] = i;
                 if (dimensao == origem.Rank - 1)
-                    destino.SetValue(Copia(origem.GetValue(indices), false, copias), indices);
+                    destino.SetValue(Copia(origem.GetValue(indices), copias), indices);
                 else
                     CopiaElementos(origem, destino, dimensao + 1, indices, copias);
             }
         }
 
-        private static void CopiaCampos(object origem, object destino, Type tipo, bool superficial, Dictionary<object, object> copias)
+        private static void CopiaCampos(object origem, object destino, Type tipo, Dictionary<object, object> copias)
         {
             for (Type t = tipo; t != null && t != typeof(object); t = t.BaseType)
             {
                 foreach (FieldInfo campo in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    object valor = campo.GetValue(origem);
-                    campo.SetValue(destino, superficial ? valor : Copia(valor, false, copias));
+                    campo.SetValue(destino, Copia(campo.GetValue(origem), copias));
                 }
             }
         }

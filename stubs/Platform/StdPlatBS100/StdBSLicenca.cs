@@ -3,9 +3,5 @@ namespace StdPlatBS100
 {
     public class StdBSLicenca
     {
-        public bool SubmoduloActivo(string submodulo)
-        {
-            return false;
-        }
     }
 }

@@ -3,10 +3,6 @@ namespace UpgradeHelpers.DB
 {
     public enum LockTypeEnum
     {
-        adLockUnspecified = -1,
-        adLockReadOnly = 1,
-        adLockPessimistic = 2,
-        adLockOptimistic = 3,
         adLockBatchOptimistic = 4
     }
 }

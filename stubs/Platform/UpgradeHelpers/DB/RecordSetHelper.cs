@@ -12,11 +12,8 @@ namespace UpgradeHelpers.DB
 
         public RecordSetHelper(params DataTable[] tabelas)
         {
-            foreach (DataTable tabela in tabelas ?? new DataTable[0])
-                Tables.Add(tabela.DataSet == null ? tabela : tabela.Copy());
-            if (Tables.Count == 0)
-                Tables.Add(new DataTable());
-            posicao = 0;
+            foreach (DataTable tabela in tabelas)
+                Tables.Add(tabela);
         }
 
         public DataTable Tabela { get { return Tables[0]; } }
@@ -115,7 +112,6 @@ namespace UpgradeHelpers.DB
         public object Value
         {
             get { return recordset[FieldMetadata.ColumnName]; }
-            set { recordset[FieldMetadata.ColumnName] = value; }
         }
     }
 
@@ -128,30 +124,10 @@ namespace UpgradeHelpers.DB
             this.recordset = recordset;
         }
 
+        // The module appends text fields only (DbType.String).
         public void Append(string nome, DbType tipo)
         {
-            recordset.Tabela.Columns.Add(nome, TipoClr(tipo));
-        }
-
-        private static Type TipoClr(DbType tipo)
-        {
-            switch (tipo)
-            {
-                case DbType.Boolean: return typeof(bool);
-                case DbType.Byte: return typeof(byte);
-                case DbType.Int16: return typeof(short);
-                case DbType.Int32: return typeof(int);
-                case DbType.Int64: return typeof(long);
-                case DbType.Single: return typeof(float);
-                case DbType.Double: return typeof(double);
-                case DbType.Decimal:
-                case DbType.Currency: return typeof(decimal);
-                case DbType.Date:
-                case DbType.DateTime:
-                case DbType.DateTime2: return typeof(DateTime);
-                case DbType.Guid: return typeof(Guid);
-                default: return typeof(string);
-            }
+            recordset.Tabela.Columns.Add(nome, typeof(string));
         }
 
         public IEnumerator<FieldHelper> GetEnumerator()

@@ -14,38 +14,23 @@ namespace UpgradeHelpers.Helpers
             return resultado;
         }
 
+        // One-dimensional arrays (a missing one counts as empty), as the module resizes them.
         public static T RedimPreserve<T>(T array, int[] tamanhos)
         {
             var origem = array as Array;
+            int anteriores = origem == null ? 0 : origem.Length;
             Type tipoElemento = typeof(T).GetElementType();
-            Array novo = Array.CreateInstance(tipoElemento, tamanhos);
-            if (tamanhos.Length == 1)
-            {
-                for (int i = 0; i < tamanhos[0]; i++)
-                {
-                    if (origem != null && i < origem.Length)
-                        novo.SetValue(origem.GetValue(i), i);
-                    else
-                        novo.SetValue(NovoElemento(tipoElemento), i);
-                }
-            }
-            else if (origem != null)
-            {
-                Array.Copy(origem, novo, Math.Min(origem.Length, novo.Length));
-            }
+            Array novo = Array.CreateInstance(tipoElemento, tamanhos[0]);
+            for (int i = 0; i < novo.Length; i++)
+                novo.SetValue(i < anteriores ? origem.GetValue(i) : NovoElemento(tipoElemento), i);
             return (T)(object)novo;
         }
 
+        // The module's arrays hold numbers and structures; some structures initialise themselves in CreateInstance.
         private static object NovoElemento(Type tipo)
         {
-            if (tipo == typeof(string))
-                return "";
-            MethodInfo cria = tipo.GetMethod("CreateInstance", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static, null, Type.EmptyTypes, null);
-            if (cria != null && cria.ReturnType == tipo)
-                return cria.Invoke(null, null);
-            if (tipo.IsValueType)
-                return Activator.CreateInstance(tipo);
-            return null;
+            MethodInfo cria = tipo.GetMethod("CreateInstance", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
+            return cria != null ? cria.Invoke(null, null) : Activator.CreateInstance(tipo);
         }
     }
 }

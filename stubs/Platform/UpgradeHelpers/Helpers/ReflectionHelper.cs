@@ -16,16 +16,9 @@ namespace UpgradeHelpers.Helpers
             valor = GetPrimitiveValue(valor);
             if (valor == null || valor is DBNull)
                 return default(T);
-            Type tipo = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-            if (valor is T pronto)
-                return pronto;
+            Type tipo = typeof(T);
             if (tipo.IsEnum)
-            {
-                if (valor is string texto && !double.TryParse(texto, NumberStyles.Any, CultureInfo.InvariantCulture, out _))
-                    return (T)Enum.Parse(tipo, texto, true);
-                object numero = Convert.ChangeType(valor, Enum.GetUnderlyingType(tipo), CultureInfo.InvariantCulture);
-                return (T)Enum.ToObject(tipo, numero);
-            }
+                return (T)Enum.ToObject(tipo, Convert.ChangeType(valor, Enum.GetUnderlyingType(tipo), CultureInfo.InvariantCulture));
             return (T)Convert.ChangeType(valor, tipo, CultureInfo.InvariantCulture);
         }
     }

@@ -7,24 +7,17 @@ namespace Primavera.Extensibility.BusinessEntities
     {
         public ExtensibilityResult TriggerEvent(object origem, string modulo, string evento, params object[] argumentos)
         {
-            return new ExtensibilityResult(false, null);
+            return new ExtensibilityResult();
         }
 
+        // The answer of an event that no extension handled: not a success, and no result.
         public class ExtensibilityResult : IDisposable
         {
-            private readonly bool sucesso;
-
-            public ExtensibilityResult(bool sucesso, object resultado)
-            {
-                this.sucesso = sucesso;
-                Result = resultado;
-            }
-
             public dynamic Result { get; }
 
             public bool IsSuccess()
             {
-                return sucesso;
+                return false;
             }
 
             public void Dispose()

@@ -11,8 +11,6 @@ namespace Primavera.Platform.Collections
 
         public int Count { get { return itens.Count; } }
 
-        public int NumItens { get { return itens.Count; } }
-
         public dynamic this[int indice]
         {
             get { return itens[indice].Value; }

@@ -6,9 +6,6 @@ namespace PrimaveraSupportNetSupport.PInvoke.SafeNative
     {
         private const int SemArredondamento = -1;
 
-        private static string descMBase = "";
-        private static string descMAlt = "";
-        private static string descMRef = "";
         private static double cambioActualMBase = 1;
         private static double cambioActualMAlt = 1;
         private static int decValorMBase = SemArredondamento;
@@ -27,17 +24,14 @@ namespace PrimaveraSupportNetSupport.PInvoke.SafeNative
             ref string DescMTrb, double Tx_Conv_MT_EURO, short DecArredonda_MT, short DecArredondaIva_MT,
             short DecPrecUnitMBase, short DecPrecUnitMAlt, ref string DescMRef, short SentidoCambios)
         {
-            descMBase = DescMBase ?? "";
             cambioActualMBase = Tx_Conv_MB_EURO;
             decValorMBase = DecArredonda_MB;
             decIvaMBase = DecArredondaIva_MB;
-            descMAlt = DescMTrb ?? "";
             cambioActualMAlt = Tx_Conv_MT_EURO;
             decValorMAlt = DecArredonda_MT;
             decIvaMAlt = DecArredondaIva_MT;
             decPrecUnitMBase = DecPrecUnitMBase;
             decPrecUnitMAlt = DecPrecUnitMAlt;
-            descMRef = DescMRef ?? "";
             sentidoCambios = SentidoCambios;
         }
 

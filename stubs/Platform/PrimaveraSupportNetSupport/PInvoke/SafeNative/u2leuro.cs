@@ -6,11 +6,6 @@ namespace PrimaveraSupportNetSupport.PInvoke.SafeNative
     {
         private const int SemArredondamento = -1;
 
-        private static string descMBase = "";
-        private static string descMAlt = "";
-        private static string descValores = "";
-        private static bool mBaseUEM = true;
-        private static bool mAltUEM = true;
         private static double txMBaseEuro = 1;
         private static double txMAltEuro = 1;
         private static int decValorMBase = SemArredondamento;
@@ -18,26 +13,19 @@ namespace PrimaveraSupportNetSupport.PInvoke.SafeNative
         private static int decValorMAlt = SemArredondamento;
         private static int decIvaMAlt = SemArredondamento;
         private static int decPrecUnitMBase = SemArredondamento;
-        private static int decPrecUnitMAlt = SemArredondamento;
         private static int moedaVis = 0;
 
         public static void X_InicializaMoedasExt2(ref string DescMBase, short MBase_UEM, double Tx_Conv_MB_EURO, short DecArredonda_MB, short DecArredondaIva_MB,
             ref string DescMTrb, short MTrb_UEM, double Tx_Conv_MT_EURO, short DecArredonda_MT, short DecArredondaIva_MT,
             short DecPrecUnitMBase, short DecPrecUnitMAlt, ref string DescValores)
         {
-            descMBase = DescMBase ?? "";
-            mBaseUEM = MBase_UEM != 0;
             txMBaseEuro = Tx_Conv_MB_EURO == 0 ? 1 : Tx_Conv_MB_EURO;
             decValorMBase = DecArredonda_MB;
             decIvaMBase = DecArredondaIva_MB;
-            descMAlt = DescMTrb ?? "";
-            mAltUEM = MTrb_UEM != 0;
             txMAltEuro = Tx_Conv_MT_EURO == 0 ? 1 : Tx_Conv_MT_EURO;
             decValorMAlt = DecArredonda_MT;
             decIvaMAlt = DecArredondaIva_MT;
             decPrecUnitMBase = DecPrecUnitMBase;
-            decPrecUnitMAlt = DecPrecUnitMAlt;
-            descValores = DescValores ?? "";
         }
 
         public static void X_SetMoedaVisualizacao(short MoedaVis) { moedaVis = MoedaVis; }

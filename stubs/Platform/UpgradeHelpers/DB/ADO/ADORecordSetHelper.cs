@@ -6,7 +6,6 @@ namespace UpgradeHelpers.DB.ADO
 
     public enum CursorLocationEnum
     {
-        adUseServer = 2,
         adUseClient = 3
     }
 
@@ -17,11 +16,11 @@ namespace UpgradeHelpers.DB.ADO
         {
         }
 
-        public CursorLocationEnum CursorLocation { get; set; } = CursorLocationEnum.adUseServer;
+        public CursorLocationEnum CursorLocation { get; set; }
 
         public DbConnection ActiveConnection { get; set; }
 
-        public LockTypeEnum LockType { get; set; } = LockTypeEnum.adLockReadOnly;
+        public LockTypeEnum LockType { get; set; }
 
         public void Open()
         {

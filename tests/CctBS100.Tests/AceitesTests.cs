@@ -12,33 +12,7 @@ namespace CctBS100.Tests
     /// </summary>
     public class AceitesTests
     {
-        private static Host NovoHost()
-        {
-            var host = Letras.NovoHost();
-            Letras.TipoDocumento(host, "ACE", 5, "ACE");
-            return host;
-        }
-
-        private static CctBEDocumentoAceite NovoAceite(string tipoDoc = "ACE")
-        {
-            return new CctBEDocumentoAceite
-            {
-                Modulo = "M", Filial = "000", Tipodoc = tipoDoc, Serie = "A", DataDoc = Letras.DataOperacao, TipoEntidade = "C", Entidade = "C1",
-                Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1, MoedaDaUEM = true, NumAceite = "AC-7", ContaBancaria = "BCO2"
-            };
-        }
-
-        // An acceptance of the bills, recorded through CctBS.
-        private static CctBEDocumentoAceite Aceita(Host host, params int[] letras)
-        {
-            var doc = NovoAceite();
-            foreach (int numDoc in letras)
-            {
-                host.Cct.Aceites.AdicionaLinha(doc, "000", "M", "LET", "A", numDoc, 0);
-            }
-            host.Cct.Aceites.Actualiza(doc);
-            return doc;
-        }
+        private static Host NovoHost() => Letras.NovoHost("ACE", 5, "ACE");
 
         [Fact]
         public void AdicionaLinha_SugereALinhaDaLetraPeloSeuValor()
@@ -46,7 +20,7 @@ namespace CctBS100.Tests
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
 
-            var doc = host.Cct.Aceites.AdicionaLinha(NovoAceite(), "000", "M", "LET", "A", letra, 0);
+            var doc = host.Cct.Aceites.AdicionaLinha(Letras.NovoAceite(), "000", "M", "LET", "A", letra, 0);
 
             var linha = doc.DocumentosAceites.GetEdita(1);
             Assert.Equal(("LET", letra, 1, "PEN", "CCC", "BCO1"), (linha.TipoDocOrig, linha.NumDocOrig, linha.NumPrestacaoOrig, linha.Estado, linha.TipoConta, linha.ContaBancosOrig));
@@ -54,18 +28,21 @@ namespace CctBS100.Tests
         }
 
         [Fact]
-        public void Actualiza_GravaCabecalhoLinhasEHistoricoEPassaALetraAoEstadoDoAceite()
+        public void Actualiza_GravaCabecalhoLinhasEUmSoMovimentoEPassaAsLetrasAoEstadoDoAceite()
         {
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
+            int outra = Letras.Regista(host, 50);
 
-            var doc = Aceita(host, letra);
+            var doc = Letras.Aceita(host, letra, outra);
 
             Assert.Equal(1, doc.NumDoc);
             Assert.Equal("ACE", host.Valor("SELECT TipoOperacao FROM CabLiq WHERE TipoDoc = 'ACE' AND NumDoc = 1"));
             Assert.Equal(2, Letras.Conta(host, "SELECT COUNT(*) FROM LinhasLiq WHERE IdCabLiq = @p1 AND NumDocOrigInt = @p2", doc.ID, letra));
-            Assert.Equal(100.0, host.Valor("SELECT ValorTotal FROM Historico WHERE TipoDoc = 'ACE' AND Entidade = 'C1'"));
-            Assert.Equal("ACE", Letras.Pendente(host, "Estado", letra));
+            // The two bills of the same customer make one movement in the history.
+            Assert.Equal(1, Letras.Conta(host, "SELECT COUNT(*) FROM Historico WHERE TipoDoc = 'ACE'"));
+            Assert.Equal(150.0, host.Valor("SELECT ValorTotal FROM Historico WHERE TipoDoc = 'ACE' AND Entidade = 'C1'"));
+            Assert.Equal(("ACE", "ACE"), (Letras.Pendente(host, "Estado", letra), Letras.Pendente(host, "Estado", outra)));
             Assert.Equal("AC-7", Letras.Pendente(host, "NumAceite", letra));
             Assert.Equal("BCO2", Letras.Pendente(host, "ContaBancaria", letra));
             Assert.Equal(Letras.DataOperacao, host.Cct.Historico.DaValorAtributo("LET", "M", "A", "000", letra, 0, 1, "DataLiq"));
@@ -73,24 +50,11 @@ namespace CctBS100.Tests
         }
 
         [Fact]
-        public void Actualiza_DuasLetrasDaMesmaEntidadeDaoUmSoMovimentoNoHistorico()
-        {
-            using var host = NovoHost();
-            int letra1 = Letras.Regista(host, 100);
-            int letra2 = Letras.Regista(host, 50);
-
-            Aceita(host, letra1, letra2);
-
-            Assert.Equal(150.0, host.Valor("SELECT ValorTotal FROM Historico WHERE TipoDoc = 'ACE'"));
-            Assert.Equal(1, Letras.Conta(host, "SELECT COUNT(*) FROM Historico WHERE TipoDoc = 'ACE'"));
-        }
-
-        [Fact]
         public void Actualiza_EmEdicaoRegravaOAceiteNoLugarDoAnterior()
         {
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
-            Aceita(host, letra);
+            Letras.Aceita(host, letra);
             var doc = host.Cct.Aceites.Edita("000", "ACE", "A", 1);
             doc.NumAceite = "AC-8";
 
@@ -108,7 +72,7 @@ namespace CctBS100.Tests
         {
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
-            var doc = host.Cct.Aceites.AdicionaLinha(NovoAceite(), "000", "M", "LET", "A", letra, 0);
+            var doc = host.Cct.Aceites.AdicionaLinha(Letras.NovoAceite(), "000", "M", "LET", "A", letra, 0);
             doc.DocumentosAceites.GetEdita(1).NumDocOrig = 99;
 
             string erro = "";
@@ -127,7 +91,7 @@ namespace CctBS100.Tests
             using var host = NovoHost();
             Letras.TipoDocumento(host, "DES", 7, "DSC");
             int letra = Letras.Regista(host, 100);
-            var doc = host.Cct.Aceites.AdicionaLinha(NovoAceite("DES"), "000", "M", "LET", "A", letra, 0);
+            var doc = host.Cct.Aceites.AdicionaLinha(Letras.NovoAceite("DES"), "000", "M", "LET", "A", letra, 0);
 
             string erro = "";
             Assert.False(host.Cct.Aceites.ValidaActualizacao(doc, ref erro));
@@ -140,7 +104,7 @@ namespace CctBS100.Tests
         {
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
-            Aceita(host, letra);
+            Letras.Aceita(host, letra);
 
             var doc = host.Cct.Aceites.Edita("000", "ACE", "A", 1);
 
@@ -153,7 +117,7 @@ namespace CctBS100.Tests
         public void Existe_SoParaOAceiteGravado()
         {
             using var host = NovoHost();
-            Aceita(host, Letras.Regista(host, 100));
+            Letras.Aceita(host, Letras.Regista(host, 100));
 
             Assert.True(host.Cct.Aceites.Existe("000", "ACE", "A", 1));
             Assert.False(host.Cct.Aceites.Existe("000", "ACE", "A", 2));
@@ -164,7 +128,7 @@ namespace CctBS100.Tests
         {
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
-            Aceita(host, letra);
+            Letras.Aceita(host, letra);
 
             host.Cct.Aceites.Remove("000", "ACE", "A", 1);
 
@@ -181,7 +145,7 @@ namespace CctBS100.Tests
         {
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
-            Aceita(host, letra);
+            Letras.Aceita(host, letra);
             host.Insere("PeriodosDocumentosCCT", "Documento", "ACE", "DataInicial", new DateTime(2024, 3, 1), "DataFinal", new DateTime(2024, 3, 31));
 
             string erro = "";
@@ -200,14 +164,8 @@ namespace CctBS100.Tests
             Letras.TipoDocumento(host, "DES", 7, "DSC");
             host.Insere("DocumentosCCContaEstado", "Documento", "DES", "TipoConta", "CCC", "Estado", "ACE");
             int letra = Letras.Regista(host, 100);
-            Aceita(host, letra);
-            var desconto = new CctBEDocumentoDesconto
-            {
-                Modulo = "M", Filial = "000", Tipodoc = "DES", Serie = "A", DataDoc = Letras.DataOperacao, TipoEntidade = "C", Entidade = "C1",
-                Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1, MoedaDaUEM = true
-            };
-            host.Cct.Descontos.AdicionaLinha(desconto, "000", "M", "LET", "A", letra, 0);
-            host.Cct.Descontos.Actualiza(desconto);
+            Letras.Aceita(host, letra);
+            Letras.Desconta(host, letra);
 
             host.Cct.Aceites.Remove("000", "ACE", "A", 1);
 
@@ -219,7 +177,7 @@ namespace CctBS100.Tests
         public void ValorAtributos_LeEActualizaCamposDoAceite()
         {
             using var host = NovoHost();
-            Aceita(host, Letras.Regista(host, 100));
+            Letras.Aceita(host, Letras.Regista(host, 100));
             var campos = new StdBECampos();
             campos.Insere(new StdBECampo { Nome = "Avalista", Valor = "Ana" });
             campos.Insere(new StdBECampo { Nome = "NIB", Valor = "0035" });

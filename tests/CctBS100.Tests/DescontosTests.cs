@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using CctBE100;
 using Primavera.Platform.Exceptions;
@@ -13,63 +12,27 @@ namespace CctBS100.Tests
     /// </summary>
     public class DescontosTests
     {
-        private static readonly DateTime Vencimento = new DateTime(2024, 6, 15);
-
-        private static Host NovoHost()
-        {
-            var host = Letras.NovoHost();
-            Letras.TipoDocumento(host, "DES", 7, "DSC");
-            return host;
-        }
-
-        private static CctBEDocumentoDesconto NovoDesconto()
-        {
-            return new CctBEDocumentoDesconto
-            {
-                Modulo = "M", Filial = "000", Tipodoc = "DES", Serie = "A", DataDoc = Letras.DataOperacao, TipoEntidade = "C", Entidade = "C1",
-                Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1, MoedaDaUEM = true, ContaBancaria = "BCO2", TaxaJuroAnual = 4.5, Plafond = 5000
-            };
-        }
-
-        // A discount of the bill, due on Vencimento, recorded through CctBS.
-        private static CctBEDocumentoDesconto Desconta(Host host, int letra)
-        {
-            var doc = host.Cct.Descontos.AdicionaLinha(NovoDesconto(), "000", "M", "LET", "A", letra, 0);
-            doc.DocumentosDescontados.GetEdita(1).DataVenc = Vencimento;
-            host.Cct.Descontos.Actualiza(doc);
-            return doc;
-        }
+        private static Host NovoHost() => Letras.NovoHost("DES", 7, "DSC");
 
         [Fact]
-        public void Actualiza_GravaODescontoEDaALetraOEstadoEAsCondicoesDoDesconto()
+        public void Actualiza_GravaODescontoNumSoMovimentoEDaAsLetrasOEstadoEAsCondicoesDoDesconto()
         {
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
+            int outra = Letras.Regista(host, 30);
 
-            var doc = Desconta(host, letra);
+            var doc = Letras.Desconta(host, letra, outra);
 
             Assert.Equal(1, doc.NumDoc);
             Assert.Equal("DSC", host.Valor("SELECT EstadoDestino FROM CabLiq WHERE TipoDoc = 'DES' AND NumDoc = 1 AND TipoOperacao = 'DES'"));
-            Assert.Equal(2, Letras.Conta(host, "SELECT COUNT(*) FROM LinhasLiq WHERE IdCabLiq = @p1", doc.ID));
-            Assert.Equal(100.0, host.Valor("SELECT ValorTotal FROM Historico WHERE TipoDoc = 'DES' AND Entidade = 'C1'"));
-            Assert.Equal("DSC", Letras.Pendente(host, "Estado", letra));
-            Assert.Equal(("BCO2", 4.5, 5000.0), (Letras.Pendente(host, "ContaBancaria", letra), Letras.Pendente(host, "TaxaJuroAnual", letra), Letras.Pendente(host, "Plafond", letra)));
-            Assert.Equal(Vencimento, host.Cct.Titulos.Edita("000", "LET", "A", letra, "C").DataVenc);
-            Assert.Equal(1, Letras.Conta(host, "SELECT Numerador FROM SeriesCCT WHERE TipoDoc = 'DES'"));
-        }
-
-        [Fact]
-        public void Actualiza_DuasLetrasDaMesmaEntidadeDaoUmSoMovimentoNoHistorico()
-        {
-            using var host = NovoHost();
-            var doc = host.Cct.Descontos.AdicionaLinha(NovoDesconto(), "000", "M", "LET", "A", Letras.Regista(host, 100), 0);
-            host.Cct.Descontos.AdicionaLinha(doc, "000", "M", "LET", "A", Letras.Regista(host, 30), 0);
-
-            host.Cct.Descontos.Actualiza(doc);
-
-            Assert.Equal(130.0, host.Valor("SELECT ValorTotal FROM Historico WHERE TipoDoc = 'DES'"));
+            Assert.Equal(2, Letras.Conta(host, "SELECT COUNT(*) FROM LinhasLiq WHERE IdCabLiq = @p1 AND NumDocOrigInt = @p2", doc.ID, letra));
+            // The two bills of the same customer make one movement in the history.
             Assert.Equal(1, Letras.Conta(host, "SELECT COUNT(*) FROM Historico WHERE TipoDoc = 'DES'"));
-            Assert.Equal(2, Letras.Conta(host, "SELECT COUNT(*) FROM Pendentes WHERE Estado = 'DSC'"));
+            Assert.Equal(130.0, host.Valor("SELECT ValorTotal FROM Historico WHERE TipoDoc = 'DES' AND Entidade = 'C1'"));
+            Assert.Equal(("DSC", "DSC"), (Letras.Pendente(host, "Estado", letra), Letras.Pendente(host, "Estado", outra)));
+            Assert.Equal(("BCO2", 4.5, 5000.0), (Letras.Pendente(host, "ContaBancaria", letra), Letras.Pendente(host, "TaxaJuroAnual", letra), Letras.Pendente(host, "Plafond", letra)));
+            Assert.Equal(Letras.VencimentoDesconto, host.Cct.Titulos.Edita("000", "LET", "A", letra, "C").DataVenc);
+            Assert.Equal(1, Letras.Conta(host, "SELECT Numerador FROM SeriesCCT WHERE TipoDoc = 'DES'"));
         }
 
         [Fact]
@@ -77,7 +40,7 @@ namespace CctBS100.Tests
         {
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
-            var doc = host.Cct.Descontos.AdicionaLinha(NovoDesconto(), "000", "M", "LET", "A", letra, 0);
+            var doc = host.Cct.Descontos.AdicionaLinha(Letras.NovoDesconto(), "000", "M", "LET", "A", letra, 0);
             doc.DocumentosDescontados.GetEdita(1).NumDocOrig = 99;
 
             string erro = "";
@@ -95,20 +58,20 @@ namespace CctBS100.Tests
         {
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
-            Desconta(host, letra);
+            Letras.Desconta(host, letra);
 
             var doc = host.Cct.Descontos.Edita("000", "DES", "A", 1);
 
             Assert.Equal(("C1", 4.5, "BCO2"), (doc.Entidade, doc.TaxaJuroAnual, doc.ContaBancaria));
             Assert.Equal(1, doc.DocumentosDescontados.NumItens);
-            Assert.Equal((letra, Vencimento, 100.0), (doc.DocumentosDescontados.GetEdita(1).NumDocOrig, doc.DocumentosDescontados.GetEdita(1).DataVenc, doc.DocumentosDescontados.GetEdita(1).Valor));
+            Assert.Equal((letra, Letras.VencimentoDesconto, 100.0), (doc.DocumentosDescontados.GetEdita(1).NumDocOrig, doc.DocumentosDescontados.GetEdita(1).DataVenc, doc.DocumentosDescontados.GetEdita(1).Valor));
         }
 
         [Fact]
         public void Existe_SoParaODescontoGravado()
         {
             using var host = NovoHost();
-            Desconta(host, Letras.Regista(host, 100));
+            Letras.Desconta(host, Letras.Regista(host, 100));
 
             Assert.True(host.Cct.Descontos.Existe("000", "DES", "A", 1));
             Assert.False(host.Cct.Descontos.Existe("000", "DES", "B", 1));
@@ -119,7 +82,7 @@ namespace CctBS100.Tests
         {
             using var host = NovoHost();
             int letra = Letras.Regista(host, 100);
-            Desconta(host, letra);
+            Letras.Desconta(host, letra);
 
             host.Cct.Descontos.Remove("000", "DES", "A", 1);
 
@@ -146,7 +109,7 @@ namespace CctBS100.Tests
         public void ValorAtributos_LeEActualizaCamposDoDesconto()
         {
             using var host = NovoHost();
-            Desconta(host, Letras.Regista(host, 100));
+            Letras.Desconta(host, Letras.Regista(host, 100));
             var campos = new StdBECampos();
             campos.Insere(new StdBECampo { Nome = "Portes", Valor = 2.5 });
             campos.Insere(new StdBECampo { Nome = "ImpostoSelo", Valor = 0.5 });

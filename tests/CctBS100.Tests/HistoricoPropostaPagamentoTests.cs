@@ -15,34 +15,12 @@ namespace CctBS100.Tests
     /// </summary>
     public class HistoricoPropostaPagamentoTests
     {
-        private static readonly DateTime DataOrig = new DateTime(2024, 3, 1);
-
         private static Host NovoHost()
         {
-            var host = new Host();
-            host.Erp.Contexto.MoedaBase = "EUR";
-            host.Erp.Contexto.MoedaEuro = "EUR";
-            host.Erp.Contexto.UtilizadorActual = "ana";
-            host.Insere("ParametrosCCT", "AgrupaLiqPrjObra", 0);
-            host.Insere("Filiais", "Filial", "000", "Local", 1);
-            host.Insere("Moedas", "Moeda", "EUR", "DecArredonda", 2);
-            host.Insere("Clientes", "Cliente", "C1", "Moeda", "EUR", "TotalDeb", 0.0);
-            host.Insere("TiposConta", "Conta", "CCC", "Clientes", 1);
-            foreach (var estado in new[] { "PEN", "PRO", "APR" })
-            {
-                host.Insere("EstadosConta", "TipoConta", "CCC", "Estado", estado);
-            }
-            host.Insere("EstadosConta", "TipoConta", "CCC", "Estado", "REJ", "RejeicaoRemessa", 1);
-            host.Insere("DocumentosCCT", "Documento", "ND", "TipoDocumento", 1, "Natureza", "D");
-            host.Insere("DocumentosCCT", "Documento", "PP", "TipoDocumento", 5, "PropostaPagamento", 1, "Natureza", "D", "RespeitaNaturezaRemessa", 1, "TipoConta", "CCC", "Estado", "APR");
-            host.Insere("DocumentosCCContaEstado", "Documento", "PP", "TipoConta", "CCC", "Estado", "PEN");
-            host.Insere("SeriesCCT", "TipoDoc", "PP", "Serie", "A", "Numerador", 0, "NumeracaoAutomatica", 1, "DataInicial", new DateTime(2024, 1, 1));
-            host.Insere("Historico", "Id", "H1", "IdDoc", "D1", "Filial", "000", "Modulo", "M", "TipoDoc", "ND", "Serie", "A", "NumDoc", "1",
-                "NumDocInt", 1, "NumPrestacao", 1, "NumTransferencia", 0, "TipoEntidade", "C", "Entidade", "C1", "TipoConta", "CCC", "DataDoc", DataOrig,
-                "DataVenc", DataOrig.AddDays(30), "DataIntroducao", DataOrig, "Moeda", "EUR", "Cambio", 1.0, "CambioMBase", 1.0, "CambioMAlt", 1.0, "ValorTotal", 100.0);
-            host.Insere("Pendentes", "IdHistorico", "H1", "Filial", "000", "Modulo", "M", "TipoDoc", "ND", "Serie", "A", "NumDoc", "1", "NumDocInt", 1,
-                "NumPrestacao", 1, "NumTransferencia", 0, "Estado", "PEN", "TipoEntidade", "C", "Entidade", "C1", "TipoConta", "CCC", "DataDoc", DataOrig,
-                "DataVenc", DataOrig.AddDays(30), "Moeda", "EUR", "Cambio", 1.0, "CambioMBase", 1.0, "CambioMAlt", 1.0, "ValorTotal", 100.0, "ValorPendente", 100.0);
+            var host = Documentos.NovoHost();
+            host.Insere("EstadosConta", "TipoConta", "CCC", "Estado", "PEN");
+            Documentos.TipoProposta(host);
+            Documentos.Regista(host, 1, 100);
             return host;
         }
 
@@ -55,7 +33,7 @@ namespace CctBS100.Tests
                 EstadoDestino = "PRO", Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1
             };
             host.Cct.RemessasBancarias.AdicionaLinha(proposta, "000", "M", "ND", "A", 1, 1, "PEN", 0, 100);
-            proposta.Documentos.GetEdita(1).DataVenc = DataOrig.AddDays(30);
+            proposta.Documentos.GetEdita(1).DataVenc = Documentos.DataOrig.AddDays(30);
             host.Cct.RemessasBancarias.Actualiza(proposta);
             return proposta.ID;
         }
@@ -84,11 +62,6 @@ namespace CctBS100.Tests
             return host.Valor("SELECT Estado FROM Pendentes WHERE TipoDoc = 'ND' AND NumDocInt = 1");
         }
 
-        private static long Conta(Host host, string sql, params object[] valores)
-        {
-            return Convert.ToInt64(host.Valor("SELECT COUNT(*) FROM " + sql, valores));
-        }
-
         [Fact]
         public void Actualiza_GravaOPassoEAsSuasNotas()
         {
@@ -97,7 +70,7 @@ namespace CctBS100.Tests
 
             host.Cct.HistoricoPropostaPagamento.Actualiza(Passo(id, 0));
 
-            Assert.Equal(1L, Conta(host, "HistoricoPropostaPagamento WHERE Id = 'P0' AND IdCabLiq = @p1 AND EstadoDestino = 'APR' AND Utilizador = 'rui' AND EmAprovacao = 0", id));
+            Assert.Equal(1L, Documentos.Conta(host, "HistoricoPropostaPagamento WHERE Id = 'P0' AND IdCabLiq = @p1 AND EstadoDestino = 'APR' AND Utilizador = 'rui' AND EmAprovacao = 0", id));
             Assert.Equal("Nota 0", host.Valor("SELECT Observacoes FROM HistoricoPropostaPagamentoLinhas WHERE IdHistoricoProposta = 'P0' AND IdHistoricoPendente = 'H1'"));
             Assert.Equal("PRO", EstadoPendente(host));
         }
@@ -110,7 +83,7 @@ namespace CctBS100.Tests
             var erro = Assert.Throws<ExpectedException>(() => host.Cct.HistoricoPropostaPagamento.Actualiza(Passo("X", 0)));
 
             Assert.Contains("A proposta de pagamento não existe.", erro.Message);
-            Assert.Equal(0L, Conta(host, "HistoricoPropostaPagamento"));
+            Assert.Equal(0L, Documentos.Conta(host, "HistoricoPropostaPagamento"));
         }
 
         [Fact]
@@ -140,9 +113,9 @@ namespace CctBS100.Tests
 
             host.Cct.HistoricoPropostaPagamento.Remove("P0");
 
-            Assert.Equal(0L, Conta(host, "HistoricoPropostaPagamento WHERE Id = 'P0'"));
-            Assert.Equal(0L, Conta(host, "HistoricoPropostaPagamentoLinhas WHERE IdHistoricoProposta = 'P0'"));
-            Assert.Equal(1L, Conta(host, "HistoricoPropostaPagamentoLinhas WHERE IdHistoricoProposta = 'P1'"));
+            Assert.Equal(0L, Documentos.Conta(host, "HistoricoPropostaPagamento WHERE Id = 'P0'"));
+            Assert.Equal(0L, Documentos.Conta(host, "HistoricoPropostaPagamentoLinhas WHERE IdHistoricoProposta = 'P0'"));
+            Assert.Equal(1L, Documentos.Conta(host, "HistoricoPropostaPagamentoLinhas WHERE IdHistoricoProposta = 'P1'"));
         }
 
         [Fact]
@@ -155,7 +128,7 @@ namespace CctBS100.Tests
 
             h.AprovarPropostaPagamento(id, "PP");
 
-            Assert.Equal(1L, Conta(host, "HistoricoPropostaPagamento WHERE IdCabLiq = @p1 AND NumTranferencia = 1 AND EstadoDestino = 'APR' AND EmAprovacao = 1 AND Utilizador = 'ana'", id));
+            Assert.Equal(1L, Documentos.Conta(host, "HistoricoPropostaPagamento WHERE IdCabLiq = @p1 AND NumTranferencia = 1 AND EstadoDestino = 'APR' AND EmAprovacao = 1 AND Utilizador = 'ana'", id));
             Assert.Equal("APR", EstadoPendente(host));
             Assert.True(h.PropostaAprovada(id));
             Assert.False(h.PropostaRejeitada(id));
@@ -171,7 +144,7 @@ namespace CctBS100.Tests
             var erro = Assert.Throws<ExpectedException>(() => host.Cct.HistoricoPropostaPagamento.AprovarPropostaPagamento(id, "PP"));
 
             Assert.Contains("ainda não foi submetida para aprovação", erro.Message);
-            Assert.Equal(0L, Conta(host, "HistoricoPropostaPagamento"));
+            Assert.Equal(0L, Documentos.Conta(host, "HistoricoPropostaPagamento"));
             Assert.Equal("PRO", EstadoPendente(host));
         }
 
@@ -188,7 +161,7 @@ namespace CctBS100.Tests
             var erro = Assert.Throws<ExpectedException>(() => h.AprovarPropostaPagamento(id, "PP"));
 
             Assert.Contains("Já existem pendentes parciais neste estado.", erro.Message);
-            Assert.Equal(2L, Conta(host, "HistoricoPropostaPagamento"));
+            Assert.Equal(2L, Documentos.Conta(host, "HistoricoPropostaPagamento"));
         }
 
         [Fact]
@@ -200,7 +173,7 @@ namespace CctBS100.Tests
 
             h.RejeitarPropostaPagamento(id, "PP", "Valor errado");
 
-            Assert.Equal(1L, Conta(host, "HistoricoPropostaPagamento WHERE IdCabLiq = @p1 AND NumTranferencia = 1 AND EstadoDestino = 'REJ' AND MotivoRejeicao = 'Valor errado'", id));
+            Assert.Equal(1L, Documentos.Conta(host, "HistoricoPropostaPagamento WHERE IdCabLiq = @p1 AND NumTranferencia = 1 AND EstadoDestino = 'REJ' AND MotivoRejeicao = 'Valor errado'", id));
             Assert.Equal("REJ", EstadoPendente(host));
             Assert.True(h.PropostaRejeitada(id));
             Assert.False(h.PropostaAprovada(id));
@@ -215,7 +188,7 @@ namespace CctBS100.Tests
             var erro = Assert.Throws<ExpectedException>(() => host.Cct.HistoricoPropostaPagamento.RejeitarPropostaPagamento(id, "PP", " "));
 
             Assert.Contains("justificação da rejeição", erro.Message);
-            Assert.Equal(1L, Conta(host, "HistoricoPropostaPagamento"));
+            Assert.Equal(1L, Documentos.Conta(host, "HistoricoPropostaPagamento"));
         }
 
         [Fact]
@@ -241,7 +214,7 @@ namespace CctBS100.Tests
 
             Assert.Equal((id, 1, "CCC", "REJ", "Falta fatura", "ana", true, false), (passo.IdCabLiq, passo.NumTranferencia, passo.ContaDestino, passo.EstadoDestino, passo.MotivoRejeicao, passo.Utilizador, passo.EmAprovacao, passo.EmModoEdicao));
             Assert.NotEqual("", passo.ID);
-            Assert.Equal(1L, Conta(host, "HistoricoPropostaPagamento"));
+            Assert.Equal(1L, Documentos.Conta(host, "HistoricoPropostaPagamento"));
         }
 
         [Fact]

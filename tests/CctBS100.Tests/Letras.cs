@@ -5,13 +5,14 @@ namespace CctBS100.Tests
 {
     /// <summary>
     /// Shared set-up of the tests of operations on bills (acceptances, discounts, redraws, renewals): the
-    /// company rows they need and bills ("LET" documents of customer C1, account CCC, state PEN) recorded
-    /// through CctBS.
+    /// company rows they need, bills ("LET" documents of customer C1, account CCC, state PEN) recorded
+    /// through CctBS, and the acceptances and discounts that the tests of other operations put on them.
     /// </summary>
     internal static class Letras
     {
         public static readonly DateTime DataLetra = new DateTime(2024, 3, 1);
         public static readonly DateTime DataOperacao = new DateTime(2024, 3, 10);
+        public static readonly DateTime VencimentoDesconto = new DateTime(2024, 6, 15);
 
         // The host with the local branch, the euro, customer C1 (terms 30 days, salesperson V1), account CCC and the bill type LET with series A.
         public static Host NovoHost()
@@ -28,6 +29,14 @@ namespace CctBS100.Tests
             host.Insere("EstadosConta", "TipoConta", "CCC", "Estado", "PEN");
             host.Insere("DocumentosCCT", "Documento", "LET", "TipoDocumento", 1, "Clientes", 1, "TipoConta", "CCC", "Estado", "PEN");
             host.Insere("SeriesCCT", "TipoDoc", "LET", "Serie", "A", "Numerador", 0, "NumeracaoAutomatica", 1, "SeriePorDefeito", 1);
+            return host;
+        }
+
+        // The host above with a document type of the given kind that takes the bills (see TipoDocumento).
+        public static Host NovoHost(string documento, int tipoDocumento, string estadoDestino, string documentoAGerar = "")
+        {
+            var host = NovoHost();
+            TipoDocumento(host, documento, tipoDocumento, estadoDestino, documentoAGerar);
             return host;
         }
 
@@ -52,6 +61,51 @@ namespace CctBS100.Tests
             };
             host.Cct.Titulos.Actualiza(titulo);
             return titulo.NumDocInt;
+        }
+
+        // An acceptance of customer C1 dated DataOperacao, of the document type given (ACE: state ACE), acceptance AC-7 at bank BCO2.
+        public static CctBEDocumentoAceite NovoAceite(string tipoDoc = "ACE")
+        {
+            return new CctBEDocumentoAceite
+            {
+                Modulo = "M", Filial = "000", Tipodoc = tipoDoc, Serie = "A", DataDoc = DataOperacao, TipoEntidade = "C", Entidade = "C1",
+                Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1, MoedaDaUEM = true, NumAceite = "AC-7", ContaBancaria = "BCO2"
+            };
+        }
+
+        // An acceptance (ACE) of the bills, recorded through CctBS.
+        public static CctBEDocumentoAceite Aceita(Host host, params int[] letras)
+        {
+            var doc = NovoAceite();
+            foreach (int numDoc in letras)
+            {
+                host.Cct.Aceites.AdicionaLinha(doc, "000", "M", "LET", "A", numDoc, 0);
+            }
+            host.Cct.Aceites.Actualiza(doc);
+            return doc;
+        }
+
+        // A discount (DES: state DSC) of customer C1 dated DataOperacao at bank BCO2: 4.5 % a year, credit line 5000.
+        public static CctBEDocumentoDesconto NovoDesconto()
+        {
+            return new CctBEDocumentoDesconto
+            {
+                Modulo = "M", Filial = "000", Tipodoc = "DES", Serie = "A", DataDoc = DataOperacao, TipoEntidade = "C", Entidade = "C1",
+                Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1, MoedaDaUEM = true, ContaBancaria = "BCO2", TaxaJuroAnual = 4.5, Plafond = 5000
+            };
+        }
+
+        // A discount of the bills, each due on VencimentoDesconto, recorded through CctBS.
+        public static CctBEDocumentoDesconto Desconta(Host host, params int[] letras)
+        {
+            var doc = NovoDesconto();
+            foreach (int numDoc in letras)
+            {
+                host.Cct.Descontos.AdicionaLinha(doc, "000", "M", "LET", "A", numDoc, 0);
+                doc.DocumentosDescontados.GetEdita(doc.DocumentosDescontados.NumItens).DataVenc = VencimentoDesconto;
+            }
+            host.Cct.Descontos.Actualiza(doc);
+            return doc;
         }
 
         public static object Pendente(Host host, string coluna, int numDoc)

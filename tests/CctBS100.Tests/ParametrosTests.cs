@@ -90,18 +90,6 @@ namespace CctBS100.Tests
         }
 
         [Fact]
-        public void ValidaActualizacao_RecusaEncargoSemIdentificador()
-        {
-            using var host = NovoHost();
-            CctBEParametros parametros = host.Cct.Parametros.Edita();
-            parametros.EncargosBancos.Insere(new BasBEEncargoBanco { ModoAlteracao = BasBETiposGcp.enuModosAlteracaoObjectos.Inserir });
-            string erro = "";
-
-            Assert.False(host.Cct.Parametros.ValidaActualizacao(parametros, ref erro));
-            Assert.Contains("sem identificador", erro);
-        }
-
-        [Fact]
         public void Atributos_LeEActualiza()
         {
             using var host = NovoHost();

@@ -15,8 +15,7 @@ namespace CctBS100.Tests
     {
         private static Host NovoHost()
         {
-            var host = Letras.NovoHost();
-            Letras.TipoDocumento(host, "REC", 0, "PEN", "NDR");
+            var host = Letras.NovoHost("REC", 0, "PEN", "NDR");
             host.Insere("DocumentosCCT", "Documento", "NDR", "Clientes", 1, "TipoConta", "CCC", "Estado", "PEN");
             host.Insere("SeriesCCT", "TipoDoc", "NDR", "Serie", "A", "Numerador", 0, "NumeracaoAutomatica", 1, "SeriePorDefeito", 1);
             return host;

@@ -13,12 +13,7 @@ namespace CctBS100.Tests
     /// </summary>
     public class ReformasTests
     {
-        private static Host NovoHost()
-        {
-            var host = Letras.NovoHost();
-            Letras.TipoDocumento(host, "REF", 0, "PEN");
-            return host;
-        }
+        private static Host NovoHost() => Letras.NovoHost("REF", 0, "PEN");
 
         // A renewal of customer C1 dated DataOperacao, filled from its type, entity and currency.
         private static CctBEDocumentoReforma NovaReforma(Host host)
@@ -216,13 +211,7 @@ namespace CctBS100.Tests
             Letras.TipoDocumento(host, "ACE", 5, "ACE");
             int letra = Letras.Regista(host, 100);
             Reforma(host, letra, 100);
-            var aceite = new CctBEDocumentoAceite
-            {
-                Modulo = "M", Filial = "000", Tipodoc = "ACE", Serie = "A", DataDoc = Letras.DataOperacao, TipoEntidade = "C", Entidade = "C1",
-                Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1, MoedaDaUEM = true
-            };
-            host.Cct.Aceites.AdicionaLinha(aceite, "000", "M", "LET", "A", 2, 0);
-            host.Cct.Aceites.Actualiza(aceite);
+            Letras.Aceita(host, 2);
 
             var ex = Assert.Throws<ExpectedException>(() => host.Cct.Reformas.Remove("000", "REF", "A", 1));
 

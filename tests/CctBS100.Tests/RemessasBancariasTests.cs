@@ -13,51 +13,25 @@ namespace CctBS100.Tests
     /// </summary>
     public class RemessasBancariasTests
     {
-        private static readonly DateTime DataOrig = new DateTime(2024, 3, 1);
         private static readonly DateTime DataRem = new DateTime(2024, 3, 10);
 
+        // Also account CCD, the document type REM (remittances, in the file format given) that takes pending items of CCC/PEN and
+        // CCC/REM, payment proposals (PP) and the bank account BCO1 whose last remittance is 4.
         private static Host NovoHost(string formato = "")
         {
-            var host = new Host();
-            host.Erp.Contexto.MoedaBase = "EUR";
-            host.Erp.Contexto.MoedaEuro = "EUR";
-            host.Erp.Contexto.UtilizadorActual = "ana";
-            host.Insere("ParametrosCCT", "AgrupaLiqPrjObra", 0);
-            host.Insere("Filiais", "Filial", "000", "Local", 1);
-            host.Insere("Moedas", "Moeda", "EUR", "DecArredonda", 2);
-            host.Insere("Clientes", "Cliente", "C1", "Moeda", "EUR", "TotalDeb", 0.0);
-            host.Insere("TiposConta", "Conta", "CCC", "Clientes", 1);
+            var host = Documentos.NovoHost();
             host.Insere("TiposConta", "Conta", "CCD", "Clientes", 1);
-            foreach (var estado in new[] { "PEN", "REM", "COB", "PRO", "APR" })
+            foreach (var estado in new[] { "PEN", "REM", "COB" })
             {
                 host.Insere("EstadosConta", "TipoConta", "CCC", "Estado", estado);
             }
-            host.Insere("EstadosConta", "TipoConta", "CCC", "Estado", "REJ", "RejeicaoRemessa", 1);
-            host.Insere("DocumentosCCT", "Documento", "ND", "TipoDocumento", 1, "Natureza", "D");
             host.Insere("DocumentosCCT", "Documento", "REM", "TipoDocumento", 5, "RemessaBancaria", 1, "Natureza", "D", "RespeitaNaturezaRemessa", 1, "Formato", formato);
-            host.Insere("DocumentosCCT", "Documento", "PP", "TipoDocumento", 5, "PropostaPagamento", 1, "Natureza", "D", "RespeitaNaturezaRemessa", 1, "TipoConta", "CCC", "Estado", "APR");
-            foreach (var (tipoDoc, estado) in new[] { ("REM", "PEN"), ("REM", "REM"), ("PP", "PEN") })
-            {
-                host.Insere("DocumentosCCContaEstado", "Documento", tipoDoc, "TipoConta", "CCC", "Estado", estado);
-            }
-            foreach (var tipoDoc in new[] { "REM", "PP" })
-            {
-                host.Insere("SeriesCCT", "TipoDoc", tipoDoc, "Serie", "A", "Numerador", 0, "NumeracaoAutomatica", 1, "DataInicial", new DateTime(2024, 1, 1));
-            }
+            host.Insere("DocumentosCCContaEstado", "Documento", "REM", "TipoConta", "CCC", "Estado", "PEN");
+            host.Insere("DocumentosCCContaEstado", "Documento", "REM", "TipoConta", "CCC", "Estado", "REM");
+            host.Insere("SeriesCCT", "TipoDoc", "REM", "Serie", "A", "Numerador", 0, "NumeracaoAutomatica", 1, "DataInicial", new DateTime(2024, 1, 1));
+            Documentos.TipoProposta(host);
             host.Insere("ContasBancarias", "Banco", "BCO1", "NumeradorRemessas", 4);
             return host;
-        }
-
-        // An "ND" document of customer C1 in account CCC: its history row and its pending item in state PEN.
-        private static void RegistaDocumento(Host host, int numDoc, double valor)
-        {
-            string id = "H" + numDoc;
-            host.Insere("Historico", "Id", id, "IdDoc", "D" + numDoc, "Filial", "000", "Modulo", "M", "TipoDoc", "ND", "Serie", "A", "NumDoc", numDoc.ToString(),
-                "NumDocInt", numDoc, "NumPrestacao", 1, "NumTransferencia", 0, "TipoEntidade", "C", "Entidade", "C1", "TipoConta", "CCC", "DataDoc", DataOrig,
-                "DataVenc", DataOrig.AddDays(30), "DataIntroducao", DataOrig, "Moeda", "EUR", "Cambio", 1.0, "CambioMBase", 1.0, "CambioMAlt", 1.0, "ValorTotal", valor);
-            host.Insere("Pendentes", "IdHistorico", id, "Filial", "000", "Modulo", "M", "TipoDoc", "ND", "Serie", "A", "NumDoc", numDoc.ToString(), "NumDocInt", numDoc,
-                "NumPrestacao", 1, "NumTransferencia", 0, "Estado", "PEN", "TipoEntidade", "C", "Entidade", "C1", "TipoConta", "CCC", "DataDoc", DataOrig,
-                "DataVenc", DataOrig.AddDays(30), "Moeda", "EUR", "Cambio", 1.0, "CambioMBase", 1.0, "CambioMAlt", 1.0, "ValorTotal", valor, "ValorPendente", valor);
         }
 
         private static CctBERemessaBanc NovaRemessa(string tipoDoc = "REM", string estadoDestino = "REM")
@@ -74,7 +48,7 @@ namespace CctBS100.Tests
         {
             host.Cct.RemessasBancarias.AdicionaLinha(rem, "000", "M", "ND", "A", numDoc, 1, estado, 0, valor);
             var linha = rem.Documentos.GetEdita(rem.Documentos.NumItens);
-            linha.DataVenc = DataOrig.AddDays(30);
+            linha.DataVenc = Documentos.DataOrig.AddDays(30);
             linha.Mandato = mandato;
             return linha;
         }
@@ -90,7 +64,7 @@ namespace CctBS100.Tests
         // A payment proposal of the whole pending item of document 1, its pending item moved to state PRO.
         private static CctBERemessaBanc RegistaProposta(Host host)
         {
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var rem = NovaRemessa("PP", "PRO");
             Adiciona(host, rem, 1, 100);
             host.Cct.RemessasBancarias.Actualiza(rem);
@@ -120,16 +94,11 @@ namespace CctBS100.Tests
             return Convert.ToInt32(host.Valor("SELECT NumeradorRemessas FROM ContasBancarias WHERE Banco = 'BCO1'"));
         }
 
-        private static long Conta(Host host, string sql, params object[] valores)
-        {
-            return Convert.ToInt64(host.Valor("SELECT COUNT(*) FROM " + sql, valores));
-        }
-
         [Fact]
         public void AdicionaLinha_SugereALinhaDoPendente()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var rem = NovaRemessa();
 
             Assert.Same(rem, host.Cct.RemessasBancarias.AdicionaLinha(rem, "000", "M", "ND", "A", 1, 1, "PEN", 0, 60));
@@ -145,7 +114,7 @@ namespace CctBS100.Tests
         public void AdicionaLinha_RecusaUmPendenteQueNaoExiste()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
 
             var erro = Assert.Throws<ExpectedException>(() => host.Cct.RemessasBancarias.AdicionaLinha(NovaRemessa(), "000", "M", "ND", "A", 1, 1, "REM", 0));
 
@@ -158,8 +127,8 @@ namespace CctBS100.Tests
         public void TransferenciaEstado_SoQuandoTodasAsLinhasFicamNaMesmaConta(string tipoContaDestino, bool esperado)
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
-            RegistaDocumento(host, 2, 50);
+            Documentos.Regista(host, 1, 100);
+            Documentos.Regista(host, 2, 50);
             var rem = NovaRemessa();
             rem.TipoContaDestino = tipoContaDestino;
             Adiciona(host, rem, 1, 100);
@@ -201,15 +170,15 @@ namespace CctBS100.Tests
         public void Actualiza_GravaARemessaEMoveOsPendentesParaOEstadoDeDestino()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
-            RegistaDocumento(host, 2, 50);
+            Documentos.Regista(host, 1, 100);
+            Documentos.Regista(host, 2, 50);
 
             var rem = Regista(host, (1, 100), (2, 50));
 
             Assert.Equal(("1", 5), (rem.NumDoc, rem.NumeroRemessa));
-            Assert.Equal(1L, Conta(host, "CabLiq WHERE Id = @p1 AND TipoDoc = 'REM' AND NumDoc = 1 AND NumRemessa = 5 AND TipoEntidade = 'B' AND Entidade = 'BCO1' AND TipoOperacao = 'REM'", rem.ID));
-            Assert.Equal(2L, Conta(host, "LinhasLiq WHERE IdCabLiq = @p1 AND PendenteGerado = 0 AND Estado = 'PEN'", rem.ID));
-            Assert.Equal(2L, Conta(host, "LinhasLiq WHERE IdCabLiq = @p1 AND PendenteGerado = 1 AND Estado = 'REM'", rem.ID));
+            Assert.Equal(1L, Documentos.Conta(host, "CabLiq WHERE Id = @p1 AND TipoDoc = 'REM' AND NumDoc = 1 AND NumRemessa = 5 AND TipoEntidade = 'B' AND Entidade = 'BCO1' AND TipoOperacao = 'REM'", rem.ID));
+            Assert.Equal(2L, Documentos.Conta(host, "LinhasLiq WHERE IdCabLiq = @p1 AND PendenteGerado = 0 AND Estado = 'PEN'", rem.ID));
+            Assert.Equal(2L, Documentos.Conta(host, "LinhasLiq WHERE IdCabLiq = @p1 AND PendenteGerado = 1 AND Estado = 'REM'", rem.ID));
             Assert.Null(Pendente(host, "ValorPendente", "PEN"));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "REM"));
             Assert.Equal(("BCO1", "5"), (Pendente(host, "ContaBancaria", "REM", 2), Pendente(host, "NumRemessa", "REM", 2)));
@@ -221,7 +190,7 @@ namespace CctBS100.Tests
         public void Actualiza_RemessaParcial_DeixaORestoNoEstadoDeOrigem()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
 
             Regista(host, (1, 40));
 
@@ -232,7 +201,7 @@ namespace CctBS100.Tests
         public void Actualiza_NumeraAsRemessasPelaContaBancariaSemRecuarONumerador()
         {
             using var host = NovoHost();
-            for (int numDoc = 1; numDoc <= 3; numDoc++) RegistaDocumento(host, numDoc, 10);
+            for (int numDoc = 1; numDoc <= 3; numDoc++) Documentos.Regista(host, numDoc, 10);
             CctBERemessaBanc Com(int numDoc, int numero)
             {
                 var rem = NovaRemessa();
@@ -259,7 +228,7 @@ namespace CctBS100.Tests
         public void ValidaActualizacao_RecusaUmaRemessaInvalida(string defeito, string mensagem)
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var rem = NovaRemessa();
             Adiciona(host, rem, 1, 100);
             switch (defeito)
@@ -280,9 +249,9 @@ namespace CctBS100.Tests
         public void ValidaActualizacaoEX_SEPA_RecusaMandatoInexistenteEAvisaMandatoExpirado()
         {
             using var host = NovoHost("SEPA-SDD");
-            RegistaDocumento(host, 1, 100);
-            RegistaDocumento(host, 2, 50);
-            InsereMandato(host, "FRST", 0, DataOrig);
+            Documentos.Regista(host, 1, 100);
+            Documentos.Regista(host, 2, 50);
+            InsereMandato(host, "FRST", 0, Documentos.DataOrig);
             var rem = NovaRemessa();
             Adiciona(host, rem, 1, 100, mandato: "M1");
             string erros = "", avisos = "";
@@ -300,7 +269,7 @@ namespace CctBS100.Tests
         public void Actualiza_RecusadaNaoGravaNada()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var rem = NovaRemessa();
             Adiciona(host, rem, 1, 100);
             rem.EstadoDestino = "XXX";
@@ -308,7 +277,7 @@ namespace CctBS100.Tests
             var erro = Assert.Throws<ExpectedException>(() => host.Cct.RemessasBancarias.Actualiza(rem));
 
             Assert.Contains("GCP 9961", erro.Message);
-            Assert.Equal(0L, Conta(host, "CabLiq"));
+            Assert.Equal(0L, Documentos.Conta(host, "CabLiq"));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "PEN"));
             Assert.Equal(4, NumeradorRemessas(host));
         }
@@ -317,7 +286,7 @@ namespace CctBS100.Tests
         public void Actualiza_SEPA_AvisaOExcessoSobreOValorLimiteDoMandato()
         {
             using var host = NovoHost("SEPA-SDD");
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             InsereMandato(host, "FRST", 80, new DateTime(2026, 12, 31));
             var rem = NovaRemessa();
             Adiciona(host, rem, 1, 100, mandato: "M1");
@@ -333,7 +302,7 @@ namespace CctBS100.Tests
         public void Edita_EditaID_EditaNumRemessa_Existe_CarregamARemessaGravada()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var gravada = Regista(host, (1, 100));
             var r = host.Cct.RemessasBancarias;
 
@@ -354,23 +323,23 @@ namespace CctBS100.Tests
             Assert.False(r.ExisteNumRemessa("BCO1", 6));
         }
 
+        // By ID: Remove_DeUmaRemessaSEPAGerada_RepoeOEstadoDosMandatos.
         [Theory]
         [InlineData("chave")]
-        [InlineData("id")]
         [InlineData("numero")]
         public void Remove_DesfazARemessaERepoeOsPendentes(string como)
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var rem = Regista(host, (1, 100));
             var r = host.Cct.RemessasBancarias;
 
-            bool removida = como == "chave" ? r.Remove("000", "REM", "A", 1, "") : como == "id" ? r.RemoveID(rem.ID) : r.RemoveNumRemessa("BCO1", 5);
+            bool removida = como == "chave" ? r.Remove("000", "REM", "A", 1, "") : r.RemoveNumRemessa("BCO1", 5);
 
             Assert.True(removida);
-            Assert.Equal(0L, Conta(host, "CabLiq"));
-            Assert.Equal(0L, Conta(host, "LinhasLiq"));
-            Assert.Equal(0L, Conta(host, "Historico WHERE IdDoc = @p1", rem.ID));
+            Assert.Equal(0L, Documentos.Conta(host, "CabLiq"));
+            Assert.Equal(0L, Documentos.Conta(host, "LinhasLiq"));
+            Assert.Equal(0L, Documentos.Conta(host, "Historico WHERE IdDoc = @p1", rem.ID));
             Assert.Null(Pendente(host, "ValorPendente", "REM"));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "PEN"));
         }
@@ -379,7 +348,7 @@ namespace CctBS100.Tests
         public void Remove_DeUmaRemessaSEPAGerada_RepoeOEstadoDosMandatos()
         {
             using var host = NovoHost("SEPA-SDD");
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             InsereMandato(host, "FRST", 0, new DateTime(2026, 12, 31));
             var rem = NovaRemessa();
             Adiciona(host, rem, 1, 100, mandato: "M1");
@@ -391,7 +360,7 @@ namespace CctBS100.Tests
             Assert.True(host.Cct.RemessasBancarias.RemoveID(rem.ID));
 
             Assert.Equal("FRST", host.Valor("SELECT Estado FROM Mandatos WHERE Mandato = 'M1'"));
-            Assert.Equal(0L, Conta(host, "HistoricoMandatos"));
+            Assert.Equal(0L, Documentos.Conta(host, "HistoricoMandatos"));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "PEN"));
         }
 
@@ -399,7 +368,7 @@ namespace CctBS100.Tests
         public void Remove_RecusaComUmaRemessaPosteriorDosMesmosDocumentos()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var rem = NovaRemessa();
             rem.DataUltimaActualizacao = DataRem;
             Adiciona(host, rem, 1, 100);
@@ -414,7 +383,7 @@ namespace CctBS100.Tests
             Assert.Contains("GCP 5341: REM 2 A", erro);
             var excepcao = Assert.Throws<ExpectedException>(() => host.Cct.RemessasBancarias.Remove("000", "REM", "A", 1, ""));
             Assert.Contains("GCP 5341", excepcao.Message);
-            Assert.Equal(2L, Conta(host, "CabLiq"));
+            Assert.Equal(2L, Documentos.Conta(host, "CabLiq"));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "COB"));
         }
 
@@ -437,7 +406,7 @@ namespace CctBS100.Tests
             host.Cct.RemessasBancarias.SubmeterParaAprovacao(proposta);
 
             Assert.Equal(0, proposta.NumeroRemessa);
-            Assert.Equal(1L, Conta(host, "HistoricoPropostaPagamento WHERE IdCabLiq = @p1 AND NumTranferencia = 0 AND EmAprovacao = 1 AND ContaDestino = 'CCC' AND EstadoDestino = 'APR' AND Utilizador = 'ana'", proposta.ID));
+            Assert.Equal(1L, Documentos.Conta(host, "HistoricoPropostaPagamento WHERE IdCabLiq = @p1 AND NumTranferencia = 0 AND EmAprovacao = 1 AND ContaDestino = 'CCC' AND EstadoDestino = 'APR' AND Utilizador = 'ana'", proposta.ID));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "PRO"));
         }
 
@@ -454,7 +423,7 @@ namespace CctBS100.Tests
             Assert.Contains("já foi submetida para aprovação", erro.Message);
             erro = Assert.Throws<ExpectedException>(() => host.Cct.RemessasBancarias.Actualiza(carregada));
             Assert.Contains("já foi submetida para aprovação", erro.Message);
-            Assert.Equal(1L, Conta(host, "HistoricoPropostaPagamento"));
+            Assert.Equal(1L, Documentos.Conta(host, "HistoricoPropostaPagamento"));
 
             host.Cct.HistoricoPropostaPagamento.RejeitarPropostaPagamento(proposta.ID, "PP", "Valor errado");
 
@@ -495,18 +464,18 @@ namespace CctBS100.Tests
             host.Cct.RemessasBancarias.Actualiza(carregada);
 
             string idNovo = (string)host.Valor("SELECT Id FROM HistoricoPropostaPagamento WHERE IdCabLiq = @p1", proposta.ID);
-            Assert.Equal(1L, Conta(host, "HistoricoPropostaPagamento"));
+            Assert.Equal(1L, Documentos.Conta(host, "HistoricoPropostaPagamento"));
             Assert.NotEqual(idAntigo, idNovo);
             Assert.Equal("Pagar em abril", host.Valor("SELECT Observacoes FROM HistoricoPropostaPagamentoLinhas WHERE IdHistoricoProposta = @p1", idNovo));
             Assert.Equal((30.0, 70.0), ((double)Pendente(host, "ValorPendente", "PEN"), (double)Pendente(host, "ValorPendente", "PRO")));
-            Assert.Equal(1L, Conta(host, "CabLiq WHERE Id = @p1", proposta.ID));
+            Assert.Equal(1L, Documentos.Conta(host, "CabLiq WHERE Id = @p1", proposta.ID));
         }
 
         [Fact]
         public void Atributos_LeEGravamCamposPorChaveEPorID()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var rem = Regista(host, (1, 100));
             var r = host.Cct.RemessasBancarias;
 

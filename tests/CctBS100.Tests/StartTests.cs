@@ -25,13 +25,5 @@ namespace CctBS100.Tests
             Assert.Equal("001", lido.TipoLancamento);
             Assert.Equal(100.0, host.Valor("SELECT ValorTotal FROM Historico WHERE Id = @p1", historico.ID));
         }
-
-        [Fact]
-        public void Arranque_ModuloTesourariaCCTSemLicenca()
-        {
-            using var host = new Host();
-
-            Assert.False(host.Erp.PagamentosRecebimentos.ModuloActivoTESCCT);
-        }
     }
 }

@@ -13,46 +13,24 @@ namespace CctBS100.Tests
     /// </summary>
     public class TransferenciasTests
     {
-        private static readonly DateTime DataOrig = new DateTime(2024, 3, 1);
         private static readonly DateTime DataTrf = new DateTime(2024, 3, 10);
 
+        // Also the dollar, customer C2, accounts CCD (customers) and CCF (suppliers), and the document type TRF that takes pending items of CCC/PEN.
         private static Host NovoHost()
         {
-            var host = new Host();
-            host.Erp.Contexto.MoedaBase = "EUR";
-            host.Erp.Contexto.MoedaEuro = "EUR";
-            host.Erp.Contexto.UtilizadorActual = "ana";
-            host.Insere("ParametrosCCT", "AgrupaLiqPrjObra", 0);
-            host.Insere("Filiais", "Filial", "000", "Local", 1);
-            host.Insere("Moedas", "Moeda", "EUR", "DecArredonda", 2);
+            var host = Documentos.NovoHost();
             host.Insere("Moedas", "Moeda", "USD", "DecArredonda", 2);
-            host.Insere("Clientes", "Cliente", "C1", "Moeda", "EUR", "TotalDeb", 0.0);
             host.Insere("Clientes", "Cliente", "C2", "Moeda", "EUR", "TotalDeb", 0.0);
-            host.Insere("TiposConta", "Conta", "CCC", "Clientes", 1);
             host.Insere("TiposConta", "Conta", "CCD", "Clientes", 1);
             host.Insere("TiposConta", "Conta", "CCF", "Fornecedores", 1);
             foreach (var (conta, estado) in new[] { ("CCC", "PEN"), ("CCC", "COB"), ("CCD", "PEN") })
             {
                 host.Insere("EstadosConta", "TipoConta", conta, "Estado", estado);
             }
-            host.Insere("DocumentosCCT", "Documento", "ND", "TipoDocumento", 1, "Natureza", "D");
             host.Insere("DocumentosCCT", "Documento", "TRF", "TipoDocumento", (int)CctBETipos.CctTipoDocumento.ccTipoTransf);
             host.Insere("DocumentosCCContaEstado", "Documento", "TRF", "TipoConta", "CCC", "Estado", "PEN");
             host.Insere("SeriesCCT", "TipoDoc", "TRF", "Serie", "A", "Numerador", 0, "NumeracaoAutomatica", 1, "DataInicial", new DateTime(2024, 1, 1));
             return host;
-        }
-
-        // An "ND" document of customer C1 in account CCC: its history row and its pending item in state PEN.
-        private static void RegistaDocumento(Host host, int numDoc, double valor, double retencao = 0)
-        {
-            string id = "H" + numDoc;
-            host.Insere("Historico", "Id", id, "IdDoc", "D" + numDoc, "Filial", "000", "Modulo", "M", "TipoDoc", "ND", "Serie", "A", "NumDoc", numDoc.ToString(),
-                "NumDocInt", numDoc, "NumPrestacao", 1, "NumTransferencia", 0, "TipoEntidade", "C", "Entidade", "C1", "TipoConta", "CCC", "DataDoc", DataOrig,
-                "DataVenc", DataOrig.AddDays(30), "DataIntroducao", DataOrig, "Moeda", "EUR", "Cambio", 1.0, "CambioMBase", 1.0, "CambioMAlt", 1.0, "ValorTotal", valor, "ValorRetencao", retencao);
-            host.Insere("Pendentes", "IdHistorico", id, "Filial", "000", "Modulo", "M", "TipoDoc", "ND", "Serie", "A", "NumDoc", numDoc.ToString(), "NumDocInt", numDoc,
-                "NumPrestacao", 1, "NumTransferencia", 0, "Estado", "PEN", "TipoEntidade", "C", "Entidade", "C1", "TipoConta", "CCC", "DataDoc", DataOrig,
-                "DataVenc", DataOrig.AddDays(30), "Moeda", "EUR", "Cambio", 1.0, "CambioMBase", 1.0, "CambioMAlt", 1.0, "ValorTotal", valor, "ValorPendente", valor,
-                "ValorRetencao", retencao, "ValorRetencaoPendente", retencao);
         }
 
         private static CctBEDocumentoTransf NovaTransferencia(string tipoContaDestino = "CCC", string estadoDestino = "COB")
@@ -82,16 +60,11 @@ namespace CctBS100.Tests
             return Convert.ToInt64(host.Valor("SELECT Numerador FROM SeriesCCT WHERE TipoDoc = 'TRF' AND Serie = 'A'"));
         }
 
-        private static long Conta(Host host, string sql, params object[] valores)
-        {
-            return Convert.ToInt64(host.Valor("SELECT COUNT(*) FROM " + sql, valores));
-        }
-
         [Fact]
         public void AdicionaLinha_SugereALinhaDoPendente()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
 
             var doc = host.Cct.Transferencias.AdicionaLinha(NovaTransferencia(), "000", "M", "ND", "A", 1, 1, "PEN", 0, 60);
 
@@ -106,7 +79,7 @@ namespace CctBS100.Tests
         public void AdicionaLinha_RecusaUmPendenteQueNaoExiste()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
 
             var erro = Assert.Throws<ExpectedException>(() => host.Cct.Transferencias.AdicionaLinha(NovaTransferencia(), "000", "M", "ND", "A", 1, 1, "COB", 0));
 
@@ -119,8 +92,8 @@ namespace CctBS100.Tests
         public void TransferenciaEstado_SoQuandoTodasAsLinhasMudamDeEstadoNaMesmaConta(string tipoContaDestino, bool esperado)
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
-            RegistaDocumento(host, 2, 50);
+            Documentos.Regista(host, 1, 100);
+            Documentos.Regista(host, 2, 50);
             var doc = host.Cct.Transferencias.AdicionaLinha(NovaTransferencia(tipoContaDestino, "COB"), "000", "M", "ND", "A", 1, 1, "PEN", 0, 100);
             host.Cct.Transferencias.AdicionaLinha(doc, "000", "M", "ND", "A", 2, 1, "PEN", 0, 50);
 
@@ -146,14 +119,14 @@ namespace CctBS100.Tests
         public void Actualiza_TransfereDeEstado_GravaODocumentoEMoveOPendente()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
 
             var doc = Transfere(host, 1);
 
             Assert.Equal("1", doc.NumDoc);
-            Assert.Equal(1L, Conta(host, "CabLiq WHERE TipoDoc = 'TRF' AND NumDoc = 1 AND EstadoDestino = 'COB' AND TransferenciaEstado = 1 AND Id = @p1", doc.ID));
-            Assert.Equal(1L, Conta(host, "LinhasLiq WHERE IdCabLiq = @p1 AND PendenteGerado = 0 AND Estado = 'PEN' AND ValorRec = 100", doc.ID));
-            Assert.Equal(1L, Conta(host, "LinhasLiq WHERE IdCabLiq = @p1 AND PendenteGerado = 1 AND Estado = 'COB'", doc.ID));
+            Assert.Equal(1L, Documentos.Conta(host, "CabLiq WHERE TipoDoc = 'TRF' AND NumDoc = 1 AND EstadoDestino = 'COB' AND TransferenciaEstado = 1 AND Id = @p1", doc.ID));
+            Assert.Equal(1L, Documentos.Conta(host, "LinhasLiq WHERE IdCabLiq = @p1 AND PendenteGerado = 0 AND Estado = 'PEN' AND ValorRec = 100", doc.ID));
+            Assert.Equal(1L, Documentos.Conta(host, "LinhasLiq WHERE IdCabLiq = @p1 AND PendenteGerado = 1 AND Estado = 'COB'", doc.ID));
             Assert.Null(Pendente(host, "ValorPendente", "PEN"));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "COB"));
             Assert.Equal("H1", Pendente(host, "IdHistorico", "COB"));
@@ -165,7 +138,7 @@ namespace CctBS100.Tests
         public void Actualiza_TransferenciaParcial_DeixaORestoELevaAsRetencoesTransferidas()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100, retencao: 10);
+            Documentos.Regista(host, 1, 100, retencao: 10);
             var doc = host.Cct.Transferencias.AdicionaLinha(NovaTransferencia(), "000", "M", "ND", "A", 1, 1, "PEN", 0, 40);
             var linha = doc.DocumentosTransferir.GetEdita(1);
             linha.ValorRetencao = 4;
@@ -182,7 +155,7 @@ namespace CctBS100.Tests
         {
             using var host = NovoHost();
             host.Insere("DocumentosCCContaEstado", "Documento", "TRF", "TipoConta", "CCD", "Estado", "PEN");
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
 
             Transfere(host, 1, 100, "CCD", "PEN");
 
@@ -199,7 +172,7 @@ namespace CctBS100.Tests
         public void ValidaActualizacao_RecusaLinhaSemPendenteContaOuEstadoDeDestinoInvalidos(string defeito, string mensagem)
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var doc = host.Cct.Transferencias.AdicionaLinha(NovaTransferencia(), "000", "M", "ND", "A", 1, 1, "PEN", 0, 100);
             switch (defeito)
             {
@@ -217,14 +190,14 @@ namespace CctBS100.Tests
         public void Actualiza_RecusadaNaoGravaNada()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var doc = host.Cct.Transferencias.AdicionaLinha(NovaTransferencia(), "000", "M", "ND", "A", 1, 1, "PEN", 0, 100);
             doc.EstadoDestino = "XXX";
 
             var erro = Assert.Throws<ExpectedException>(() => host.Cct.Transferencias.Actualiza(doc));
 
             Assert.Contains("GCP 9961", erro.Message);
-            Assert.Equal(0L, Conta(host, "CabLiq"));
+            Assert.Equal(0L, Documentos.Conta(host, "CabLiq"));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "PEN"));
             Assert.Equal(0L, Numerador(host));
         }
@@ -233,7 +206,7 @@ namespace CctBS100.Tests
         public void Edita_EditaID_Existe_CarregamODocumentoGravado()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var gravado = Transfere(host, 1);
 
             var doc = host.Cct.Transferencias.Edita("000", "TRF", "A", 1);
@@ -251,14 +224,14 @@ namespace CctBS100.Tests
         public void Remove_DesfazATransferenciaERepoeOPendente()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100, retencao: 10);
+            Documentos.Regista(host, 1, 100, retencao: 10);
             var doc = Transfere(host, 1);
 
             Assert.True(host.Cct.Transferencias.Remove("000", "TRF", "A", 1));
 
-            Assert.Equal(0L, Conta(host, "CabLiq"));
-            Assert.Equal(0L, Conta(host, "LinhasLiq"));
-            Assert.Equal(0L, Conta(host, "Historico WHERE IdDoc = @p1", doc.ID));
+            Assert.Equal(0L, Documentos.Conta(host, "CabLiq"));
+            Assert.Equal(0L, Documentos.Conta(host, "LinhasLiq"));
+            Assert.Equal(0L, Documentos.Conta(host, "Historico WHERE IdDoc = @p1", doc.ID));
             Assert.Null(Pendente(host, "ValorPendente", "COB"));
             Assert.Equal((100.0, 10.0, "H1"), ((double)Pendente(host, "ValorPendente", "PEN"), (double)Pendente(host, "ValorRetencao", "PEN"), Pendente(host, "IdHistorico", "PEN")));
             Assert.Equal(0L, Numerador(host));
@@ -269,21 +242,21 @@ namespace CctBS100.Tests
         {
             using var host = NovoHost();
             host.Insere("DocumentosCCContaEstado", "Documento", "TRF", "TipoConta", "CCD", "Estado", "PEN");
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             Transfere(host, 1, 100, "CCD", "PEN");
 
             Assert.True(host.Cct.Transferencias.Remove("000", "TRF", "A", 1));
 
             Assert.Equal((100.0, "CCC"), ((double)Pendente(host, "ValorPendente", "PEN"), Pendente(host, "TipoConta", "PEN")));
-            Assert.Equal(0L, Conta(host, "Pendentes WHERE NumTransferencia = 1"));
-            Assert.Equal(0L, Conta(host, "Historico WHERE NumTransferencia = 1"));
+            Assert.Equal(0L, Documentos.Conta(host, "Pendentes WHERE NumTransferencia = 1"));
+            Assert.Equal(0L, Documentos.Conta(host, "Historico WHERE NumTransferencia = 1"));
         }
 
         [Fact]
         public void Remove_RecusaSemOHistoricoDoDocumentoDeOrigem()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             Transfere(host, 1);
             host.BaseDados.ExecutaParametros("DELETE FROM Historico WHERE Id = 'H1'");
             string mensagem = "";
@@ -293,7 +266,7 @@ namespace CctBS100.Tests
 
             Assert.Contains("GCP 9867", mensagem);
             Assert.Contains("GCP 9867", erro.Message);
-            Assert.Equal(1L, Conta(host, "CabLiq"));
+            Assert.Equal(1L, Documentos.Conta(host, "CabLiq"));
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "COB"));
         }
 
@@ -302,7 +275,7 @@ namespace CctBS100.Tests
         {
             using var host = NovoHost();
             host.Insere("MotivosEstorno", "Motivo", "ERR", "Descricao", "Engano");
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             Transfere(host, 1);
 
             host.Cct.Transferencias.AnulaDocumento("000", "TRF", "A", 1, "ERR", "Pedido do cliente");
@@ -318,8 +291,8 @@ namespace CctBS100.Tests
         public void ActualizaEstadosTrf_PoeOsPendentesNoEstadoDado()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
-            RegistaDocumento(host, 2, 50);
+            Documentos.Regista(host, 1, 100);
+            Documentos.Regista(host, 2, 50);
             var registos = new PrimaveraOrderedDictionary();
             registos.Add("H1");
 
@@ -333,7 +306,7 @@ namespace CctBS100.Tests
         public void Atributos_LeEGravamCamposPorChaveEPorID()
         {
             using var host = NovoHost();
-            RegistaDocumento(host, 1, 100);
+            Documentos.Regista(host, 1, 100);
             var doc = Transfere(host, 1);
             var t = host.Cct.Transferencias;
 

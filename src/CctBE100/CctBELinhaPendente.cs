@@ -1,10 +1,9 @@
 namespace CctBE100
 {
-    // A line of a pending item (table LinhasPendentes).
+    // A line of a pending item (table LinhasPendentes). The program only moves these lines as a
+    // collection (CctBEPendente.Linhas) and reads none of their values, so the item has no members.
     public class CctBELinhaPendente
     {
-        public string ID { get; set; } = "";
-        public string IDHistorico { get; set; } = "";
     }
 
     public class CctBELinhasPendente : StdBE100.StdBEColeccao<CctBELinhaPendente> { }

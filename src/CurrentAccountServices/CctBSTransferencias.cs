@@ -10,7 +10,7 @@ namespace CctBS100
     public partial class CctBSTransferencias : CctBSBaseService, ICctBSTransferencias
     {
         /// <summary>
-        /// Kinds of transfer start at 1; zero is the value of no kind.
+        /// Values start at 1, so a zero or default value matches no kind of transfer.
         /// </summary>
         internal enum TipoTransferencia
         {

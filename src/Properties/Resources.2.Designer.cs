@@ -1,5 +1,12 @@
 namespace CctBS100.Properties {
-    public partial class Resources {
+    /// <summary>
+    ///   Uma classe de recurso fortemente tipada para pesquisar cadeias de caracteres localizadas etc.
+    /// </summary>
+    // Esta classe foi gerada automaticamente pela classe StronglyTypedResourceBuilder
+    // através de uma ferramenta como ResGen ou Visual Studio.
+    // Para adicionar ou remover um associado, edite o arquivo .ResX e execute ResGen novamente
+    // com a opção /str, ou recrie o projeto do VS.
+    partial class Resources {
         
         internal static string RES_AnulacaoDocCV {
             get {

@@ -35,7 +35,7 @@ namespace ICctDS100
         protected static Dictionary<string, string> Pares(string pares)
         {
             var d = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (string[] p in (pares ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
+            foreach (string[] p in pares.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
             {
                 d[p[0].Trim()] = p[p.Length - 1].Trim();
             }
@@ -47,7 +47,7 @@ namespace ICctDS100
         protected readonly string[] Chaves;
         protected Linhas[] DefLinhas = new Linhas[0];
         protected Dictionary<string, string> AliasCab = Pares("");
-        private readonly Dictionary<string, Dictionary<string, string>> m_colunas = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, HashSet<string>> m_colunas = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
 
         protected CctDSBase(ErpDS100.ErpDSO dso, string tabela, string chaves)
         {
@@ -63,10 +63,10 @@ namespace ICctDS100
             return string.IsNullOrEmpty(colunas) ? new string[0] : colunas.Split(',').Select(c => c.Trim()).ToArray();
         }
 
-        // Column name -> declared type of a table (empty when the table does not exist).
-        protected Dictionary<string, string> Colunas(string tabela)
+        // The column names of a table.
+        protected HashSet<string> Colunas(string tabela)
         {
-            Dictionary<string, string> cols;
+            HashSet<string> cols;
             if (!m_colunas.TryGetValue(tabela, out cols))
             {
                 cols = BD.Colunas(tabela);
@@ -93,19 +93,10 @@ namespace ICctDS100
             return valores.Select(ValorParametro).ToArray();
         }
 
-        // Raw SQLite value -> the .NET type the column's declared type (one of the schema's) stands for.
-        protected static object ValorBD(object valor, string tipo)
+        // A value read (already typed by its column), null for NULL.
+        private static object ValorBD(object valor)
         {
-            if (valor == null || valor is DBNull) return null;
-            switch (tipo)
-            {
-                case "BIT": return Converte(valor, typeof(bool));
-                case "DATETIME": return Converte(valor, typeof(DateTime));
-                case "INTEGER": return Converte(valor, typeof(int));
-                case "FLOAT": return Converte(valor, typeof(double));
-                case "TEXT": return Convert.ToString(valor, CultureInfo.InvariantCulture);
-                default: return valor;
-            }
+            return valor is DBNull ? null : valor;
         }
 
         protected static object Converte(object valor, Type tipo)
@@ -120,19 +111,6 @@ namespace ICctDS100
             tipo = baseTipo ?? tipo;
             if (tipo.IsInstanceOfType(valor)) return valor;
             if (tipo == typeof(string)) return Convert.ToString(valor, CultureInfo.InvariantCulture);
-            if (tipo == typeof(bool))
-            {
-                string s = Convert.ToString(valor, CultureInfo.InvariantCulture);
-                bool b;
-                if (bool.TryParse(s, out b)) return b;
-                double d;
-                return double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out d) && d != 0;
-            }
-            if (tipo == typeof(DateTime))
-            {
-                if (valor is string) return DateTime.Parse((string)valor, CultureInfo.InvariantCulture);
-                return DateTime.FromOADate(Convert.ToDouble(valor, CultureInfo.InvariantCulture));
-            }
             if (tipo.IsEnum) return Enum.ToObject(tipo, Convert.ToInt32(valor, CultureInfo.InvariantCulture));
             if (valor is string && string.IsNullOrEmpty((string)valor) && tipo.IsValueType) return Activator.CreateInstance(tipo);
             return Convert.ChangeType(valor, tipo, CultureInfo.InvariantCulture);
@@ -184,28 +162,22 @@ namespace ICctDS100
         protected object ValorReg(string tabela, string[] colunas, object[] valores, string atributo)
         {
             DataTable dt = Consulta("SELECT [" + atributo + "] FROM [" + tabela + "]" + Where(colunas, 1) + " LIMIT 1", valores);
-            if (dt.Rows.Count == 0) return null;
-            string tipo;
-            Colunas(tabela).TryGetValue(atributo, out tipo);
-            return ValorBD(dt.Rows[0][0], tipo);
+            return dt.Rows.Count == 0 ? null : ValorBD(dt.Rows[0][0]);
         }
 
         protected StdBECampos ValoresReg(string tabela, string[] colunas, object[] valores, string[] atributos)
         {
             DataTable dt = Consulta("SELECT " + string.Join(", ", atributos.Select(a => "[" + a + "]")) + " FROM [" + tabela + "]" + Where(colunas, 1) + " LIMIT 1", valores);
             if (dt.Rows.Count == 0) return null;
-            return Campos(tabela, dt.Rows[0], atributos);
+            return Campos(dt.Rows[0], atributos);
         }
 
-        protected StdBECampos Campos(string tabela, DataRow linha, IEnumerable<string> atributos)
+        private static StdBECampos Campos(DataRow linha, IEnumerable<string> atributos)
         {
-            var cols = Colunas(tabela);
             var campos = new StdBECampos();
             foreach (string a in atributos)
             {
-                string tipo;
-                cols.TryGetValue(a, out tipo);
-                campos.Insere(new StdBECampo { Nome = a, Valor = ValorBD(linha[a], tipo) });
+                campos.Insere(new StdBECampo { Nome = a, Valor = ValorBD(linha[a]) });
             }
             return campos;
         }
@@ -217,7 +189,6 @@ namespace ICctDS100
 
         protected void GravaValores(string tabela, string[] colunas, object[] valores, StdBECampos campos)
         {
-            if (campos == null || campos.NumItens == 0) return;
             var lista = campos.Cast<StdBECampo>().ToList();
             string set = string.Join(", ", lista.Select((c, i) => "[" + c.Nome + "] = @p" + (i + 1)));
             Executa("UPDATE [" + tabela + "] SET " + set + Where(colunas, lista.Count + 1), lista.Select(c => c.Valor).Concat(valores).ToArray());
@@ -226,7 +197,7 @@ namespace ICctDS100
         protected StdBEDefCamposUtil DefCamposUtil(string tabela)
         {
             var def = new StdBEDefCamposUtil();
-            foreach (string c in Colunas(tabela).Keys.Where(c => c.StartsWith("CDU_", StringComparison.OrdinalIgnoreCase)))
+            foreach (string c in Colunas(tabela).Where(c => c.StartsWith("CDU_", StringComparison.OrdinalIgnoreCase)))
             {
                 def.Insere(new StdBEDefCampoUtil { Nome = c });
             }
@@ -237,7 +208,7 @@ namespace ICctDS100
         protected StdBECampos CamposUtil(string tabela)
         {
             var campos = new StdBECampos();
-            foreach (string c in Colunas(tabela).Keys.Where(c => c.StartsWith("CDU_", StringComparison.OrdinalIgnoreCase)))
+            foreach (string c in Colunas(tabela).Where(c => c.StartsWith("CDU_", StringComparison.OrdinalIgnoreCase)))
             {
                 campos.Insere(new StdBECampo { Nome = c });
             }
@@ -267,43 +238,38 @@ namespace ICctDS100
         }
 
         // Fills an entity's simple properties and user fields from a row (aliased properties from their column).
-        protected void Preenche(object entidade, string tabela, DataRow linha, IDictionary<string, string> alias = null)
+        protected static void Preenche(object entidade, DataRow linha, IDictionary<string, string> alias = null)
         {
-            var cols = Colunas(tabela);
             foreach (PropertyInfo p in Propriedades(entidade.GetType()).Where(p => p.CanWrite))
             {
                 if (Simples(p.PropertyType) && linha.Table.Columns.Contains(p.Name))
                 {
-                    string tipo;
-                    cols.TryGetValue(p.Name, out tipo);
-                    p.SetValue(entidade, Converte(ValorBD(linha[p.Name], tipo), p.PropertyType));
+                    p.SetValue(entidade, Converte(linha[p.Name], p.PropertyType));
                 }
             }
             foreach (var a in (alias ?? new Dictionary<string, string>()).Where(a => linha.Table.Columns.Contains(a.Key)))
             {
                 PropertyInfo p = Propriedade(entidade, a.Value);
-                string tipo;
-                cols.TryGetValue(a.Key, out tipo);
-                if (p != null && p.CanWrite) p.SetValue(entidade, Converte(ValorBD(linha[a.Key], tipo), p.PropertyType));
+                if (p != null && p.CanWrite) p.SetValue(entidade, Converte(linha[a.Key], p.PropertyType));
             }
             PropertyInfo pcu = Propriedade(entidade, "CamposUtil");
-            if (pcu != null && pcu.PropertyType == typeof(StdBECampos) && pcu.CanWrite)
+            if (pcu != null)
             {
                 var nomes = linha.Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(c => c.StartsWith("CDU_", StringComparison.OrdinalIgnoreCase));
-                pcu.SetValue(entidade, Campos(tabela, linha, nomes));
+                pcu.SetValue(entidade, Campos(linha, nomes));
             }
         }
 
         protected T Carrega<T>(string tabela, DataRow linha, Linhas[] defs = null) where T : new()
         {
             T entidade = new T();
-            Preenche(entidade, tabela, linha, tabela == Tabela ? AliasCab : null);
+            Preenche(entidade, linha, tabela == Tabela ? AliasCab : null);
             foreach (Linhas def in defs ?? new Linhas[0])
             {
                 CarregaLinhas(entidade, def);
             }
             PropertyInfo pe = Propriedade(entidade, "EmModoEdicao");
-            if (pe != null && pe.CanWrite && pe.PropertyType == typeof(bool)) pe.SetValue(entidade, true);
+            if (pe != null) pe.SetValue(entidade, true);
             return entidade;
         }
 
@@ -319,25 +285,12 @@ namespace ICctDS100
             return dt.Rows.Cast<DataRow>().Select(r => Carrega<T>(tabela, r)).ToList();
         }
 
+        // The item type of a line collection (an StdBEColeccao<T>).
         private static Type TipoItem(Type colecao)
         {
-            for (Type t = colecao; t != null; t = t.BaseType)
-            {
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(StdBEColeccao<>)) return t.GetGenericArguments()[0];
-            }
-            return null;
-        }
-
-        private object ColeccaoDe(object entidade, string propriedade)
-        {
-            PropertyInfo p = Propriedade(entidade, propriedade);
-            object col = p.GetValue(entidade);
-            if (col == null)
-            {
-                col = Activator.CreateInstance(p.PropertyType);
-                p.SetValue(entidade, col);
-            }
-            return col;
+            Type t = colecao;
+            while (!(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(StdBEColeccao<>))) t = t.BaseType;
+            return t.GetGenericArguments()[0];
         }
 
         // Link values of a line: the header's properties, or the values already written to the header's row.
@@ -348,15 +301,15 @@ namespace ICctDS100
 
         private void CarregaLinhas(object cab, Linhas def)
         {
-            object col = ColeccaoDe(cab, def.Propriedade);
+            object col = LePropriedade(cab, def.Propriedade);
             Type tipo = TipoItem(col.GetType());
             MethodInfo insere = col.GetType().GetMethod("Insere");
             foreach (DataRow r in Registos(def.Tabela, def.Colunas, ValoresLigacao(cab, def)).Rows)
             {
                 object item = Activator.CreateInstance(tipo);
-                Preenche(item, def.Tabela, r, def.Alias);
+                Preenche(item, r, def.Alias);
                 PropertyInfo pe = Propriedade(item, "EmModoEdicao");
-                if (pe != null && pe.CanWrite && pe.PropertyType == typeof(bool)) pe.SetValue(item, true);
+                if (pe != null) pe.SetValue(item, true);
                 foreach (Linhas sub in def.Sub) CarregaLinhas(item, sub);
                 insere.Invoke(col, new[] { item });
             }
@@ -385,22 +338,22 @@ namespace ICctDS100
         {
             var cols = Colunas(tabela);
             var valores = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            foreach (PropertyInfo p in Propriedades(o.GetType()).Where(p => p.CanRead && Simples(p.PropertyType) && cols.ContainsKey(p.Name)))
+            foreach (PropertyInfo p in Propriedades(o.GetType()).Where(p => p.CanRead && Simples(p.PropertyType) && cols.Contains(p.Name)))
             {
                 valores[p.Name] = p.GetValue(o);
             }
             var cu = LePropriedade(o, "CamposUtil") as StdBECampos;
             if (cu != null)
             {
-                foreach (StdBECampo c in cu.Cast<StdBECampo>().Where(c => cols.ContainsKey(c.Nome))) valores[c.Nome] = c.Valor;
+                foreach (StdBECampo c in cu.Cast<StdBECampo>().Where(c => cols.Contains(c.Nome))) valores[c.Nome] = c.Valor;
             }
-            foreach (var a in (alias ?? new Dictionary<string, string>()).Where(a => cols.ContainsKey(a.Key)))
+            foreach (var a in (alias ?? new Dictionary<string, string>()).Where(a => cols.Contains(a.Key)))
             {
                 valores[a.Key] = LePropriedade(o, a.Value);
             }
             if (extra != null)
             {
-                foreach (var e in extra.Where(e => cols.ContainsKey(e.Key))) valores[e.Key] = e.Value;
+                foreach (var e in extra.Where(e => cols.Contains(e.Key))) valores[e.Key] = e.Value;
             }
             return valores;
         }
@@ -409,8 +362,7 @@ namespace ICctDS100
         {
             object[] ligacao = ValoresLigacao(cab, def, linhaCab);
             ApagaLinhas(ligacao, def);
-            var col = LePropriedade(cab, def.Propriedade) as System.Collections.IEnumerable;
-            if (col == null) return;
+            var col = (System.Collections.IEnumerable)LePropriedade(cab, def.Propriedade);
             var extra = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i < def.Colunas.Length; i++) extra[def.Colunas[i]] = ligacao[i];
             foreach (object item in col)

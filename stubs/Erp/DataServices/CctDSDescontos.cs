@@ -2,13 +2,11 @@
 namespace ICctDS100
 {
     using CctBE100;
-    using StdBE100;
 
     public class CctDSDescontos : CctDSDocLiq
     {
         public CctDSDescontos(ErpDS100.ErpDSO dso) : base(dso, "DES", "DocumentosDescontados", "IdCabLiq=IDCabDesc, NumDocOrigInt=NumDocOrig, NumPrestacao=NumPrestacaoOrig") { }
 
-        public bool Existe(string Filial, string TipoDoc, string Serie, int Numdoc) { return Existe_(Filial, TipoDoc, Serie, Numdoc); }
         // The document with its own lines (the lines of the pending items it generated are not the document's).
         public CctBEDocumentoDesconto Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
         {
@@ -16,17 +14,10 @@ namespace ICctDS100
             if (doc != null) TiraLinhasGeradas(doc.DocumentosDescontados, x => x.PendenteGerado);
             return doc;
         }
-        public object DaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
-        public object DaValorAtributoLock(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
-        public StdBECampos DaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public StdBECampos DaValorAtributosLock(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public void ActualizaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo, object Valor) { GravaValor_(Atributo, Valor, Filial, TipoDoc, Serie, Numdoc); }
-        public void ActualizaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, StdBECampos Atributos) { GravaValores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public StdBEDefCamposUtil DaDefCamposUtil() { return DefCamposUtil(Tabela); }
 
         public void GravaCabDesconto(CctBEDocumentoDesconto DocDesconto) { GravaCab(DocDesconto); }
         public void GravaLinhaDesconto(CctBEDocumentoDesconto clsDocDesconto, int Indice, bool Origem) { GravaLinha(clsDocDesconto, clsDocDesconto.DocumentosDescontados.GetEdita(Indice), Indice, Origem); }
-        public void RemoveCabDesconto(string Filial, string TipoDoc, string Serie, int NumDoc) { RemoveCab(Filial, TipoDoc, Serie, NumDoc); }
+        public void RemoveCabDesconto(string Filial, string TipoDoc, string Serie, int NumDoc) { Remove(Filial, TipoDoc, Serie, NumDoc); }
         public void RemoveLinhaDesconto(string Filial, string TipoDoc, string Serie, int NumDoc, string TipoDocOrig, int NumDocOrig, string TipoEntidade, string Entidade) { RemoveLinhas(Filial, TipoDoc, Serie, NumDoc, TipoDocOrig, NumDocOrig, TipoEntidade, Entidade); }
         public void RemoveHistorico(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, int NumPrestacao, string TipoEntidade) { RemoveHistoricoDoc(Filial, Modulo, TipoDoc, Serie, NumDoc, NumPrestacao, TipoEntidade); }
         public void ActualizaTituloDescontado(CctBETitulo clsTitulo, CctBEHistorico clsHistorico) { GravaTituloHistorico(clsTitulo, clsHistorico); }

@@ -6,10 +6,8 @@ namespace ICctDS100
     using CctBE100;
     using StdBE100;
 
-    public abstract class CctDSDocLiq : CctDSBase
+    public abstract class CctDSDocLiq : CctDSBaseID
     {
-        protected static readonly string[] ChaveID = { "Id" };
-
         // operacao: kind of document written to CabLiq.TipoOperacao; linhas: the entity's line collection; alias: "Column=LineProperty" pairs.
         private readonly string m_operacao;
 
@@ -22,6 +20,27 @@ namespace ICctDS100
 
         protected T EditaDoc<T>(string Filial, string TipoDoc, string Serie, object NumDoc) where T : new() { return LeReg<T>(Tabela, Chaves, Filial, TipoDoc, Serie, NumDoc); }
         protected T EditaDocID<T>(string Id) where T : new() { return LeReg<T>(Tabela, ChaveID, Id); }
+
+        public bool Existe(string Filial, string TipoDoc, string Serie, int Numdoc) { return Existe_(Filial, TipoDoc, Serie, Numdoc); }
+        public void Remove(string Filial, string TipoDoc, string Serie, int Numdoc) { RemoveReg(Tabela, Chaves, Filial, TipoDoc, Serie, Numdoc); }
+        public StdBEDefCamposUtil DaDefCamposUtil() { return DefCamposUtil(Tabela); }
+        public StdBEDefCamposUtil DaDefCamposUtilLinhas() { return DefCamposUtil("LinhasLiq"); }
+
+        // Single fields by the document's key in the order Aceites, RemessasBancarias and Transferencias are called with.
+        public object DaValorAtributo(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
+        public object DaValorAtributoLock(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
+        public StdBECampos DaValorAtributos(string Filial, string TipoDoc, string Serie, int Numdoc, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
+        public StdBECampos DaValorAtributosLock(string Filial, string TipoDoc, string Serie, int Numdoc, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
+        public void ActualizaValorAtributo(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo, object Valor) { GravaValor_(Atributo, Valor, Filial, TipoDoc, Serie, Numdoc); }
+        public void ActualizaValorAtributos(string Filial, string TipoDoc, string Serie, int Numdoc, StdBECampos Atributos) { GravaValores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
+
+        // The same in the order Descontos, Recambios, Reformas and Liquidacoes are called with.
+        public object DaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
+        public object DaValorAtributoLock(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
+        public StdBECampos DaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
+        public StdBECampos DaValorAtributosLock(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
+        public void ActualizaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo, object Valor) { GravaValor_(Atributo, Valor, Filial, TipoDoc, Serie, Numdoc); }
+        public void ActualizaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, StdBECampos Atributos) { GravaValores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
 
         // Takes out of a document's lines those of the pending items it generated (they are not the document's); answers them, last first.
         protected static List<TL> TiraLinhasGeradas<TL>(StdBEColeccao<TL> linhas, Func<TL, bool> pendenteGerado)
@@ -103,8 +122,6 @@ namespace ICctDS100
             if (data != null) extra["DataDoc"] = data;
             GravaEntidade(linha, "LinhasLiq", ChaveID, null, extra, DefLinhas[0].Alias);
         }
-
-        protected void RemoveCab(string Filial, string TipoDoc, string Serie, object NumDoc) { RemoveReg(Tabela, Chaves, Filial, TipoDoc, Serie, NumDoc); }
 
         // Removes the document's lines of one origin document and entity.
         protected void RemoveLinhas(string Filial, string TipoDoc, string Serie, object NumDoc, string TipoDocOrig, object NumDocOrig, string TipoEntidade, string Entidade)

@@ -8,11 +8,10 @@ namespace ICctDS100
     using CctBE100;
     using StdBE100;
 
-    public class CctDSHistorico : CctDSBase
+    public class CctDSHistorico : CctDSBaseID
     {
         // Key columns in the order the value calls take them (Edita, Existe and Remove take Chaves).
         private static readonly string[] ChavesValor = Lista("TipoDoc, Modulo, Serie, Filial, NumDocInt, NumTransferencia, NumPrestacao");
-        private static readonly string[] ChaveID = { "Id" };
         private static readonly string[] ChavesIDDoc = { "IdDoc", "NumPrestacao" };
 
         public CctDSHistorico(ErpDS100.ErpDSO dso) : base(dso, "Historico", "Filial, Modulo, TipoDoc, Serie, NumDocInt, NumPrestacao, NumTransferencia") { }
@@ -32,13 +31,6 @@ namespace ICctDS100
         public StdBECampos DaValorAtributosLock(string TipoDoc, string Modulo, string Serie, string Filial, int NumDocInt, int NumTransferencia, int NumPrestacao, params string[] Atributos) { return DaValorAtributos(TipoDoc, Modulo, Serie, Filial, NumDocInt, NumTransferencia, NumPrestacao, Atributos); }
         public void ActualizaValorAtributo(string TipoDoc, string Modulo, string Serie, string Filial, int NumDocInt, int NumTransferencia, int NumPrestacao, string Atributo, object Valor) { GravaValor(Tabela, ChavesValor, new object[] { TipoDoc, Modulo, Serie, Filial, NumDocInt, NumTransferencia, NumPrestacao }, Atributo, Valor); }
         public void ActualizaValorAtributos(string TipoDoc, string Modulo, string Serie, string Filial, int NumDocInt, int NumTransferencia, int NumPrestacao, StdBECampos Atributos) { GravaValores(Tabela, ChavesValor, new object[] { TipoDoc, Modulo, Serie, Filial, NumDocInt, NumTransferencia, NumPrestacao }, Atributos); }
-
-        public object DaValorAtributoID(string Id, string Atributo) { return ValorReg(Tabela, ChaveID, new object[] { Id }, Atributo); }
-        public object DaValorAtributoIDLock(string Id, string Atributo) { return DaValorAtributoID(Id, Atributo); }
-        public StdBECampos DaValorAtributosID(string Id, params string[] Atributos) { return ValoresReg(Tabela, ChaveID, new object[] { Id }, Atributos); }
-        public StdBECampos DaValorAtributosIDLock(string Id, params string[] Atributos) { return DaValorAtributosID(Id, Atributos); }
-        public void ActualizaValorAtributoID(string Id, string Atributo, object Valor) { GravaValor(Tabela, ChaveID, new object[] { Id }, Atributo, Valor); }
-        public void ActualizaValorAtributosID(string Id, StdBECampos Atributos) { GravaValores(Tabela, ChaveID, new object[] { Id }, Atributos); }
 
         public object DaValorAtributoIDDoc(string IdDoc, int NumPrestacao, string Atributo) { return ValorReg(Tabela, ChavesIDDoc, new object[] { IdDoc, NumPrestacao }, Atributo); }
         public object DaValorAtributoIDDocLock(string IdDoc, int NumPrestacao, string Atributo) { return DaValorAtributoIDDoc(IdDoc, NumPrestacao, Atributo); }
@@ -110,7 +102,7 @@ namespace ICctDS100
             foreach (DataColumn c in dt.Columns) texto.Columns.Add(c.ColumnName, typeof(string));
             foreach (DataRow r in dt.Rows)
             {
-                texto.Rows.Add(dt.Columns.Cast<DataColumn>().Select(c => (object)Convert.ToString(ValorBD(r[c], Colunas(Tabela).TryGetValue(c.ColumnName, out string tipo) ? tipo : null), CultureInfo.CurrentCulture)).ToArray());
+                texto.Rows.Add(dt.Columns.Cast<DataColumn>().Select(c => (object)Convert.ToString(r[c], CultureInfo.CurrentCulture)).ToArray());
             }
             return Lista(texto);
         }

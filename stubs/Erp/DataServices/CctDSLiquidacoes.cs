@@ -8,8 +8,6 @@ namespace ICctDS100
     {
         public CctDSLiquidacoes(ErpDS100.ErpDSO dso) : base(dso, "LIQ", "LinhasLiquidacao", "") { }
 
-        public object DaValorAtributo(string TipoDoc, int NumDoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, NumDoc); }
-
         // A document (cancelled ones too: a cancellation checks its own lines) settles the origin document instalment transfer.
         public bool ExisteLiquidacao(string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, int NumTransferencia, int NumPrestacao)
         {

@@ -5,9 +5,8 @@ namespace ICctDS100
     using CctBE100;
     using StdBE100;
 
-    public class CctDSPlanosPagamentos : CctDSBase
+    public class CctDSPlanosPagamentos : CctDSBaseID
     {
-        private static readonly string[] ChaveID = { "Id" };
         private static readonly string[] ChavesLinha = { "IdPlano", "NumPagamento" };
         private static readonly string[] ChavesPendente = Lista("IdPlano, NumPagamento, IdDocumento, NumPrestacao, NumTransferencia");
         private static readonly string[] ChavesDoc = Lista("IdPlano, IdDocumento, NumPrestacao, NumTransferencia");
@@ -35,12 +34,7 @@ namespace ICctDS100
         public object DaValorAtributoLock(int NumPlano, string Atributo) { return Valor_(Atributo, NumPlano); }
         public StdBECampos DaValorAtributos(int NumPlano, params string[] Atributos) { return Valores_(Atributos, NumPlano); }
         public StdBECampos DaValorAtributosLock(int NumPlano, params string[] Atributos) { return Valores_(Atributos, NumPlano); }
-        public object DaValorAtributoID(string IdPlano, string Atributo) { return ValorReg(Tabela, ChaveID, new object[] { IdPlano }, Atributo); }
-        public object DaValorAtributoIDLock(string IdPlano, string Atributo) { return DaValorAtributoID(IdPlano, Atributo); }
-        public StdBECampos DaValorAtributosID(string IdPlano, params string[] Atributos) { return ValoresReg(Tabela, ChaveID, new object[] { IdPlano }, Atributos); }
-        public StdBECampos DaValorAtributosIDLock(string IdPlano, params string[] Atributos) { return DaValorAtributosID(IdPlano, Atributos); }
         public void ActualizaValorAtributo(int NumPlano, string Atributo, object Valor) { GravaValor_(Atributo, Valor, NumPlano); }
-        public void ActualizaValorAtributoID(string IdPlano, string Atributo, object Valor) { GravaValor(Tabela, ChaveID, new object[] { IdPlano }, Atributo, Valor); }
         public void ActualizaValorAtributos(object Plano, StdBECampos Atributos) { GravaValores(Tabela, ChavePlano(Plano), new[] { Plano }, Atributos); }
 
         public void ActualizaValorAtributoIDDoc(string IdPlano, string IDDocumento, int NumPrestacao, int NumTransferencia, string Atributo, object Valor) { GravaValor("DocsPlanosPagamentos", ChavesDoc, new object[] { IdPlano, IDDocumento, NumPrestacao, NumTransferencia }, Atributo, Valor); }

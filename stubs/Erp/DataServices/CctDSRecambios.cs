@@ -2,13 +2,11 @@
 namespace ICctDS100
 {
     using CctBE100;
-    using StdBE100;
 
     public class CctDSRecambios : CctDSDocLiq
     {
         public CctDSRecambios(ErpDS100.ErpDSO dso) : base(dso, "REC", "LinhasRecambio", "IdCabLiq=IDCabRec") { }
 
-        public bool Existe(string Filial, string TipoDoc, string Serie, int Numdoc) { return Existe_(Filial, TipoDoc, Serie, Numdoc); }
         // The document with the lines it settles; the lines of the pending items it generated give PendentesGerar (those still there).
         public CctBEDocumentoRecambio Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
         {
@@ -23,14 +21,6 @@ namespace ICctDS100
         }
         public void Actualiza(CctBEDocumentoRecambio ClsDocRec) { GravaCab(ClsDocRec); }
         public void ActualizaLinhaRecambio(CctBELinhaRecambio LinhaRec, string Filial, string TipoDoc, string Serie, int NumDoc) { GravaLinhaDoc(LinhaRec, LinhaRec.IDCabRec, Filial, TipoDoc, Serie, NumDoc); }
-        public void Remove(string Filial, string TipoDoc, string Serie, int Numdoc) { RemoveCab(Filial, TipoDoc, Serie, Numdoc); }
-        public object DaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
-        public object DaValorAtributoLock(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
-        public StdBECampos DaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public StdBECampos DaValorAtributosLock(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public void ActualizaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo, object Valor) { GravaValor_(Atributo, Valor, Filial, TipoDoc, Serie, Numdoc); }
-        public void ActualizaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, StdBECampos Atributos) { GravaValores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public StdBEDefCamposUtil DaDefCamposUtil() { return DefCamposUtil(Tabela); }
 
         public bool ExisteRecambio(string Filial, string Modulo, string TipoDoc, string Serie, int Numdoc, string TipoEntidade) { return ExisteLinhaOrigem(false, Filial, Modulo, TipoDoc, Serie, Numdoc, TipoEntidade, 0); }
         public bool ExisteRecambio(string Filial, string Modulo, string TipoDoc, string Serie, int Numdoc, string TipoEntidade, int NumPrestacao) { return ExisteLinhaOrigem(false, Filial, Modulo, TipoDoc, Serie, Numdoc, TipoEntidade, NumPrestacao); }

@@ -4,31 +4,15 @@ namespace ICctDS100
     using System;
     using System.Data;
     using CctBE100;
-    using StdBE100;
 
     public class CctDSRemessasBancarias : CctDSDocLiq
     {
         public CctDSRemessasBancarias(ErpDS100.ErpDSO dso)
             : base(dso, "REM", "Documentos", "FilialOrig=Filial, ModuloOrig=Modulo, TipoDocOrig=Tipodoc, SerieOrig=Serie, NumDocOrig=NumDoc, NumDocOrigInt=NumDocInt, DataDocOrig=DataDoc", "NumRemessa=NumeroRemessa") { }
 
-        public bool Existe(string Filial, string TipoDoc, string Serie, int Numdoc) { return Existe_(Filial, TipoDoc, Serie, Numdoc); }
         public bool ExisteID(string Id) { return ExisteReg(Tabela, ChaveID, Id); }
         public CctBERemessaBanc Edita(string Filial, string TipoDoc, string Serie, int Numdoc) { return EditaDoc<CctBERemessaBanc>(Filial, TipoDoc, Serie, Numdoc); }
         public CctBERemessaBanc EditaID(string Id) { return EditaDocID<CctBERemessaBanc>(Id); }
-        public object DaValorAtributo(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
-        public object DaValorAtributoLock(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
-        public StdBECampos DaValorAtributos(string Filial, string TipoDoc, string Serie, int Numdoc, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public StdBECampos DaValorAtributosLock(string Filial, string TipoDoc, string Serie, int Numdoc, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public void ActualizaValorAtributo(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo, object Valor) { GravaValor_(Atributo, Valor, Filial, TipoDoc, Serie, Numdoc); }
-        public void ActualizaValorAtributos(string Filial, string TipoDoc, string Serie, int Numdoc, StdBECampos Atributos) { GravaValores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public object DaValorAtributoID(string Id, string Atributo) { return ValorReg(Tabela, ChaveID, new object[] { Id }, Atributo); }
-        public object DaValorAtributoIDLock(string Id, string Atributo) { return DaValorAtributoID(Id, Atributo); }
-        public StdBECampos DaValorAtributosID(string Id, params string[] Atributos) { return ValoresReg(Tabela, ChaveID, new object[] { Id }, Atributos); }
-        public StdBECampos DaValorAtributosIDLock(string Id, params string[] Atributos) { return DaValorAtributosID(Id, Atributos); }
-        public void ActualizaValorAtributoID(string Id, string Atributo, object Valor) { GravaValor(Tabela, ChaveID, new object[] { Id }, Atributo, Valor); }
-        public void ActualizaValorAtributosID(string Id, StdBECampos Atributos) { GravaValores(Tabela, ChaveID, new object[] { Id }, Atributos); }
-        public StdBEDefCamposUtil DaDefCamposUtil() { return DefCamposUtil(Tabela); }
-        public StdBEDefCamposUtil DaDefCamposUtilLinhas() { return DefCamposUtil("LinhasLiq"); }
 
         public void ActualizaCabLiq(CctBERemessaBanc objRemessaBanc) { GravaCab(objRemessaBanc); }
         public void ActualizaLinhaLiq(CctBERemessaBanc objRemessaBanc, int NumLinha, bool Origem) { GravaLinha(objRemessaBanc, objRemessaBanc.Documentos.GetEdita(NumLinha), NumLinha, Origem); }

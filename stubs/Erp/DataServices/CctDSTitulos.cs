@@ -25,7 +25,7 @@ namespace ICctDS100
             string id = Convert.ToString(dt.Rows[0]["IdHistorico"]);
             DataTable hist = Registos("Historico", new[] { "Id" }, new object[] { id });
             var titulo = hist.Rows.Count > 0 ? Carrega<CctBETitulo>("Historico", hist.Rows[0]) : new CctBETitulo();
-            Preenche(titulo, Tabela, dt.Rows[0]);
+            Preenche(titulo, dt.Rows[0]);
             titulo.ID = id;
             titulo.EmModoEdicao = true;
             return titulo;

@@ -13,28 +13,15 @@ namespace ICctDS100
         public CctDSTransferencias(ErpDS100.ErpDSO dso)
             : base(dso, "TRF", "DocumentosTransferir", "IdCabLiq=IDDocTransf, NumPrestacao=NumPrestacaoOrig, TipoEntidade=TipoEntidadeOrigem, Entidade=EntidadeOrigem") { }
 
-        public bool Existe(string Filial, string TipoDoc, string Serie, int Numdoc) { return Existe_(Filial, TipoDoc, Serie, Numdoc); }
         public CctBEDocumentoTransf Edita(string Filial, string TipoDoc, string Serie, int Numdoc) { return EditaDoc<CctBEDocumentoTransf>(Filial, TipoDoc, Serie, Numdoc); }
         public CctBEDocumentoTransf EditaID(string Id) { return EditaDocID<CctBEDocumentoTransf>(Id); }
-        public object DaValorAtributo(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
-        public object DaValorAtributoLock(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo) { return Valor_(Atributo, Filial, TipoDoc, Serie, Numdoc); }
-        public StdBECampos DaValorAtributos(string Filial, string TipoDoc, string Serie, int Numdoc, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public StdBECampos DaValorAtributosLock(string Filial, string TipoDoc, string Serie, int Numdoc, params string[] Atributos) { return Valores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public void ActualizaValorAtributo(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo, object Valor) { GravaValor_(Atributo, Valor, Filial, TipoDoc, Serie, Numdoc); }
-        public void ActualizaValorAtributos(string Filial, string TipoDoc, string Serie, int Numdoc, StdBECampos Atributos) { GravaValores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
-        public object DaValorAtributoID(string Id, string Atributo) { return ValorReg(Tabela, ChaveID, new object[] { Id }, Atributo); }
-        public object DaValorAtributoIDLock(string Id, string Atributo) { return DaValorAtributoID(Id, Atributo); }
-        public StdBECampos DaValorAtributosID(string Id, params string[] Atributos) { return ValoresReg(Tabela, ChaveID, new object[] { Id }, Atributos); }
-        public StdBECampos DaValorAtributosIDLock(string Id, params string[] Atributos) { return DaValorAtributosID(Id, Atributos); }
-        public StdBEDefCamposUtil DaDefCamposUtil() { return DefCamposUtil(Tabela); }
-        public StdBEDefCamposUtil DaDefCamposUtilLinhas() { return DefCamposUtil("LinhasLiq"); }
 
         public void GravaCabLiq(CctBEDocumentoTransf DocTransferencia) { GravaCab(DocTransferencia); }
         public void GravaLinhaLiq(CctBEDocumentoTransf ClsDocTransf, int Indice, bool Origem) { GravaLinha(ClsDocTransf, ClsDocTransf.DocumentosTransferir.GetEdita(Indice), Indice, Origem); }
         public void RemoveCabLiq(string Filial, string TipoDoc, string Serie, int NumDoc)
         {
             Executa("DELETE FROM LinhasLiqDetalhe WHERE IdCabLiq IN (SELECT Id FROM CabLiq WHERE Filial = @p1 AND TipoDoc = @p2 AND Serie = @p3 AND NumDoc = @p4)", Filial, TipoDoc, Serie, NumDoc);
-            RemoveCab(Filial, TipoDoc, Serie, NumDoc);
+            Remove(Filial, TipoDoc, Serie, NumDoc);
         }
 
         // Removes the document's lines of one origin instalment transfer in the given entity type and state.
@@ -49,7 +36,7 @@ namespace ICctDS100
         {
             var cols = Colunas("LinhasLiqDetalhe");
             var valores = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            foreach (StdBECampo c in Detalhe.Where(c => cols.ContainsKey(c.Nome))) valores[c.Nome] = c.Valor;
+            foreach (StdBECampo c in Detalhe.Where(c => cols.Contains(c.Nome))) valores[c.Nome] = c.Valor;
             valores["IdCabLiq"] = ObjDocTrans.ID;
             valores["IdLinhaLiq"] = ObjLinhaTrans.ID;
             Executa("INSERT INTO LinhasLiqDetalhe (" + string.Join(", ", valores.Keys.Select(k => "[" + k + "]")) + ") VALUES (" + ListaIn(1, valores.Count) + ")", valores.Values.ToArray());

@@ -12,10 +12,6 @@ namespace FuncoesComunsBS
         {
             bool blnValida = true;
             var ids = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            if (EncargosBancos == null)
-            {
-                return true;
-            }
             foreach (BasBEEncargoBanco objEncargo in EncargosBancos)
             {
                 if (objEncargo.ModoAlteracao == BasBETiposGcp.enuModosAlteracaoObjectos.EMA_Remover)

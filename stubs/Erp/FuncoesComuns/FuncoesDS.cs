@@ -6,21 +6,13 @@ namespace FuncoesComuns100
 {
     public class FuncoesDS
     {
-        // The helpers of the last module set going (on this thread when it set one), reached by FuncoesComunsDS.FuncoesUtilsDS without an instance.
-        [ThreadStatic]
-        private static clsFuncoesUtilsDS s_objActualThread;
-        private static clsFuncoesUtilsDS s_objActual;
-
-        internal static clsFuncoesUtilsDS Actual
-        {
-            get { return s_objActualThread ?? s_objActual; }
-        }
+        // The helpers of the last module set going, reached by FuncoesComunsDS.FuncoesUtilsDS without an instance.
+        internal static clsFuncoesUtilsDS Actual { get; private set; }
 
         public FuncoesDS(ErpDS100.ErpDSO objDSO, string Modulo)
         {
             FuncoesUtilsDS = new clsFuncoesUtilsDS(objDSO);
-            s_objActualThread = FuncoesUtilsDS;
-            s_objActual = FuncoesUtilsDS;
+            Actual = FuncoesUtilsDS;
         }
 
         public clsFuncoesUtilsDS FuncoesUtilsDS { get; private set; }
@@ -47,11 +39,7 @@ namespace FuncoesComuns100
             return DaFactorNaturezaDoc(Modulo, TipoDoc, ref controlo, "");
         }
 
-        /// <summary>
-        /// +1 for a debit document, -1 for a credit one, from the nature of its document type (for accounting
-        /// entries, of the accounting movement). ControloModulo carries a factor already found (-1 when none) and
-        /// answers the one found.
-        /// </summary>
+        /// <summary>+1 for a debit document, -1 for a credit one; ControloModulo carries a factor already found (-1 when none).</summary>
         public int DaFactorNaturezaDoc(string Modulo, string TipoDoc, ref int ControloModulo, string IdMovCBL)
         {
             if (ControloModulo != -1)

@@ -62,10 +62,7 @@ namespace FuncoesComuns100
             return Consulta("SELECT 1 FROM EstadosConta WHERE TipoConta = @p1 AND Estado = @p2", TipoConta, Estado).Rows.Count > 0;
         }
 
-        /// <summary>
-        /// Checks that a bill that raises the entity's debt keeps it within the entity's credit limit (none when 0).
-        /// Over the limit it adds a message; it answers false only when the operation is to block.
-        /// </summary>
+        /// <summary>A bill that raises the entity's debt over its credit limit (none when 0) adds a message; false only when the operation blocks.</summary>
         public bool ValidaLimiteCredito(string Modulo, CctBE100.CctBETabCCorrentes TabDoc, CctBE100.CctBETitulo Titulo, int Operacao, ref string Mensagem)
         {
             string strNatureza = m_objEntidades.DaNaturezaEntidade(Titulo.TipoEntidade, Titulo.Entidade);
@@ -210,10 +207,7 @@ namespace FuncoesComuns100
             return m_objErpBSO.Contexto.LocalizacaoSede == StdBE100.StdBETipos.EnumLocalizacaoSede.POR;
         }
 
-        /// <summary>
-        /// The other withholdings of a sales or purchase document's entity on the document's total less its VAT, read from
-        /// its header (the callers give no incidence, entity or currency of their own).
-        /// </summary>
+        /// <summary>The other withholdings of a sales or purchase document's entity on its total less VAT, all read from its header.</summary>
         public CctBE100.CctBEResumoRetencoes CalculaRetencoesVndComp(dynamic Documento, string Modulo, double Incidencia, double TotalIva, string TipoEntidade, string Entidade, string Moeda, bool IncidenciaComIva)
         {
             DataTable dt = Consulta("SELECT IFNULL(TotalDocumento, 0) - IFNULL(TotalIva, 0) FROM " + (Modulo == "C" ? "CabecCompras" : "CabecDoc") + " WHERE ID = @p1", (string)Documento.ID);
@@ -222,10 +216,7 @@ namespace FuncoesComuns100
             return Retencoes((string)Documento.TipoEntidade, (string)Documento.Entidade, dblIncidencia, intDecimais);
         }
 
-        /// <summary>
-        /// The other withholdings of a history line's entity on its pending value (less VAT and discount, with the
-        /// document's sign); its caller asks only when missing ones are to be calculated and has none of its own to leave out.
-        /// </summary>
+        /// <summary>The other withholdings of a history line's entity on its pending value less VAT and discount, with the document's sign.</summary>
         public CctBE100.CctBEResumoRetencoes CalculaRetencoesEmFalta(string IdHistorico, string IdLinhaDoc, DateTime Data, double ValorPendente, double TotalIva, double ValorDesconto, int DecArredonda, int FactorNatureza,
             DataTable RetencoesExistentes, Dictionary<string, CmpBE100.CmpBEDocumentoCompra> DocumentosCompra, Dictionary<string, VndBE100.VndBEDocumentoVenda> DocumentosVenda, bool CalculaEmFalta)
         {
@@ -303,10 +294,7 @@ namespace FuncoesComuns100
                 + " WHERE D.CodComunicacao = @p1 AND D.Modulo = @p2 AND D.TipoDoc = @p3 AND IFNULL(P.Activo, 0) = 1", CodComunicacao, Modulo, (string)Documento.Tipodoc).Rows.Count > 0;
         }
 
-        /// <summary>
-        /// A document of this branch must be dated within its series' period and, where documents are certified,
-        /// a new one not before the series' last document.
-        /// </summary>
+        /// <summary>A document of this branch is dated within its series' period and, where certified, a new one not before the series' last.</summary>
         public bool ValidaDatasDocumentos(string Modulo, string Filial, string TipoDoc, string Serie, int NumDoc, DateTime DataDoc, bool EmModoEdicao, ref string Erro)
         {
             if (Modulo != "M" || (!string.IsNullOrEmpty(Filial) && Filial != m_objErpBSO.Base.Filiais.CodigoFilial))
@@ -335,10 +323,7 @@ namespace FuncoesComuns100
             return blnValida;
         }
 
-        /// <summary>
-        /// True when the origin item was settled again after this document: a settlement line of the same item, of a
-        /// header not cancelled, later than this document (by date, then by last update), other than this document.
-        /// </summary>
+        /// <summary>True when a later settlement (by date, then last update), not cancelled, settled the same origin item again.</summary>
         public bool VerificaSeUltimaLiquidacao(string TipoDoc, int NumDoc, string Serie, DateTime DataDoc, string ModuloOrig, string SerieOrig, string FilialOrig, string TipoDocOrig, int NumDocOrigInt, int NumPrestacaoOrig, int NumTransferencia,
             DateTime DataUltimaActualizacao, string TipoEntidade, string TipoConta, string Estado, ref string Erro)
         {

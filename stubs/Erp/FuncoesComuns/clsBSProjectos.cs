@@ -26,12 +26,8 @@ namespace FuncoesComuns100
             {
                 return true;
             }
-            if (!m_objErpBSO.Projectos.Licenca.Projectos.Base)
-            {
-                ErroValidacao = m_objErpBSO.DSO.Plat.Strings.Formata("O projecto @1@ não pode ser usado: o módulo de Projectos não está licenciado.", IdObra) + Environment.NewLine;
-                return false;
-            }
-            return true;
+            ErroValidacao = m_objErpBSO.DSO.Plat.Strings.Formata("O projecto @1@ não pode ser usado: o módulo de Projectos não está licenciado.", IdObra) + Environment.NewLine;
+            return false;
         }
 
         /// <summary>A WBS item of a project: empty is valid (the callers allow it); naming one needs the Projects module, which is not licensed here.</summary>
@@ -41,12 +37,8 @@ namespace FuncoesComuns100
             {
                 return true;
             }
-            if (!m_objErpBSO.Projectos.Licenca.Projectos.Base)
-            {
-                Erro = Erro + m_objErpBSO.DSO.Plat.Strings.Formata("O item @1@ do projecto @2@ não pode ser usado: o módulo de Projectos não está licenciado.", WBSItem, IdObra) + Environment.NewLine;
-                return false;
-            }
-            return true;
+            Erro = Erro + m_objErpBSO.DSO.Plat.Strings.Formata("O item @1@ do projecto @2@ não pode ser usado: o módulo de Projectos não está licenciado.", WBSItem, IdObra) + Environment.NewLine;
+            return false;
         }
     }
 }

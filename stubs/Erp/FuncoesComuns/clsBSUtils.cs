@@ -47,10 +47,7 @@ namespace FuncoesComuns100
             return dt.Rows.Count > 0 && m_objErpBSO.DSO.Plat.Utils.FBool(dt.Rows[0][0]);
         }
 
-        /// <summary>
-        /// Exchange rate of a currency at a date for a document: the selling rate for sales and for debit documents
-        /// of the current account, the buying rate for purchases and credit documents.
-        /// </summary>
+        /// <summary>Rate of a currency at a date: selling for sales and debit documents, buying for purchases and credit documents.</summary>
         public double DaCambio(string Moeda, string Modulo, string TipoDoc, DateTime Data)
         {
             bool blnVenda = Modulo == "V" || (Modulo != "C" && m_objUtilsDS.DaFactorNaturezaDoc(Modulo, TipoDoc) == 1);

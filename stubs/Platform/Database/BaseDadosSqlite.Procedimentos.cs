@@ -29,13 +29,13 @@ namespace StdPlatBS100
             var colunas = new List<string>();
             var valores = new List<string>();
             void Poe(string coluna, string expr) { colunas.Add("\"" + coluna + "\""); valores.Add(expr); }
-            foreach (var c in Colunas("Pendentes").Keys)
+            foreach (var c in Colunas("Pendentes"))
             {
                 string u = c.ToUpperInvariant();
                 if (u == "IDHISTORICO") Poe(c, "H.Id");
                 else if (u == "ESTADO") Poe(c, string.IsNullOrEmpty(estado) ? "H.EstadoActual" : "@p2");
                 else if (u == "DATAPREVTES" && dataPrevTes != null) Poe(c, "@p3");
-                else if (hist.ContainsKey(c)) Poe(c, "H.\"" + c + "\"");
+                else if (hist.Contains(c)) Poe(c, "H.\"" + c + "\"");
                 else if (u == "VALORPENDENTE") Poe(c, "H.ValorTotal");
                 else if (u == "VALORRETENCAOPENDENTE") Poe(c, "H.ValorRetencao");
                 else if (u == "VALORRETENCAOGARANTIAPENDENTE") Poe(c, "H.ValorRetencaoGarantia");

@@ -37,7 +37,7 @@ namespace StdPlatBS100
 
         internal static List<Instrucao> Traduz(string tsql)
         {
-            var lista = Agrupa(Tokeniza(tsql ?? ""));
+            var lista = Agrupa(Tokeniza(tsql));
             TiraDicas(lista);
             TrocaFuncoes(lista);
             TrocaApply(lista);

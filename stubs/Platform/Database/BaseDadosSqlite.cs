@@ -40,7 +40,6 @@ namespace StdPlatBS100
         /// <summary>Creates a new database (":memory:" allowed) and runs the DDL file on it.</summary>
         public static BaseDadosSqlite Cria(string ficheiro, string ficheiroSchema)
         {
-            if (ficheiro != ":memory:" && File.Exists(ficheiro)) File.Delete(ficheiro);
             var bd = new BaseDadosSqlite(new SqliteConnectionStringBuilder { DataSource = ficheiro, Mode = SqliteOpenMode.ReadWriteCreate, Pooling = false }.ToString());
             using (var cmd = bd.Conexao.CreateCommand())
             {
@@ -59,7 +58,7 @@ namespace StdPlatBS100
         /// <summary>Current transaction of a connection opened by this class, or null.</summary>
         public static DbTransaction TransaccaoDe(DbConnection conexao)
         {
-            return conexao != null && Abertas.TryGetValue(conexao, out var bd) ? bd.Transaccao : null;
+            return Abertas.TryGetValue(conexao, out var bd) ? bd.Transaccao : null;
         }
 
         public void IniciaTransaccao()
@@ -142,12 +141,12 @@ namespace StdPlatBS100
             return instrucoes.Count == 0 ? new DataTable() : ConsultaTexto(instrucoes[instrucoes.Count - 1].Sql, valores);
         }
 
-        /// <summary>Column name -> declared type (upper case) of a table; empty when the table does not exist.</summary>
-        public Dictionary<string, string> Colunas(string tabela)
+        /// <summary>The column names of a table.</summary>
+        public HashSet<string> Colunas(string tabela)
         {
-            var colunas = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (DataRow r in ConsultaTexto("SELECT name, type FROM pragma_table_info(@p1)", new object[] { tabela }).Rows)
-                colunas[Convert.ToString(r[0], CultureInfo.InvariantCulture)] = Convert.ToString(r[1], CultureInfo.InvariantCulture).ToUpperInvariant();
+            var colunas = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            foreach (DataRow r in ConsultaTexto("SELECT name FROM pragma_table_info(@p1)", new object[] { tabela }).Rows)
+                colunas.Add((string)r[0]);
             return colunas;
         }
 

@@ -7,16 +7,12 @@ namespace StdCaching
     {
         private readonly Dictionary<string, object> entradas = new Dictionary<string, object>();
 
-        public bool Contains(string chave) { lock (entradas) return entradas.ContainsKey(chave ?? ""); }
+        public bool Contains(string chave) { return entradas.ContainsKey(chave); }
 
-        public object Get(string chave)
-        {
-            lock (entradas)
-                return entradas.TryGetValue(chave ?? "", out object valor) ? valor : null;
-        }
+        public object Get(string chave) { return entradas.TryGetValue(chave, out object valor) ? valor : null; }
 
-        public void Add(string chave, object valor) { lock (entradas) entradas[chave ?? ""] = valor; }
+        public void Add(string chave, object valor) { entradas[chave] = valor; }
 
-        public void Clear() { lock (entradas) entradas.Clear(); }
+        public void Clear() { entradas.Clear(); }
     }
 }

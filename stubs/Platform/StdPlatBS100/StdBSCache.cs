@@ -63,12 +63,9 @@ namespace StdPlatBS100
 
         private CacheBag Saco(Dictionary<string, CacheBag> sacos, string nome, bool cria)
         {
-            lock (sacos)
-            {
-                if (!sacos.TryGetValue(nome ?? "", out CacheBag saco) && cria)
-                    sacos[nome ?? ""] = saco = new CacheBag();
-                return saco;
-            }
+            if (!sacos.TryGetValue(nome, out CacheBag saco) && cria)
+                sacos[nome] = saco = new CacheBag();
+            return saco;
         }
     }
 }

@@ -26,10 +26,7 @@ namespace StdPlatBS100
 
         private void Regista(string operacao, object entidade)
         {
-            if (entidade == null)
-                throw new ArgumentNullException(nameof(entidade));
-            lock (registos)
-                registos.Add(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + plataforma.AbvtApl + " " + operacao + " " + entidade.GetType().Name);
+            registos.Add(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + plataforma.AbvtApl + " " + operacao + " " + entidade.GetType().Name);
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the platform's record services (Plat.Registos): runs a prepared command on the company database.
 namespace StdPlatBS100
 {
-    using System;
     using System.Data.Common;
 
     public class StdBSRegistos
@@ -15,8 +14,6 @@ namespace StdPlatBS100
 
         public int ExecutaComando(DbCommand comando)
         {
-            if (plataforma.BaseDados == null)
-                throw new InvalidOperationException("The platform has no database.");
             return plataforma.BaseDados.ExecutaComando(comando);
         }
     }

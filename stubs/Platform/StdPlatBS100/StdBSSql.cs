@@ -24,8 +24,7 @@ namespace StdPlatBS100
 
         private static string Preenche(string sql, object[] valores, bool comAspas)
         {
-            valores = valores ?? new object[0];
-            return Marcador.Replace(sql ?? "", m =>
+            return Marcador.Replace(sql, m =>
             {
                 int indice = int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
                 return indice >= 1 && indice <= valores.Length ? Literal(valores[indice - 1], comAspas) : "";

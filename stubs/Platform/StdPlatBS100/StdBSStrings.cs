@@ -12,8 +12,7 @@ namespace StdPlatBS100
         // Placeholders without a value are removed.
         public string Formata(string texto, params object[] valores)
         {
-            valores = valores ?? new object[0];
-            return Marcador.Replace(texto ?? "", m =>
+            return Marcador.Replace(texto, m =>
             {
                 int indice = m.Groups[1].Success ? int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) : int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) + 1;
                 return indice >= 1 && indice <= valores.Length ? Utils.FStr(valores[indice - 1]) : "";

@@ -41,10 +41,7 @@ namespace StdPlatBS100
             valor = Simples(valor);
             if (valor is Enum)
                 return Convert.ToInt32(valor, CultureInfo.InvariantCulture);
-            double numero = FDbl(valor);
-            if (numero > int.MaxValue || numero < int.MinValue)
-                throw new OverflowException("Value '" + valor + "' does not fit an integer.");
-            return (int)Math.Round(numero, MidpointRounding.ToEven);
+            return (int)Math.Round(FDbl(valor), MidpointRounding.ToEven);
         }
 
         public bool FBool(object valor)

@@ -46,7 +46,7 @@ namespace StdPlatBS100
 
         public void SetAbvtApl(string abvtApl)
         {
-            AbvtApl = abvtApl ?? "";
+            AbvtApl = abvtApl;
         }
     }
 }

@@ -35,30 +35,10 @@ namespace UpgradeHelpers.DB
             }
         }
 
-        internal DataRow LinhaActual
-        {
-            get { return (posicao >= 0 && posicao < Tabela.Rows.Count) ? Tabela.Rows[posicao] : null; }
-        }
-
         public object this[string coluna]
         {
-            get
-            {
-                DataRow linha = LinhaActual;
-                if (linha == null)
-                    throw new InvalidOperationException("No current record.");
-                return linha[coluna];
-            }
-            set
-            {
-                DataRow linha = LinhaActual;
-                if (linha == null)
-                    throw new InvalidOperationException("No current record.");
-                DataColumn col = Tabela.Columns[coluna];
-                if (col == null)
-                    throw new ArgumentException("Column '" + coluna + "' does not exist.");
-                linha[col] = Converte(value, col.DataType);
-            }
+            get { return Tabela.Rows[posicao][coluna]; }
+            set { Tabela.Rows[posicao][coluna] = Converte(value, Tabela.Columns[coluna].DataType); }
         }
 
         public void MoveFirst() { posicao = 0; }

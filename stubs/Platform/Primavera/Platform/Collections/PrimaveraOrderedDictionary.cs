@@ -34,8 +34,6 @@ namespace Primavera.Platform.Collections
 
         public void Add(object chave, object valor)
         {
-            if (chave == null)
-                throw new ArgumentNullException(nameof(chave));
             if (IndiceDe(chave) >= 0)
                 throw new ArgumentException("An item with the key '" + chave + "' already exists.");
             itens.Add(new KeyValuePair<object, object>(chave, valor));
@@ -60,8 +58,6 @@ namespace Primavera.Platform.Collections
 
         private int IndiceDe(object chave)
         {
-            if (chave == null)
-                return -1;
             for (int i = 0; i < itens.Count; i++)
             {
                 if (itens[i].Key != null && itens[i].Key.Equals(chave))

@@ -9,14 +9,8 @@ namespace PrimaveraSupportNetSupport.PInvoke.SafeNative
         {
             if (double.IsNaN(valor) || double.IsInfinity(valor))
                 return valor;
-            if (casasDecimais < 0)
-            {
-                double factor = Math.Pow(10, -casasDecimais);
-                return Math.Round(valor / factor, MidpointRounding.AwayFromZero) * factor;
-            }
-            if (Math.Abs(valor) < 7.9e27)
-                return (double)Math.Round((decimal)valor, Math.Min(casasDecimais, 28), MidpointRounding.AwayFromZero);
-            return Math.Round(valor, Math.Min(casasDecimais, 15), MidpointRounding.AwayFromZero);
+            // Through decimal, so that a value such as 2.675 rounds its written half up.
+            return (double)Math.Round((decimal)valor, casasDecimais, MidpointRounding.AwayFromZero);
         }
     }
 }

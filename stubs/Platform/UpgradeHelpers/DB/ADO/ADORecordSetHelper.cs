@@ -12,7 +12,7 @@ namespace UpgradeHelpers.DB.ADO
     public class ADORecordSetHelper : RecordSetHelper
     {
         public ADORecordSetHelper(string nome)
-            : base(new DataTable(nome ?? ""))
+            : base(new DataTable(nome))
         {
         }
 

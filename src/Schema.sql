@@ -86,6 +86,7 @@ CREATE TABLE RubricasCCT (DataUltimaActualizacao DATETIME, Descricao TEXT COLLAT
 CREATE TABLE AcRubricas (Rubrica TEXT COLLATE NOCASE);
 -- ParametrosCCT
 CREATE TABLE ParametrosCCT (AgrupaLiqPrjObra BIT DEFAULT 0, ControlaPagDividaFor INTEGER DEFAULT 0, MoedaCorrecaoMonetaria TEXT COLLATE NOCASE, NumeroCredorSEPA TEXT COLLATE NOCASE, PermitirLiqDataAnterior BIT DEFAULT 0, TipoDocReversaoFactoring TEXT COLLATE NOCASE, TipoDocTransfFactoring TEXT COLLATE NOCASE, TrataCorreccaoMonetaria BIT DEFAULT 0, TrataLiquidacoesPorDetalhe BIT DEFAULT 0);
+INSERT INTO ParametrosCCT DEFAULT VALUES;
 -- ImpostosSelo
 CREATE TABLE ImpostosSelo (TipoEntidade TEXT COLLATE NOCASE, Entidade TEXT COLLATE NOCASE, ContaBancaria TEXT COLLATE NOCASE, ImpostoSelo FLOAT DEFAULT 0);
 -- OutrasRetencoes

@@ -55,7 +55,7 @@ namespace CctBS100.Tests
                 host.Insere("SeriesCCT", "TipoDoc", documento, "Serie", "2024", "Numerador", 0, "NumeracaoAutomatica", 1, "SeriePorDefeito", 1,
                     "DataInicial", new DateTime(2000, 1, 1), "DataFinal", new DateTime(2099, 12, 31));
             }
-            host.Insere("ParametrosCCT", "TipoDocTransfFactoring", "TF", "TipoDocReversaoFactoring", "RF");
+            host.BaseDados.ExecutaParametros("UPDATE ParametrosCCT SET TipoDocTransfFactoring = 'TF', TipoDocReversaoFactoring = 'RF'");
         }
 
         // An open purchase invoice VFA 2024/1 of 200, in the state given, held by the entity given.
@@ -266,7 +266,7 @@ namespace CctBS100.Tests
             Assert.Contains("O pendente VFA 1/2024 não tem um módulo válido para a reversão.", erro);
             Assert.Contains("O pendente VFA 1/2024 é de F F1 e não do factor do contrato de F F1.", erro);
             Assert.Contains("A prestação 0 do pendente VFA 1/2024 está no plano de pagamentos 7.", erro);
-            Assert.Contains("Os parâmetros de factoring não estão definidos.", erro);
+            Assert.Contains("O tipo de documento de reversão de factoring não está definido nos parâmetros.", erro);
         }
 
         [Fact]
@@ -308,7 +308,7 @@ namespace CctBS100.Tests
             Assert.Contains("O tipo de documento VFA não é financeiro.", erro);
             Assert.Contains("O tipo de documento VFA não liga a contas correntes.", erro);
             Assert.Contains("O documento de compra tem retenções.", erro);
-            Assert.Contains("Os parâmetros de factoring não estão definidos.", erro);
+            Assert.Contains("O tipo de documento de transferência para factoring não está definido nos parâmetros.", erro);
         }
 
         [Fact]

@@ -18,7 +18,6 @@ namespace CctBS100.Tests
             host.Erp.Contexto.MoedaBase = "EUR";
             host.Erp.Contexto.MoedaEuro = "EUR";
             host.Erp.Contexto.UtilizadorActual = "ana";
-            host.Insere("ParametrosCCT", "AgrupaLiqPrjObra", 0);
             host.Insere("Filiais", "Filial", "000", "Local", 1);
             host.Insere("Moedas", "Moeda", "EUR", "DecArredonda", 2);
             host.Insere("Clientes", "Cliente", "C1", "Moeda", "EUR", "TotalDeb", 0.0);

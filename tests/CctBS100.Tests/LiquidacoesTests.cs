@@ -45,7 +45,6 @@ namespace CctBS100.Tests
             using var host = new Host();
             host.Erp.Contexto.MoedaBase = "EUR";
             host.Insere("Moedas", "Moeda", "USD", "DecArredonda", 2, "Compra", 2.0, "Venda", 2.0);
-            host.Insere("ParametrosCCT", "TrataCorreccaoMonetaria", 0);
             host.Insere("DocumentosCCT", "Documento", "ND", "TipoDocumento", 1, "Natureza", "D");
             host.Insere("Pendentes", "IdHistorico", "H1", "Filial", "000", "Modulo", "M", "TipoDoc", "ND", "Serie", "A", "NumDoc", "1", "NumDocInt", 1, "NumPrestacao", 1,
                 "NumTransferencia", 0, "Estado", "PEN", "TipoEntidade", "C", "Entidade", "C1", "TipoConta", "CCC", "DataDoc", Data, "Moeda", moeda, "Cambio", 3.0,

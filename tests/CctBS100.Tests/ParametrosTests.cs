@@ -13,7 +13,7 @@ namespace CctBS100.Tests
         private static Host NovoHost()
         {
             var host = new Host();
-            host.Insere("ParametrosCCT", "ControlaPagDividaFor", 2, "NumeroCredorSEPA", "PT12ZZZ000001", "TrataLiquidacoesPorDetalhe", 1, "MoedaCorrecaoMonetaria", "USD");
+            host.BaseDados.ExecutaParametros("UPDATE ParametrosCCT SET ControlaPagDividaFor = 2, NumeroCredorSEPA = 'PT12ZZZ000001', TrataLiquidacoesPorDetalhe = 1, MoedaCorrecaoMonetaria = 'USD'");
             return host;
         }
 

@@ -252,6 +252,7 @@ namespace CctBS100
             // Once blnExiste is false, && skips COPValidaObraID and Valida_WBS. Their own errors
             // are then not added to StrErro.
             blnExiste = blnExiste && objBSProjectos.COPValidaObraID(clsRubrica.IDProjecto);
+            StrErro = StrErro + objBSProjectos.ErroValidacao;
 
             if (Strings.Len(clsRubrica.IDProjecto) != 0)
             {

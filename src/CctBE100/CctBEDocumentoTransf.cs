@@ -52,6 +52,7 @@ namespace CctBE100
         public bool Anulado { get; set; }
         public DateTime DataUltimaActualizacao { get; set; } = new DateTime(1899, 12, 30);
         public bool EmModoEdicao { get; set; }
+        public string EstadoBE { get; set; } = "";
         public CctBELinhasTransf DocumentosTransferir { get; set; } = new CctBELinhasTransf();
     }
 }

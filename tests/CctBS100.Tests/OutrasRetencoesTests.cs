@@ -25,9 +25,9 @@ namespace CctBS100.Tests
             };
         }
 
-        private static void InsereRetencao(Host host, string entidade, string entidadeRetencao, int tipoValor = 1, double valor = 10)
+        private static void InsereRetencao(Host host, string entidade, string entidadeRetencao, int tipoValor = 1, double valor = 10, string tipoEntidade = "F")
         {
-            host.Insere("OutrasRetencoes", "TipoEntidade", "F", "Entidade", entidade, "TipoEntidadeRetencao", "E", "EntidadeRetencao", entidadeRetencao,
+            host.Insere("OutrasRetencoes", "TipoEntidade", tipoEntidade, "Entidade", entidade, "TipoEntidadeRetencao", "E", "EntidadeRetencao", entidadeRetencao,
                 "PendenteAGerar", "RET", "PendenteAGerarEstorno", "ERET", "TipoValor", tipoValor, "Valor", valor);
         }
 
@@ -40,6 +40,15 @@ namespace CctBS100.Tests
                 "TipoEntidade", "F", "Entidade", "F1", "Moeda", "EUR", "ValorTotal", 123.0, "TotalIva", 23.0, "ValorPendente", valorPendente,
                 "ValorRetencao", 5.0, "ValorRetencaoPendente", 5.0);
             host.Insere("ResumoRetencao", "IdHistorico", "H1", "TipoEntidadeRetencao", "E", "EntidadeRetencao", "E1", "TipoRetencao", 1, "Valor", 5.0, "Incidencia", 100.0, "Percentagem", 5.0);
+        }
+
+        // The untouched history record "H<idDoc>" of a sales (V) or purchase (C) document and its pending item, with an old withholding of 1
+        // (replacing any pending item the database made from the history record).
+        private static void Documento(Host host, string modulo, string idDoc, double total)
+        {
+            host.Insere("Historico", "Id", "H" + idDoc, "IdDoc", idDoc, "Modulo", modulo, "ValorTotal", total, "ValorRetencao", 1.0);
+            host.BaseDados.ExecutaParametros("DELETE FROM Pendentes WHERE IdHistorico = @p1", "H" + idDoc);
+            host.Insere("Pendentes", "IdHistorico", "H" + idDoc, "Modulo", modulo, "Estado", "PEND", "ValorTotal", total, "ValorPendente", total, "ValorRetencao", 1.0);
         }
 
         private static object Pend(Host host, string coluna)
@@ -216,6 +225,28 @@ namespace CctBS100.Tests
             Assert.Equal(10.0, Pend(host, "ValorRetencao"));
             Assert.Equal(6.0, Pend(host, "ValorRetencaoPendente"));
             Assert.Equal(10.0, host.Valor("SELECT Valor FROM ResumoRetencao WHERE IdHistorico = 'H1' AND TipoRetencao = 1"));
+        }
+
+        [Fact]
+        public void Recalcula_GuardaAsRetencoesDosDocumentosDeVendaECompra()
+        {
+            using var host = new Host();
+            Entidades(host);
+            InsereRetencao(host, "C1", "E1", 1, 10, "C");
+            InsereRetencao(host, "F1", "E1", 1, 10);
+            InsereRetencao(host, "F1", "E2", 0, 3);
+            host.Insere("CabecDoc", "ID", "V1", "TipoEntidade", "C", "Entidade", "C1", "Moeda", "EUR", "TotalDocumento", 246.0, "TotalIva", 46.0);
+            host.Insere("CabecCompras", "ID", "C7", "TipoEntidade", "F", "Entidade", "F1", "Moeda", "EUR", "TotalDocumento", 123.0, "TotalIva", 23.0);
+            Documento(host, "V", "V1", 246);
+            Documento(host, "C", "C7", 123);
+
+            Assert.True(host.Cct.OutrasRetencoes.Recalcula());
+
+            foreach (var (tabela, id, valor) in new[] { ("CabecDoc", "V1", 20.0), ("CabecCompras", "C7", 13.0) })
+            {
+                Assert.Equal(new object[] { valor, valor, valor, valor, valor }, host.BaseDados.ConsultaParametros("SELECT D.TotalRetencao, H.ValorRetencao, P.ValorRetencao, P.ValorRetencaoPendente, " +
+                    "(SELECT SUM(Valor) FROM ResumoRetencao WHERE IdHistorico = H.Id) FROM " + tabela + " D JOIN Historico H ON H.IdDoc = D.ID JOIN Pendentes P ON P.IdHistorico = H.Id WHERE D.ID = @p1", id).Rows[0].ItemArray);
+            }
         }
 
         [Fact]

@@ -172,8 +172,9 @@ namespace CctBS100.Tests
             CctBERubricaCCT rubrica = Rubrica("R1");
             rubrica.IDProjecto = "OBRA1";
 
-            Assert.Throws<ExpectedException>(() => host.Cct.RubricasCCT.Actualiza(rubrica));
+            var erro = Assert.Throws<ExpectedException>(() => host.Cct.RubricasCCT.Actualiza(rubrica));
 
+            Assert.Contains("O projecto OBRA1 não pode ser usado", erro.Message);
             Assert.False(host.Cct.RubricasCCT.Existe("R1"));
         }
 

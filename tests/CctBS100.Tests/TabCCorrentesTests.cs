@@ -74,7 +74,7 @@ namespace CctBS100.Tests
 
             var erro = Assert.Throws<ExpectedException>(() => host.Cct.TabCCorrentes.Actualiza(doc));
 
-            Assert.Contains("O código do documento", erro.Message);
+            Assert.Contains("O código do documento tem caracteres inválidos.", erro.Message);
             Assert.Contains("GCP 15804: X", erro.Message);
             Assert.Contains("GCP 14915:", erro.Message);
             Assert.Equal(0L, Conta(host, "SELECT COUNT(*) FROM DocumentosCCT"));

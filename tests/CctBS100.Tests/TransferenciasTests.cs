@@ -277,6 +277,7 @@ namespace CctBS100.Tests
             host.Insere("MotivosEstorno", "Motivo", "ERR", "Descricao", "Engano");
             Documentos.Regista(host, 1, 100);
             Transfere(host, 1);
+            host.Erp.DSO.LogActivo = true;
 
             host.Cct.Transferencias.AnulaDocumento("000", "TRF", "A", 1, "ERR", "Pedido do cliente");
 

@@ -29,6 +29,7 @@ namespace CmpBS100
         public void Actualiza(CmpBEDocumentoCompra Documento)
         {
             GravaReg("CabecCompras", "ID", Documento);
+            GravaRetencoes("CabecCompras", "C", Documento.ID, Documento.Retencoes);
         }
 
         public void ActualizaValorAtributosID(string ID, StdBECampos Campos)

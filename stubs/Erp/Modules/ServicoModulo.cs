@@ -1,6 +1,7 @@
 // Stand-in for the other ERP modules' data access: the same property <-> column mapping as the module's data services (CctDSBase), keys given as "Col1,Col2".
 namespace ModulosBS100
 {
+    using System.Linq;
     using StdBE100;
 
     public abstract class ServicoModulo : ICctDS100.CctDSBase
@@ -26,5 +27,22 @@ namespace ModulosBS100
 
         // Writes the entity's properties that are columns of the table: updates the row with its key values, or inserts it.
         protected void GravaReg(string tabela, string chaves, object entidade) { GravaEntidade(entidade, tabela, Lista(chaves)); }
+
+        // A sales or purchase document's withholdings (Retencoes) as handed: their totals on the document, and on each history record of the
+        // document its summary rows, its values and those of its pending item (pending = total).
+        protected void GravaRetencoes(string tabela, string modulo, string id, object retencoes)
+        {
+            var resumo = retencoes as CctBE100.CctBEResumoRetencoes;
+            if (resumo == null) return;
+            double ret = resumo.Where(r => r.TipoRetencao != 2).Sum(r => r.Valor), gar = resumo.Where(r => r.TipoRetencao == 2).Sum(r => r.Valor);
+            Executa("UPDATE [" + tabela + "] SET TotalRetencao = @p1, TotalRetencaoGarantia = @p2 WHERE ID = @p3", ret, gar, id);
+            foreach (System.Data.DataRow h in Consulta("SELECT Id FROM Historico WHERE Modulo = @p1 AND IdDoc = @p2", modulo, id).Rows)
+            {
+                ApagaReg("ResumoRetencao", "IdHistorico", h[0]);
+                foreach (var r in resumo) Insere(r, "ResumoRetencao", new System.Collections.Generic.Dictionary<string, object> { { "IdHistorico", h[0] } });
+                Executa("UPDATE Historico SET ValorRetencao = @p1, ValorRetencaoGarantia = @p2 WHERE Id = @p3", ret, gar, h[0]);
+                Executa("UPDATE Pendentes SET ValorRetencao = @p1, ValorRetencaoPendente = @p1, ValorRetencaoGarantia = @p2, ValorRetencaoGarantiaPendente = @p2 WHERE IdHistorico = @p3", ret, gar, h[0]);
+            }
+        }
     }
 }

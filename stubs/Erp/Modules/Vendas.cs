@@ -31,6 +31,7 @@ namespace VndBS100
         public void Actualiza(VndBEDocumentoVenda Documento)
         {
             GravaReg("CabecDoc", "ID", Documento);
+            GravaRetencoes("CabecDoc", "V", Documento.ID, Documento.Retencoes);
         }
 
         public void ActualizaValorAtributosID(string ID, StdBECampos Campos)

@@ -451,8 +451,6 @@ namespace CctBS100
                         // --------------------------------------
                         // Actualizar Historico e pendentes do doc de Origem
                         // --------------------------------------
-                        ClsHistorico = new CctBE100.CctBEHistorico();
-
                         // History is written once per aggregated entity group, not once per line.
                         // The groups are 1-based.
                         AgregaLinhasAc(DocAceite.DocumentosAceites, ref OutLinhasAgregadas);
@@ -462,6 +460,7 @@ namespace CctBS100
                         for (n = 1; n <= OutLinhasAgregadas.GetUpperBound(0); n++)
                         {
                             // Preenche a variavel ClsHistorico
+                            ClsHistorico = new CctBE100.CctBEHistorico();
                             PreencheHistorico(DocAceite, OutLinhasAgregadas[n], ref ClsHistorico);
                             m_objErpBSO.PagamentosRecebimentos.Historico.Actualiza(ClsHistorico, "");
                         }
@@ -703,6 +702,7 @@ namespace CctBS100
             ClsHistorico.Entidade = LinhaAgregada.Entidade;
             ClsHistorico.TipoConta = LinhaAgregada.TipoConta;
             ClsHistorico.ValorTotal = LinhaAgregada.TotalRecebido;
+            ClsHistorico.NumTransferencia = LinhaAgregada.NumTransferencia;
             ClsHistorico.NumDocInt = clsDocAceite.NumDoc;
             ClsHistorico.DataDoc = clsDocAceite.DataDoc;
             ClsHistorico.DataExtracto = clsDocAceite.DataDoc;

@@ -388,17 +388,14 @@ namespace CctBS100
                         m_objErpBSO.DSO.PagamentosRecebimentos.Descontos.GravaCabDesconto(DocDesconto);
 
                         //preenche o Historico do documento de desconto
-                        ClsMovCCor = new CctBE100.CctBEHistorico();
                         //as linhas do desconto fazem parte dum uma entidade
                         //tem que agregar as linhas de modo a que so : uma linha por titulo e entidade
                         AgregaLinhasDesc(DocDesconto.DocumentosDescontados, ref LinhaAgregada);
                         //actualiza os dados respectivos no historico das entidades 
                         for (int I = 1, loopTo = LinhaAgregada.GetUpperBound(0); I <= loopTo; I++)
                         {
-                            // The same ClsMovCCor instance is reused for every aggregate.
-                            // PreencheHistorico must overwrite every field that differs between
-                            // entities, or values from the previous aggregate would leak into the
-                            // next row.
+                            // Each aggregate gets a history record of its own.
+                            ClsMovCCor = new CctBE100.CctBEHistorico();
                             PreencheHistorico(DocDesconto, LinhaAgregada[I], ref ClsMovCCor);
                             m_objErpBSO.PagamentosRecebimentos.Historico.Actualiza(ClsMovCCor);
                         }
@@ -643,6 +640,7 @@ namespace CctBS100
             ClsHistorico.Entidade = LinhaAgregada.Entidade;
             ClsHistorico.TipoConta = LinhaAgregada.TipoConta;
             ClsHistorico.ValorTotal = LinhaAgregada.TotalRecebido;
+            ClsHistorico.NumTransferencia = LinhaAgregada.NumTransferencia;
 
             ClsHistorico.Filial = clsDocDesconto.Filial;
             ClsHistorico.Serie = clsDocDesconto.Serie;

@@ -71,10 +71,25 @@ namespace CctBS100
         }
 
         /// <summary>
-        /// Writes the pending item with its withholdings summary.
+        /// Writes the pending item with its withholdings summary. An item with no history record
+        /// gets one first (its own values, as a bill's), and is linked to it.
         /// </summary>
         public void Actualiza(CctBEPendente Pendente)
         {
+            if (!m_objErpBSO.PagamentosRecebimentos.Historico.ExisteID(Pendente.IDHistorico))
+            {
+                CctBEHistorico objHistorico = new CctBEHistorico();
+                foreach (System.Reflection.PropertyInfo objCampo in typeof(CctBEHistorico).GetProperties())
+                {
+                    System.Reflection.PropertyInfo objOrigem = typeof(CctBEPendente).GetProperty(objCampo.Name);
+                    if (objOrigem != null && objOrigem.PropertyType == objCampo.PropertyType) objCampo.SetValue(objHistorico, objOrigem.GetValue(Pendente));
+                }
+                objHistorico.ID = Pendente.IDHistorico;
+                objHistorico.EmModoEdicao = false;
+                objHistorico.DataExtracto = Pendente.DataDoc;
+                m_objErpBSO.PagamentosRecebimentos.Historico.Actualiza(objHistorico);
+                Pendente.IDHistorico = objHistorico.ID;
+            }
             m_objErpBSO.DSO.PagamentosRecebimentos.Pendentes.Actualiza(Pendente);
             if (Pendente.Retencoes != null && !string.IsNullOrEmpty(Pendente.IDHistorico))
             {

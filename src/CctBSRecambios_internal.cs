@@ -639,6 +639,7 @@ namespace CctBS100
                             // Generated pending items are deleted before the originals are
                             // restored, undoing the insertion order used by Actualiza.
                             m_objErpBSO.PagamentosRecebimentos.Pendentes.RemovePendenteGerado(ClsDocRec.Filial, ClsDocRec.Tipodoc, strSerie, Convert.ToInt32(double.Parse(ClsDocRec.NumDoc)), ClsPendente.Filial, ClsPendente.Modulo, ClsPendente.Tipodoc, ClsPendente.Serie, ClsPendente.NumDocInt, ClsPendente.Estado, ClsPendente.NumTransferencia, ClsPendente.NumPrestacao);
+                            m_objErpBSO.PagamentosRecebimentos.Historico.RemoveID(ClsPendente.IDHistorico);
                             ClsPendente = null;
                         }
 

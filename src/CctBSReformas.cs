@@ -506,9 +506,9 @@ namespace CctBS100
         }
         /// <summary>
         /// Cancels a renegotiation. It deletes the linked treasury and accounting documents and the
-        /// generated bills, then recreates each original title from its history. It reverses the
-        /// credit movements and finally deletes the document, its history and its lines. Lock
-        /// errors roll back and retry the whole cancellation.
+        /// generated bills, then adds the renewed amount back to each original title, recreated
+        /// from its history when it is gone. It reverses the credit movements and finally deletes
+        /// the document, its history and its lines. Lock errors roll back and retry the whole cancellation.
         /// </summary>
         public void Remove(string Filial, string TipoDoc, string strSerie, int Numdoc)
         {
@@ -557,7 +557,8 @@ namespace CctBS100
 
                             clsTitulo = new CctBE100.CctBETitulo();
                             // Each original title is rebuilt from the history record of its
-                            // settlement, keeping the history ID as the title ID.
+                            // settlement, keeping the history ID as the title ID, when its
+                            // pending item is gone.
                             clsHist = m_objErpBSO.PagamentosRecebimentos.Historico.Edita(clsLinha.FilialOrig, clsLinha.ModuloOrig, clsLinha.TipoDocOrig, clsLinha.SerieOrig, clsLinha.NumDocOrigInt, clsLinha.NumPrestacao, clsLinha.NumTransferencia);
                             PreencheTituloHistorico(clsHist, clsTitulo);
                             clsTitulo.ID = clsHist.ID;
@@ -579,7 +580,15 @@ namespace CctBS100
                             {
                                 clsTitulo.TipoLancamento = Convert.ToString(m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.Base.Series.DaValorAtributo(clsTitulo.Modulo, clsTitulo.Tipodoc, clsTitulo.Serie, "TipoLancamento")));
                             }
-                            m_objErpBSO.DSO.PagamentosRecebimentos.Titulos.Actualiza(clsTitulo);
+                            // A title whose pending item is still there gets the renewed amount back.
+                            if (m_objErpBSO.PagamentosRecebimentos.Pendentes.Existe(clsLinha.FilialOrig, clsLinha.ModuloOrig, clsLinha.TipoDocOrig, clsLinha.SerieOrig, clsLinha.NumDocOrigInt, clsLinha.NumPrestacao, clsLinha.NumTransferencia))
+                            {
+                                m_objErpBSO.PagamentosRecebimentos.Pendentes.IncrementarValorPendente(clsLinha.FilialOrig, clsLinha.ModuloOrig, clsLinha.TipoDocOrig, clsLinha.SerieOrig, clsLinha.NumDocOrigInt, clsLinha.ValorRecMoedaOrig, clsLinha.Estado, clsLinha.NumPrestacao, clsLinha.NumTransferencia);
+                            }
+                            else
+                            {
+                                m_objErpBSO.DSO.PagamentosRecebimentos.Titulos.Actualiza(clsTitulo);
+                            }
                             if (FuncoesComunsBS.Documentos.daGereLimiteCredito("M", clsTitulo.Tipodoc, clsTitulo.TipoConta, clsTitulo.Estado))
                             {
                                 // Credit is restored with the full title total. Customers ("C")

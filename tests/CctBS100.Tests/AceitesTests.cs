@@ -50,6 +50,18 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void Actualiza_UmMovimentoPorClienteQueARemocaoApagaTodos()
+        {
+            using var host = NovoHost();
+            Letras.Aceita(host, Letras.DeDoisClientes(host));
+
+            Assert.Equal("C1 330.0 1|C2 45.5 2", Letras.Movimentos(host, "ACE"));
+            host.Cct.Aceites.Remove("000", "ACE", "A", 1);
+            Assert.Equal("", Letras.Movimentos(host, "ACE"));
+            Assert.Equal(3, Letras.Conta(host, "SELECT COUNT(*) FROM Pendentes WHERE Estado = 'PEN'"));
+        }
+
+        [Fact]
         public void Actualiza_EmEdicaoRegravaOAceiteNoLugarDoAnterior()
         {
             using var host = NovoHost();

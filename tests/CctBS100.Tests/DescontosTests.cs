@@ -36,6 +36,18 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void Actualiza_UmMovimentoPorClienteQueARemocaoApagaTodos()
+        {
+            using var host = NovoHost();
+            Letras.Desconta(host, Letras.DeDoisClientes(host));
+
+            Assert.Equal("C1 330.0 1|C2 45.5 2", Letras.Movimentos(host, "DES"));
+            host.Cct.Descontos.Remove("000", "DES", "A", 1);
+            Assert.Equal("", Letras.Movimentos(host, "DES"));
+            Assert.Equal(3, Letras.Conta(host, "SELECT COUNT(*) FROM Pendentes WHERE Estado = 'PEN'"));
+        }
+
+        [Fact]
         public void Actualiza_LinhaSemPendenteERecusadaENadaFicaGravado()
         {
             using var host = NovoHost();

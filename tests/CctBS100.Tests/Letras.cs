@@ -14,7 +14,7 @@ namespace CctBS100.Tests
         public static readonly DateTime DataOperacao = new DateTime(2024, 3, 10);
         public static readonly DateTime VencimentoDesconto = new DateTime(2024, 6, 15);
 
-        // The host with the local branch, the euro, customer C1 (terms 30 days, salesperson V1), account CCC and the bill type LET with series A.
+        // The host with the local branch, the euro, customers C1 and C2 (terms 30 days, salesperson V1), account CCC and the bill type LET with series A.
         public static Host NovoHost()
         {
             var host = new Host();
@@ -22,7 +22,7 @@ namespace CctBS100.Tests
             host.Erp.Contexto.MoedaEuro = "EUR";
             host.Insere("Filiais", "Filial", "000", "Local", 1);
             host.Insere("Moedas", "Moeda", "EUR", "DecArredonda", 2, "Compra", 1.0, "Venda", 1.0, "PertenceUEM", 1);
-            host.Insere("Clientes", "Cliente", "C1", "Moeda", "EUR", "ModoPag", "NUM", "CondPag", "30", "Vendedor", "V1", "TotalDeb", 0.0);
+            foreach (string cliente in new[] { "C1", "C2" }) host.Insere("Clientes", "Cliente", cliente, "Moeda", "EUR", "ModoPag", "NUM", "CondPag", "30", "Vendedor", "V1", "TotalDeb", 0.0);
             host.Insere("CondPag", "CondPag", "30", "Dias", 30);
             host.Insere("Vendedores", "Vendedor", "V1");
             host.Insere("TiposConta", "Conta", "CCC", "Clientes", 1);
@@ -50,12 +50,12 @@ namespace CctBS100.Tests
             host.Insere("SeriesCCT", "TipoDoc", documento, "Serie", "A", "Numerador", 0, "NumeracaoAutomatica", 1, "SeriePorDefeito", 1);
         }
 
-        // A bill of customer C1 for the value, recorded through CctBS.Titulos; answers its number.
-        public static int Regista(Host host, double valor, double totalIva = 0)
+        // A bill of the customer (C1) for the value, recorded through CctBS.Titulos; answers its number.
+        public static int Regista(Host host, double valor, double totalIva = 0, string cliente = "C1")
         {
             var titulo = new CctBETitulo
             {
-                Modulo = "M", Filial = "000", Tipodoc = "LET", Serie = "A", NumPrestacao = 1, TipoEntidade = "C", Entidade = "C1", TipoConta = "CCC", Estado = "PEN",
+                Modulo = "M", Filial = "000", Tipodoc = "LET", Serie = "A", NumPrestacao = 1, TipoEntidade = "C", Entidade = cliente, TipoConta = "CCC", Estado = "PEN",
                 DataDoc = DataLetra, DataVenc = DataLetra.AddDays(60), Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1, MoedaDaUEM = true,
                 ValorTotal = valor, ValorPendente = valor, TotalIva = totalIva, ContaBancaria = "BCO1"
             };
@@ -106,6 +106,18 @@ namespace CctBS100.Tests
             }
             host.Cct.Descontos.Actualiza(doc);
             return doc;
+        }
+
+        // Bills of C1 (250, 80) and C2 (45.5); answers their numbers.
+        public static int[] DeDoisClientes(Host host)
+        {
+            return new[] { Regista(host, 250), Regista(host, 80), Regista(host, 45.5, 0, "C2") };
+        }
+
+        // The history movements of the document type, "entity value transfer" by entity, joined by '|'.
+        public static string Movimentos(Host host, string tipoDoc)
+        {
+            return Convert.ToString(host.Valor("SELECT group_concat(Entidade || ' ' || ValorTotal || ' ' || NumTransferencia, '|') FROM (SELECT * FROM Historico WHERE TipoDoc = @p1 ORDER BY Entidade)", tipoDoc));
         }
 
         public static object Pendente(Host host, string coluna, int numDoc)

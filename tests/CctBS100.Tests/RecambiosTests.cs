@@ -115,6 +115,7 @@ namespace CctBS100.Tests
             Assert.Null(Letras.Pendente(host, "ValorPendente", letra));
             Assert.Equal(Letras.DataOperacao, host.Cct.Historico.DaValorAtributo("LET", "M", "A", "000", letra, 0, 1, "DataLiq"));
             Assert.Equal(100.0, PendenteNDR(host, "ValorPendente"));
+            Assert.Equal(1, Letras.Conta(host, "SELECT COUNT(*) FROM Historico h JOIN Pendentes p ON p.IdHistorico = h.Id WHERE h.TipoDoc = 'NDR' AND h.Entidade = 'C1' AND h.ValorTotal = 100"));
             Assert.Equal(2, Letras.Conta(host, "SELECT COUNT(*) FROM LinhasLiq WHERE IdCabLiq = @p1", doc.ID));
             Assert.Equal(1, Letras.Conta(host, "SELECT Numerador FROM SeriesCCT WHERE TipoDoc = 'REC'"));
         }
@@ -144,7 +145,7 @@ namespace CctBS100.Tests
 
             Assert.Equal("BCO3", host.Valor("SELECT ContaBancaria FROM CabLiq WHERE TipoDoc = 'REC' AND NumDoc = 1"));
             Assert.Equal(2, Letras.Conta(host, "SELECT COUNT(*) FROM LinhasLiq"));
-            Assert.Equal(1, Letras.Conta(host, "SELECT COUNT(*) FROM Historico WHERE TipoDoc = 'REC'"));
+            Assert.Equal(2, Letras.Conta(host, "SELECT COUNT(*) FROM Historico WHERE TipoDoc IN ('REC', 'NDR')"));
             Assert.Null(Letras.Pendente(host, "ValorPendente", letra));
             Assert.Equal(1, Letras.Conta(host, "SELECT COUNT(*) FROM Pendentes WHERE TipoDoc = 'NDR'"));
             Assert.Equal(100.0, PendenteNDR(host, "ValorPendente"));
@@ -230,7 +231,7 @@ namespace CctBS100.Tests
 
             Assert.False(host.Cct.Recambios.Existe("000", "REC", "A", 1));
             Assert.Equal(0, Letras.Conta(host, "SELECT COUNT(*) FROM LinhasLiq"));
-            Assert.Equal(0, Letras.Conta(host, "SELECT COUNT(*) FROM Historico WHERE TipoDoc = 'REC'"));
+            Assert.Equal(0, Letras.Conta(host, "SELECT COUNT(*) FROM Historico WHERE TipoDoc IN ('REC', 'NDR')"));
             Assert.Null(PendenteNDR(host, "ValorPendente"));
             Assert.Equal((100.0, "PEN", "BCO1"), (Letras.Pendente(host, "ValorPendente", letra), Letras.Pendente(host, "Estado", letra), Letras.Pendente(host, "ContaBancaria", letra)));
         }

@@ -205,6 +205,21 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void Remove_DeUmaReformaParcialSomaOValorAoPendenteQueFicou()
+        {
+            using var host = NovoHost();
+            int letra = Letras.Regista(host, 300);
+            var doc = host.Cct.Reformas.AdicionaLinha(NovaReforma(host), "000", "M", "LET", "A", letra, 200);
+            NovoTitulo(host, doc, 200);
+            host.Cct.Reformas.Actualiza(doc);
+
+            host.Cct.Reformas.Remove("000", "REF", "A", 1);
+
+            Assert.Equal((300.0, 300.0), (Letras.Pendente(host, "ValorPendente", letra), Letras.Pendente(host, "ValorTotal", letra)));
+            Assert.Equal(1, Letras.Conta(host, "SELECT COUNT(*) FROM Pendentes"));
+        }
+
+        [Fact]
         public void Remove_QuandoUmaLetraNovaJaFoiAceiteERecusadoENadaMuda()
         {
             using var host = NovoHost();

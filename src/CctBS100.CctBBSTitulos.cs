@@ -175,9 +175,9 @@ namespace CctBS100
                         // Debit-nature document types with no settlement type are stored with
                         // negated amounts. For example, ValorTotal 100 on a "D" type becomes -100,
                         // and ValorPendente and TotalIva flip the same way. Other types keep their
-                        // sign.
+                        // sign, and so does a loaded bill, which already holds its stored amounts.
                         Sinal = 1;
-                        if ((Strings.Len(ClsTitulo.TipoDocLiq)) == 0 && m_objErpBSO.DSO.PagamentosRecebimentos.TabCCorrentes.DaNaturezaDoc(ClsTitulo.Tipodoc) == "D")
+                        if (!MantemEmModoEdicao && (Strings.Len(ClsTitulo.TipoDocLiq)) == 0 && m_objErpBSO.DSO.PagamentosRecebimentos.TabCCorrentes.DaNaturezaDoc(ClsTitulo.Tipodoc) == "D")
                         {
                             Sinal = -1;
                         }
@@ -840,6 +840,7 @@ namespace CctBS100
                         clsdoc = Edita(Filial, TipoDoc, strSerie, NumDocInt, TipoEntidade);
                         if (clsdoc == null)
                         {
+                            m_objErpBSO.TerminaTransaccao();
                             break;
                         }
 
@@ -974,9 +975,9 @@ namespace CctBS100
             objRs = null;
 
             objCampos = m_objErpBSO.PagamentosRecebimentos.Historico.DaValorAtributos(TipoDoc, "M", strSerie, Filial, NumDocInt, 0, 1, new string[] { "IdCabecMovCBL", "DataDoc", "Diario", "NumDiario", "MovContab" });
-            // The posted-accounting check only applies when the online accounting link is off for
-            // the fiscal year of the document date. A state of 1 blocks removal.
-            if (!m_objErpBSO.DSO.Plat.Utils.FBool(m_objErpBSO.Contabilidade.ConfiguracaoDocCBL.DaValorAtributo(m_objErpBSO.DSO.Plat.FuncoesGlobais.DaExercicioEconomico(m_objErpBSO.DSO.Plat.Utils.FData(objCampos["DataDoc"].Valor, true)), FuncoesComunsBS.PlanoOficialEAP, "M", TipoDoc, "LigacaoCBLOnLine")))
+            // The posted-accounting check only applies to a bill with a history record when the online
+            // accounting link is off for the fiscal year of the document date. A state of 1 blocks removal.
+            if (objCampos != null && !m_objErpBSO.DSO.Plat.Utils.FBool(m_objErpBSO.Contabilidade.ConfiguracaoDocCBL.DaValorAtributo(m_objErpBSO.DSO.Plat.FuncoesGlobais.DaExercicioEconomico(m_objErpBSO.DSO.Plat.Utils.FData(objCampos["DataDoc"].Valor, true)), FuncoesComunsBS.PlanoOficialEAP, "M", TipoDoc, "LigacaoCBLOnLine")))
             {
                 bMovContab = FuncoesComunsDS.FuncoesUtilsDS.DevolveEstadoLigCBL(m_objErpBSO.DSO.Plat.Utils.FStr(objCampos["IdCabecMovCBL"].Valor) ?? "", m_objErpBSO.DSO.Plat.Utils.FStr(objCampos["Diario"].Valor) ?? "", m_objErpBSO.DSO.Plat.Utils.FStr(objCampos["NumDiario"].Valor) ?? "", UpgradeHelpers.Helpers.ReflectionHelper.GetPrimitiveValue<byte>(objCampos["MovContab"].Valor));
                 if (bMovContab == 1)

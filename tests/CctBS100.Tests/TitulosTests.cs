@@ -99,6 +99,37 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void Actualiza_TituloCarregadoGravaIgualEMoveSoADiferenca()
+        {
+            using var host = NovoHost();
+            int numero = Regista(host, 80);
+            CctBETitulo titulo = host.Cct.Titulos.Edita("000", "LET", "A", numero, "C");
+
+            host.Cct.Titulos.Actualiza(titulo);
+            Assert.Equal(-80.0, host.Valor("SELECT ValorPendente FROM Pendentes WHERE NumDocInt = @p1", numero));
+            Assert.Equal(-80.0, host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'"));
+
+            titulo.ValorTotal = titulo.ValorPendente = -100;
+            host.Cct.Titulos.Actualiza(titulo);
+            Assert.Equal(-100.0, host.Valor("SELECT ValorTotal FROM Historico WHERE NumDocInt = @p1", numero));
+            Assert.Equal(-100.0, host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'"));
+        }
+
+        [Fact]
+        public void Actualiza_RecusaTituloAcimaDoLimiteDeCredito()
+        {
+            using var host = NovoHost();
+            host.BaseDados.ExecutaParametros("UPDATE Clientes SET LimiteCredito = @p1", 150.0);
+            Regista(host, 100);
+            string erro = "";
+
+            Assert.False(host.Cct.Titulos.ValidaActualizacao(Novo(100), ref erro));
+            Assert.Contains("(150)", erro);
+            Assert.Throws<ExpectedException>(() => Regista(host, 100));
+            Assert.Equal(-100.0, host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'"));
+        }
+
+        [Fact]
         public void ValidaActualizacao_RecusaNumeroJaUsado()
         {
             using var host = NovoHost();
@@ -213,6 +244,19 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void Remove_RecusaTituloInexistenteOuSemChaves()
+        {
+            using var host = NovoHost();
+            string erro = "";
+
+            Assert.False(host.Cct.Titulos.ValidaRemocao("", "LET", "", 5, "C", ref erro));
+            Assert.Contains("GCP 9818:", erro);
+            Assert.Contains("GCP 3734:", erro);
+            var excepcao = Assert.Throws<ExpectedException>(() => host.Cct.Titulos.Remove("000", "LET", "A", 999, "C", "C1"));
+            Assert.Contains("GCP 9815: LET 999 A", excepcao.Message);
+        }
+
+        [Fact]
         public void ValidaRemocao_RecusaTituloComPendenteDeDebitoDeEncargos()
         {
             using var host = NovoHost();
@@ -239,6 +283,17 @@ namespace CctBS100.Tests
             Assert.False(host.Cct.Titulos.Existe("000", "LET", "A", numero, "C"));
             Assert.Equal(0L, Conta(host, "SELECT COUNT(*) FROM Historico"));
             Assert.Equal(0.0, host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'"));
+        }
+
+        [Fact]
+        public void RemoveTituloGerado_DeTituloInexistenteTerminaATransaccao()
+        {
+            using var host = NovoHost();
+            host.Cct.Titulos.RemoveTituloGerado("000", "LET", "A", 999, "C", "C1", 0);
+            int numero = Regista(host, 100);
+
+            Assert.Throws<ExpectedException>(() => Regista(host, 0));
+            Assert.True(host.Cct.Titulos.Existe("000", "LET", "A", numero, "C"));
         }
 
         [Fact]

@@ -78,11 +78,8 @@ namespace FuncoesComuns100
                 return true;
             }
             DataTable dtDivida = Consulta(clsBSEntidades.SqlEntidade(Titulo.TipoEntidade, "TotalDeb"), Titulo.Entidade, Titulo.TipoEntidade);
-            double dblDivida = dtDivida.Rows.Count == 0 ? 0 : m_objErpBSO.DSO.Plat.Utils.FDbl(dtDivida.Rows[0][0]);
-            if (strNatureza == "F")
-            {
-                dblDivida = -dblDivida;
-            }
+            // The module writes an entity's debt into TotalDeb as a negative amount (customers and suppliers alike).
+            double dblDivida = dtDivida.Rows.Count == 0 ? 0 : -m_objErpBSO.DSO.Plat.Utils.FDbl(dtDivida.Rows[0][0]);
             double dblTotal = dblDivida + u2ldivis.X_TransfMOrigMBaseEx(Math.Abs(Titulo.ValorTotal), Titulo.Cambio, Titulo.CambioMBase, 0, 1);
             if (dblTotal <= dblLimite)
             {

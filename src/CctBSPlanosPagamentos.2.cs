@@ -90,7 +90,7 @@ namespace CctBS100
                     // The previous plan and payment number are kept on the line, so the pendente's
                     // earlier state can be traced.
                     BEDocPlanoPag.IdPlanoAnt = BEDoc.IdPlano;
-                    BEDocPlanoPag.NumPagamentoAnt = (int?)BEDoc.NumPagamento.Value;
+                    BEDocPlanoPag.NumPagamentoAnt = BEDoc.NumPagamento;
                     BEDocPlanoPag.IdHistorico = BEDoc.IDHistorico;
                     BEDocPlanoPag.TipoEntidade = BEDoc.TipoEntidade;
                     BEDocPlanoPag.Entidade = BEDoc.Entidade;

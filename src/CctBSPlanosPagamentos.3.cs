@@ -522,7 +522,7 @@ namespace CctBS100
                 //------------------------------------------------------------------
                 // Valida pendentes da linha.
                 //------------------------------------------------------------------
-                tmpValidaActualizacaoLinhas = tmpValidaActualizacaoLinhas && this.ValidaActualizacaoPendentes(BEPlanoPagamentos, objLinha, tmpColTotalPendentes, i, ref Erros);
+                tmpValidaActualizacaoLinhas = tmpValidaActualizacaoLinhas & this.ValidaActualizacaoPendentes(BEPlanoPagamentos, objLinha, tmpColTotalPendentes, i, ref Erros);
 
 
                 i = i + 1;

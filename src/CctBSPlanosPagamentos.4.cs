@@ -154,11 +154,11 @@ namespace CctBS100
 					CalculaValores(objHistorico, objHistorico.ValorTotal, objHistorico.ValorTotal - objDocPlano.ValorPendente);
 					
 					// When nothing remains, the plan's link to the history record is cleared
-					// before the history record is removed. NumPagamentoAnt is read with .Value,
-					// so it must hold a value here.
+					// before the history record is removed. A missing NumPagamentoAnt reads as 0,
+					// which names no pending item of a plan.
 					if (objHistorico.ValorTotal == 0)
 					{
-						m_objErpBSO.DSO.PagamentosRecebimentos.PlanosPagamentos.ActualizaValorAtributoIDPendente(objDocPlano.IdPlanoAnt, objDocPlano.NumPagamentoAnt.Value, objDocPlano.IdDocumento, objDocPlano.NumPrestacao, objDocPlano.NumTransferencia, "IdHistorico", "");
+						m_objErpBSO.DSO.PagamentosRecebimentos.PlanosPagamentos.ActualizaValorAtributoIDPendente(objDocPlano.IdPlanoAnt, objDocPlano.NumPagamentoAnt.GetValueOrDefault(), objDocPlano.IdDocumento, objDocPlano.NumPrestacao, objDocPlano.NumTransferencia, "IdHistorico", "");
 						RemoveHistorico(objDocPlano.Filial, objDocPlano.Modulo, objDocPlano.Tipodoc, objDocPlano.Serie, objDocPlano.NumDoc, objDocPlano.NumPrestacao, objDocPlano.NumTransferencia, objDocPlano.IdHistorico, "");
 					}
 					else

@@ -458,6 +458,7 @@ namespace CctBS100
                     objLinhasPlano = PlanoPagamentos.Linhas.GetEdita(PlanoPagamentos.Linhas.NumItens);
                     objPendentespl = objLinhasPlano.Pendentes.GetEdita(objLinhasPlano.Pendentes.NumItens);
                     objPendentespl.ValorTotal = objPendentespl.ValorTotal + objTmpDocumentos.GetEdita(objTmpDocumentos.NumItens).ValorPendente;
+                    objPendentespl.ValorPendente = objPendentespl.ValorTotal;
                 }
             }
 

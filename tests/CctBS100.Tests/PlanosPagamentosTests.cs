@@ -669,5 +669,46 @@ namespace CctBS100.Tests
             Assert.Equal(new[] { "CDU_Banco" }, servico.DaDefCamposUtilLinhas().Cast<StdBEDefCampoUtil>().Select(c => c.Nome).ToArray());
             Assert.Equal(new[] { "CDU_Nota" }, servico.DaDefCamposUtilPendentes().Cast<StdBEDefCampoUtil>().Select(c => c.Nome).ToArray());
         }
+
+        [Fact]
+        public void Actualiza_ORestoDoArredondamentoFicaPendenteNaUltimaPrestacao()
+        {
+            using var host = NovoHost();
+            Documento(host, 1, 1000);
+            var servico = host.Cct.PlanosPagamentos;
+            var plano = Calcula(servico, 3, "H1");
+
+            servico.Actualiza(plano);
+
+            Assert.Equal((1000.0, 0.0), (servico.DaValorPendentePlanoPagamento(plano.Id), servico.DaValorLiquidadoPlanoPagamento(plano.Id)));
+        }
+
+        [Fact]
+        public void Processar_DocumentoLibertadoPorRemoverPlanoEntraNoutroPlano()
+        {
+            using var host = NovoHost();
+            Documento(host, 1, 300);
+            var servico = host.Cct.PlanosPagamentos;
+            servico.RemoveID(Processado(servico, 3, "H1").Id);
+
+            Processado(servico, 2, Convert.ToString(host.Valor("SELECT Id FROM Historico")));
+
+            Assert.Equal(new[] { 150.0, 150.0 }, Pendentes(host, 1));
+        }
+
+        [Fact]
+        public void ValidaActualizacao_LinhaSemModoPagamentoSoDizIsso()
+        {
+            using var host = NovoHost();
+            Documento(host, 1, 300);
+            var servico = host.Cct.PlanosPagamentos;
+            var plano = Calcula(servico, 2, "H1");
+            plano.Linhas.GetEdita(1).ModoPag = "";
+            string erros = "";
+
+            Assert.False(servico.ValidaActualizacao(plano, ref erros));
+
+            Assert.Equal("GCP 20014: 1", erros.Trim());
+        }
     }
 }

@@ -747,20 +747,20 @@ namespace CctBS100
                             m_objErpBSO.DSO.PagamentosRecebimentos.Titulos.Remove(Filial, TipoDoc, strSerie, NumDocInt, TipoEntidade);
                             m_objErpBSO.DSO.PagamentosRecebimentos.Historico.Remove(Filial, clsdoc.Modulo, TipoDoc, strSerie, NumDocInt, clsdoc.NumPrestacao, 0);
 
-                            // The debit that Actualiza added is reversed by the entity's nature. Nature
-                            // "C" passes ValorTotal negated, while any other nature passes it unchanged.
+                            // The reversal sign depends on the entity's nature. Nature "C" passes
+                            // ValorTotal unchanged, while any other nature passes it negated.
                             bool bGereLimiteCredito = FuncoesComunsBS.Documentos.daGereLimiteCredito("M", TipoDoc, clsdoc.TipoConta, clsdoc.Estado);
 
                             if (bGereLimiteCredito)
                             {
                                 if (FuncoesComunsBS.Entidades.DaNaturezaEntidade(clsdoc.TipoEntidade, clsdoc.Entidade) == "C")
                                 {
-                                    double argdValorLiquido3 = -1 * clsdoc.ValorTotal;
+                                    double argdValorLiquido3 = clsdoc.ValorTotal;
                                     FuncoesComunsBS.Entidades.ActualizaTotalDebitoEntidade(clsdoc.TipoEntidade, clsdoc.Entidade, ref argdValorLiquido3, clsdoc.Cambio, clsdoc.CambioMBase, clsdoc.CambioMAlt, false, false);
                                 }
                                 else
                                 {
-                                    double argdValorLiquido4 = clsdoc.ValorTotal;
+                                    double argdValorLiquido4 = -1 * clsdoc.ValorTotal;
                                     FuncoesComunsBS.Entidades.ActualizaTotalDebitoEntidade(clsdoc.TipoEntidade, clsdoc.Entidade, ref argdValorLiquido4, clsdoc.Cambio, clsdoc.CambioMBase, clsdoc.CambioMAlt, false, false);
                                 }
                             }

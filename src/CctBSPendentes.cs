@@ -75,6 +75,11 @@ namespace CctBS100
         /// </summary>
         public void Actualiza(CctBEPendente Pendente)
         {
+            // A new item's value enters the entity's debt.
+            if (EditaPendenteEstado(Pendente.Filial, Pendente.Modulo, Pendente.Tipodoc, Pendente.Serie, Pendente.NumDocInt, Pendente.Estado, Pendente.NumTransferencia, Pendente.NumPrestacao) == null)
+            {
+                ActualizaTotalDebito(Pendente, Pendente.ValorPendente);
+            }
             m_objErpBSO.DSO.PagamentosRecebimentos.Pendentes.Actualiza(Pendente);
             if (Pendente.Retencoes != null && !string.IsNullOrEmpty(Pendente.IDHistorico))
             {
@@ -100,6 +105,23 @@ namespace CctBS100
             else
             {
                 IncrementarValorPendente(Pendente.Filial, Pendente.Modulo, Pendente.Tipodoc, Pendente.Serie, Pendente.NumDocInt, Pendente.ValorPendente, Pendente.Estado, Pendente.NumPrestacao, Pendente.NumTransferencia);
+                ActualizaTotalDebito(Pendente, Pendente.ValorPendente);
+            }
+        }
+
+        /// <summary>
+        /// The entity's debt follows a value that enters the item's state (a negative value leaves it), as the first-commit
+        /// transfers move it for an existing item: nature "C" gives the value negated to ActualizaTotalDebitoEntidade.
+        /// </summary>
+        private void ActualizaTotalDebito(CctBEPendente Pendente, double Valor)
+        {
+            if (FuncoesComunsBS.Documentos.daGereLimiteCredito(Pendente.Modulo, Pendente.Tipodoc, Pendente.TipoConta, Pendente.Estado))
+            {
+                if (FuncoesComunsBS.Entidades.DaNaturezaEntidade(Pendente.TipoEntidade, Pendente.Entidade) == "C")
+                {
+                    Valor = -1 * Valor;
+                }
+                FuncoesComunsBS.Entidades.ActualizaTotalDebitoEntidade(Pendente.TipoEntidade, Pendente.Entidade, ref Valor, Pendente.Cambio, Pendente.CambioMBase, Pendente.CambioMAlt, false, false);
             }
         }
 
@@ -152,12 +174,17 @@ namespace CctBS100
 
         /// <summary>
         /// Removes the pending item that the document (FilialGer, TipoDocGer, SerieGer, NumDocGer)
-        /// generated; the item is found by its own key. The history record of a transfer number goes
-        /// with the last item of that number.
+        /// generated; the item is found by its own key, and its value leaves the entity's debt. The
+        /// history record of a transfer number goes with the last item of that number.
         /// </summary>
         public void RemovePendenteGerado(string FilialGer, string TipoDocGer, string SerieGer, int NumDocGer, string Filial, string Modulo, string TipoDoc, string Serie, int NumDoc, string Estado, int NumTransferencia, int NumPrestacao)
         {
+            CctBEPendente objPendente = EditaPendenteEstado(Filial, Modulo, TipoDoc, Serie, NumDoc, Estado, NumTransferencia, NumPrestacao);
             RemovePendente(Filial, Modulo, TipoDoc, Serie, NumDoc, Estado, NumTransferencia, NumPrestacao);
+            if (objPendente != null)
+            {
+                ActualizaTotalDebito(objPendente, -1 * objPendente.ValorPendente);
+            }
             if (NumTransferencia > 0 && !Existe(Filial, Modulo, TipoDoc, Serie, NumDoc, NumPrestacao, NumTransferencia))
             {
                 m_objErpBSO.DSO.PagamentosRecebimentos.Historico.Remove(Filial, Modulo, TipoDoc, Serie, NumDoc, NumPrestacao, NumTransferencia);

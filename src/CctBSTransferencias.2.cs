@@ -219,19 +219,19 @@ namespace CctBS100
 										}
 									}
 
-									// Credit limit totals are reversed on the destination entity;
-									// the sign depends on whether its nature is "C".
+									// Credit limit totals are reversed on the line's entity, which a state
+									// transfer keeps; the sign depends on whether its nature is "C".
 									if (FuncoesComunsBS.Documentos.daGereLimiteCredito(objlinCctBELinhaTransfEdit.ModuloOrig, objlinCctBELinhaTransfEdit.TipoDocOrig, myCctBEDocumentoTransf.TipoContaDestino, myCctBEDocumentoTransf.EstadoDestino))
 									{
-										if (FuncoesComunsBS.Entidades.DaNaturezaEntidade(myCctBEDocumentoTransf.TipoEntidadeDestino, myCctBEDocumentoTransf.EntidadeDestino) == "C")
+										if (FuncoesComunsBS.Entidades.DaNaturezaEntidade(objlinCctBELinhaTransfEdit.TipoEntidadeOrigem, objlinCctBELinhaTransfEdit.EntidadeOrigem) == "C")
 										{
 											losTotalDebitos = ValorRec(bRemessaBancaria, myCctBEDocumentoTransf.DocumentosTransferir.GetEdita(NumLinha));
-											FuncoesComunsBS.Entidades.ActualizaTotalDebitoEntidade(myCctBEDocumentoTransf.TipoEntidadeDestino, myCctBEDocumentoTransf.EntidadeDestino, ref losTotalDebitos, objlinCctBELinhaTransfEdit.CambioDocOrig, objlinCctBELinhaTransfEdit.CambioMBaseDocOrig, objlinCctBELinhaTransfEdit.CambioMAltDocOrig, false, false);
+											FuncoesComunsBS.Entidades.ActualizaTotalDebitoEntidade(objlinCctBELinhaTransfEdit.TipoEntidadeOrigem, objlinCctBELinhaTransfEdit.EntidadeOrigem, ref losTotalDebitos, objlinCctBELinhaTransfEdit.CambioDocOrig, objlinCctBELinhaTransfEdit.CambioMBaseDocOrig, objlinCctBELinhaTransfEdit.CambioMAltDocOrig, false, false);
 										}
 										else
 										{
 											losTotalDebitos = -1 * ValorRec(bRemessaBancaria, myCctBEDocumentoTransf.DocumentosTransferir.GetEdita(NumLinha));
-											FuncoesComunsBS.Entidades.ActualizaTotalDebitoEntidade(myCctBEDocumentoTransf.TipoEntidadeDestino, myCctBEDocumentoTransf.EntidadeDestino, ref losTotalDebitos, objlinCctBELinhaTransfEdit.CambioDocOrig, objlinCctBELinhaTransfEdit.CambioMBaseDocOrig, objlinCctBELinhaTransfEdit.CambioMAltDocOrig, false, false);
+											FuncoesComunsBS.Entidades.ActualizaTotalDebitoEntidade(objlinCctBELinhaTransfEdit.TipoEntidadeOrigem, objlinCctBELinhaTransfEdit.EntidadeOrigem, ref losTotalDebitos, objlinCctBELinhaTransfEdit.CambioDocOrig, objlinCctBELinhaTransfEdit.CambioMBaseDocOrig, objlinCctBELinhaTransfEdit.CambioMAltDocOrig, false, false);
 										}
 									}
 

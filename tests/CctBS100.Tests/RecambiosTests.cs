@@ -235,6 +235,20 @@ namespace CctBS100.Tests
             Assert.Equal((100.0, "PEN", "BCO1"), (Letras.Pendente(host, "ValorPendente", letra), Letras.Pendente(host, "Estado", letra), Letras.Pendente(host, "ContaBancaria", letra)));
         }
 
+        // The debt of C1 (100 with the bill) stays while the bill is redrawn into the new item, and after the redraw is removed.
+        [Fact]
+        public void Actualiza_ERemove_DeixamODebitoDaEntidade()
+        {
+            using var host = NovoHost();
+            int letra = Letras.Regista(host, 100);
+
+            Recambia(host, letra);
+            var gravado = host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'");
+            host.Cct.Recambios.Remove("000", "REC", "A", 1);
+
+            Assert.Equal((100.0, 100.0), (gravado, host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'")));
+        }
+
         [Fact]
         public void Remove_DeUmRecambioParcialSomaOValorAoPendenteQueFicou()
         {

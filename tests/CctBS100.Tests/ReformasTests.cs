@@ -204,6 +204,20 @@ namespace CctBS100.Tests
             Assert.Equal((100.0, "PEN", "BCO1"), (Letras.Pendente(host, "ValorPendente", letra), Letras.Pendente(host, "Estado", letra), Letras.Pendente(host, "ContaBancaria", letra)));
         }
 
+        // The debt of C1 (300 with the bill) stays while the bill is renewed into two, and after the renewal is removed.
+        [Fact]
+        public void Actualiza_ERemove_DeixamODebitoDaEntidade()
+        {
+            using var host = NovoHost();
+            int letra = Letras.Regista(host, 300);
+
+            Reforma(host, letra, 180, 120);
+            var gravada = host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'");
+            host.Cct.Reformas.Remove("000", "REF", "A", 1);
+
+            Assert.Equal((300.0, 300.0), (gravada, host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'")));
+        }
+
         [Fact]
         public void Remove_QuandoUmaLetraNovaJaFoiAceiteERecusadoENadaMuda()
         {

@@ -344,6 +344,21 @@ namespace CctBS100.Tests
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "PEN"));
         }
 
+        // Moving items of C1 (one in part) between two states that count leaves its debt; removing the remittance leaves it too.
+        [Fact]
+        public void Actualiza_ERemove_DeixamODebitoDaEntidade()
+        {
+            using var host = NovoHost();
+            Documentos.Regista(host, 1, 200);
+            Documentos.Regista(host, 2, 120);
+            Regista(host, (1, 150), (2, 120));
+            var gravada = host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'");
+
+            host.Cct.RemessasBancarias.Remove("000", "REM", "A", 1, "");
+
+            Assert.Equal((0.0, 0.0), (gravada, host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'")));
+        }
+
         [Fact]
         public void Remove_DeUmaRemessaSEPAGerada_RepoeOEstadoDosMandatos()
         {

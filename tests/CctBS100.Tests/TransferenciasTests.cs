@@ -287,6 +287,33 @@ namespace CctBS100.Tests
             Assert.Equal(100.0, Pendente(host, "ValorPendente", "PEN"));
         }
 
+        // The debit totals of C1 and C2: a state transfer within C1 (both states count) leaves them, a transfer to C2 moves the amount
+        // off C1 onto C2; removing or cancelling the transfer gives back what it moved.
+        [Theory]
+        [InlineData("", false)]
+        [InlineData("", true)]
+        [InlineData("C2", false)]
+        [InlineData("C2", true)]
+        public void Actualiza_RemoveEAnula_MovemEDevolvemODebitoDasEntidades(string destino, bool anula)
+        {
+            using var host = NovoHost();
+            host.Insere("MotivosEstorno", "Motivo", "ERR");
+            Documentos.Regista(host, 1, 200);
+            Documentos.Regista(host, 2, 80);
+            var doc = host.Cct.Transferencias.AdicionaLinha(NovaTransferencia(), "000", "M", "ND", "A", 1, 1, "PEN", 0, 120);
+            host.Cct.Transferencias.AdicionaLinha(doc, "000", "M", "ND", "A", 2, 1, "PEN", 0, 80);
+            doc.TipoEntidadeDestino = destino == "" ? "" : "C";
+            doc.EntidadeDestino = destino;
+            Func<(object, object)> debitos = () => (host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'"), host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C2'"));
+
+            host.Cct.Transferencias.Actualiza(doc);
+            var gravada = debitos();
+            if (anula) host.Cct.Transferencias.AnulaDocumento("000", "TRF", "A", 1, "ERR", ""); else host.Cct.Transferencias.Remove("000", "TRF", "A", 1);
+
+            Assert.Equal(destino == "" ? (0.0, 0.0) : (-200.0, 200.0), gravada);
+            Assert.Equal((0.0, 0.0), debitos());
+        }
+
         [Fact]
         public void ActualizaEstadosTrf_PoeOsPendentesNoEstadoDado()
         {

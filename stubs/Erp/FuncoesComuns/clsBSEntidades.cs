@@ -136,26 +136,27 @@ namespace FuncoesComuns100
             return m_objErpBSO.DSO.Plat.Sql.FormatSQL(strSql, Entidade, TipoEntidade);
         }
 
-        /// <summary>Adds an amount in the document currency to the entity's debit total (kept in the base currency).</summary>
+        /// <summary>Takes an amount in the document currency (a settled amount) off the entity's debit total (kept in the base currency).</summary>
         public void ActualizaTotalDebitoEntidade(string TipoEntidade, string Entidade, ref double Valor, double Cambio, double CambioMBase, double CambioMAlt, bool FazCommit, bool Adiantamento)
         {
+            double dblValor = -Valor;
             switch (TipoEntidade)
             {
                 case "C":
-                    m_objErpBSO.Base.Clientes.ActualizaTotalDebito(Valor, Entidade, Cambio, CambioMBase, CambioMAlt, FazCommit, Adiantamento);
+                    m_objErpBSO.Base.Clientes.ActualizaTotalDebito(dblValor, Entidade, Cambio, CambioMBase, CambioMAlt, FazCommit, Adiantamento);
                     break;
                 case "F":
-                    m_objErpBSO.Base.Fornecedores.ActualizaTotalDebito(Valor, Entidade, Cambio, CambioMBase, CambioMAlt, FazCommit, Adiantamento);
+                    m_objErpBSO.Base.Fornecedores.ActualizaTotalDebito(dblValor, Entidade, Cambio, CambioMBase, CambioMAlt, FazCommit, Adiantamento);
                     break;
                 case "E":
-                    m_objErpBSO.Base.EntidadesPublicas.ActualizaTotalDebito(PrimaveraSupportNetSupport.PInvoke.SafeNative.u2ldivis.X_TransfMOrigMBaseEx(Valor, Cambio, CambioMBase, 0, 1), Entidade);
+                    m_objErpBSO.Base.EntidadesPublicas.ActualizaTotalDebito(PrimaveraSupportNetSupport.PInvoke.SafeNative.u2ldivis.X_TransfMOrigMBaseEx(dblValor, Cambio, CambioMBase, 0, 1), Entidade);
                     break;
                 default:
                     string strTabela, strChave;
                     bool blnPorTipo;
                     if (TabelaEntidade(TipoEntidade, out strTabela, out strChave, out blnPorTipo) && blnPorTipo)
                     {
-                        m_objErpBSO.Base.OutrosTerceiros.ActualizaTotalDebito(Valor, Entidade, Cambio, CambioMBase, CambioMAlt, FazCommit, Adiantamento);
+                        m_objErpBSO.Base.OutrosTerceiros.ActualizaTotalDebito(dblValor, Entidade, Cambio, CambioMBase, CambioMAlt, FazCommit, Adiantamento);
                     }
                     break;
             }

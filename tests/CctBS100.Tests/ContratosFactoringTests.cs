@@ -64,6 +64,7 @@ namespace CctBS100.Tests
             host.Insere("Historico", "Id", "H1", "Modulo", modulo, "TipoDoc", "VFA", "Serie", "2024", "NumDocInt", 1, "NumDoc", "1", "Filial", "000",
                 "TipoEntidade", "F", "Entidade", "F1", "TipoConta", "CF", "Moeda", "EUR", "Cambio", 1.0, "CambioMBase", 1.0, "CambioMAlt", 1.0,
                 "DataDoc", new DateTime(2024, 3, 15), "DataVenc", new DateTime(2024, 4, 15), "ValorTotal", 200.0);
+            host.BaseDados.ExecutaParametros("DELETE FROM Pendentes"); // the one the database made for a purchase's history row: the test's own follows
             host.Insere("Pendentes", "IdHistorico", "H1", "Modulo", modulo, "TipoDoc", "VFA", "Serie", "2024", "NumDocInt", 1, "NumDoc", "1", "Filial", "000",
                 "NumPrestacao", 0, "NumTransferencia", 0, "Estado", estado, "TipoConta", "CF", "TipoEntidade", "F", "Entidade", entidade,
                 "ContratoFactoring", contrato, "IdPlano", idPlano, "Moeda", "EUR", "Cambio", 1.0, "CambioMBase", 1.0, "CambioMAlt", 1.0,

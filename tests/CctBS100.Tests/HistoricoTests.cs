@@ -77,6 +77,20 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void Actualiza_DeVendasTiraOTipoLancamentoDaSerieDeVendasEGanhaOPendente()
+        {
+            using var host = NovoHost();
+            host.Insere("SeriesVendas", "TipoDoc", "FA", "Serie", "A", "TipoLancamento", "002");
+            CctBEHistorico historico = Novo(1, 100);
+            historico.Modulo = "V";
+
+            string id = Grava(host, historico);
+
+            Assert.Equal("002", host.Valor("SELECT TipoLancamento FROM Historico WHERE Id = @p1", id));
+            Assert.Equal(100.0, host.Valor("SELECT ValorPendente FROM Pendentes WHERE IdHistorico = @p1", id));
+        }
+
+        [Fact]
         public void Actualiza_EmModoEdicaoReescreveORegisto()
         {
             using var host = NovoHost();

@@ -222,8 +222,7 @@ namespace CctBS100.Tests
         public void ActualizaValoresTotaisRetencoes_GravaPendenteHistoricoEDocumento()
         {
             using var host = new Host();
-            host.Insere("Historico", "Id", "H1", "IdDoc", "C1", "Modulo", "C");
-            host.Insere("Pendentes", "IdHistorico", "H1", "Modulo", "C", "Estado", "PEND");
+            host.Insere("Historico", "Id", "H1", "IdDoc", "C1", "Modulo", "C", "EstadoActual", "PEND");
             host.Insere("CabecCompras", "ID", "C1");
 
             host.Cct.OutrasRetencoes.ActualizaValoresTotaisRetencoes("C", "H1", "PEND", "C1", 10, 6, 3, 2);

@@ -20,14 +20,15 @@ namespace CctBS100.Tests
             return host;
         }
 
-        // A current-account debit note's first instalment: its history row (id "H<numDoc>", document "DOC<numDoc>") and its pending item.
-        private static void Documento(Host host, int numDoc, double valor, double? pendente = null)
+        // A debit note's first instalment (of the current account, or of the module given): its history row (id "H<numDoc>", document "DOC<numDoc>")
+        // and its pending item (the database makes that of another module's row).
+        private static void Documento(Host host, int numDoc, double valor, double? pendente = null, string modulo = "M")
         {
             var data = new DateTime(2024, 1, 10);
-            host.Insere("Historico", "Id", "H" + numDoc, "IdDoc", "DOC" + numDoc, "Filial", "000", "Modulo", "M", "TipoDoc", "ND", "Serie", "2024",
+            host.Insere("Historico", "Id", "H" + numDoc, "IdDoc", "DOC" + numDoc, "Filial", "000", "Modulo", modulo, "TipoDoc", "ND", "Serie", "2024",
                 "NumDocInt", numDoc, "NumDoc", numDoc.ToString(), "NumPrestacao", 1, "NumTransferencia", 0, "TipoEntidade", "C", "Entidade", "C1",
                 "Moeda", "EUR", "TipoConta", "CCC", "EstadoActual", "PEN", "ValorTotal", valor, "DataDoc", data, "DataVenc", data.AddDays(30), "ModoPag", "TRF");
-            host.Insere("Pendentes", "IdHistorico", "H" + numDoc, "Filial", "000", "Modulo", "M", "TipoDoc", "ND", "Serie", "2024", "NumDocInt", numDoc,
+            if (modulo == "M") host.Insere("Pendentes", "IdHistorico", "H" + numDoc, "Filial", "000", "Modulo", "M", "TipoDoc", "ND", "Serie", "2024", "NumDocInt", numDoc,
                 "NumDoc", numDoc.ToString(), "NumPrestacao", 1, "NumTransferencia", 0, "TipoEntidade", "C", "Entidade", "C1", "Moeda", "EUR", "TipoConta", "CCC",
                 "Estado", "PEN", "ValorTotal", valor, "ValorPendente", pendente ?? valor, "DataDoc", data, "DataVenc", data.AddDays(30), "DataPrevTes", data.AddDays(30), "ModoPag", "TRF");
         }
@@ -465,6 +466,28 @@ namespace CctBS100.Tests
             servico.Processar(servico.Edita(1), ref avisos);
 
             Assert.Equal(1, servico.DaNumPlanoPagamentosProcessadoDoc("000", "M", "ND", "2024", 1));
+        }
+
+        [Fact]
+        public void ProcessarERemove_PlanoDeUmaFacturaDeVendas()
+        {
+            using var host = NovoHost();
+            host.Insere("DocumentosVenda", "Documento", "ND", "Estado", "PEN");
+            Documento(host, 1, 400, modulo: "V");
+            var servico = host.Cct.PlanosPagamentos;
+            servico.Actualiza(Calcula(servico, 2, "H1"));
+            string avisos = "";
+
+            servico.Processar(servico.Edita(1), ref avisos);
+
+            Assert.Equal(new[] { "2 200 2024-01-31", "3 200 2024-02-29" }, host.BaseDados.ConsultaParametros("SELECT NumPrestacao, ValorPendente, DataPrevTes FROM Pendentes ORDER BY NumPrestacao")
+                .Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]} {r[1]} {Convert.ToDateTime(r[2]):yyyy-MM-dd}"));
+            Assert.Equal(0, Num(host, "SELECT COUNT(*) FROM Historico WHERE Id = 'H1'"));
+
+            servico.Remove(1);
+
+            Assert.Equal(new[] { 400.0 }, Pendentes(host, 1));
+            Assert.Equal(1, Num(host, "SELECT COUNT(*) FROM Historico"));
         }
 
         [Fact]

@@ -370,11 +370,9 @@ namespace CctBS100.Tests
             using var host = NovoHost();
             Documentos.Regista(host, 1, 100);
             var rem = NovaRemessa();
-            rem.DataUltimaActualizacao = DataRem;
             Adiciona(host, rem, 1, 100);
             host.Cct.RemessasBancarias.Actualiza(rem);
             var seguinte = NovaRemessa(estadoDestino: "COB");
-            seguinte.DataUltimaActualizacao = DataRem.AddDays(1);
             Adiciona(host, seguinte, 1, 100, "REM");
             host.Cct.RemessasBancarias.Actualiza(seguinte);
             string erro = "";

@@ -102,6 +102,21 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void Actualiza_RecusaNovoTipoComOCodigoDeOutroENaoOMuda()
+        {
+            using var host = new Host();
+            host.Cct.TiposConta.Actualiza(Novo("CC", "PEN", "VNC"));
+            CctBETipoConta novo = Novo("CC", "PEN");
+            novo.Fornecedores = true;
+
+            var erro = Assert.ThrowsAny<Exception>(() => host.Cct.TiposConta.Actualiza(novo));
+
+            Assert.Contains("TiposConta.Conta", erro.Message);
+            Assert.Equal(2, NumEstados(host, "CC"));
+            Assert.Equal(false, host.Valor("SELECT Fornecedores FROM TiposConta WHERE Conta = @p1", "CC"));
+        }
+
+        [Fact]
         public void Edita_CarregaTipoComEstados()
         {
             using var host = new Host();

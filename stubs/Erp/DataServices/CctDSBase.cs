@@ -372,12 +372,13 @@ namespace ICctDS100
             }
         }
 
-        // Writes an entity to a table: updates the row with its key values when it exists, inserts it otherwise; then rewrites its lines.
+        // Writes an entity to a table: a new entity (EmModoEdicao false) is inserted, so the table's key refuses a duplicate;
+        // any other updates the row with its key values when it exists, inserts it otherwise; then rewrites its lines.
         protected void GravaEntidade(object entidade, string tabela, string[] chaves, Linhas[] defs = null, IDictionary<string, object> extra = null, IDictionary<string, string> alias = null)
         {
             var todos = ValoresObjecto(entidade, tabela, extra, alias);
             object[] valoresChave = chaves.Select(c => todos.ContainsKey(c) ? todos[c] : LePropriedade(entidade, c)).ToArray();
-            if (ExisteReg(tabela, chaves, valoresChave))
+            if (!Equals(LePropriedade(entidade, "EmModoEdicao"), false) && ExisteReg(tabela, chaves, valoresChave))
             {
                 var valores = ValoresObjecto(entidade, tabela, extra, alias);
                 foreach (string c in chaves) valores.Remove(c);

@@ -14,7 +14,7 @@ namespace StdPlatBS100
 {
     public partial class BaseDadosSqlite : IDisposable
     {
-        const string FormatoData = "yyyy-MM-dd HH:mm:ss";
+        const string FormatoData = "yyyy-MM-dd HH:mm:ss.FFF";
         static readonly ConditionalWeakTable<DbConnection, BaseDadosSqlite> Abertas = new();
         static readonly Regex DataIso = new(@"^\d{4}-\d{2}-\d{2}([ T]\d{2}:\d{2}(:\d{2}(\.\d+)?)?)?$");
 

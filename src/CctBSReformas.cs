@@ -591,27 +591,27 @@ namespace CctBS100
                             }
                             if (FuncoesComunsBS.Documentos.daGereLimiteCredito("M", clsTitulo.Tipodoc, clsTitulo.TipoConta, clsTitulo.Estado))
                             {
-                                // Credit is restored with the full title total. Customers ("C")
+                                // Credit is restored with the amount the line renewed. Customers ("C")
                                 // and "D" entities increase, and suppliers and "R", "O", "I"
                                 // entities decrease. Any other entity type changes no credit.
                                 switch (clsTitulo.TipoEntidade)
                                 {
 
                                     case "C":
-                                        m_objErpBSO.Base.Clientes.ActualizaTotalDebito(clsTitulo.ValorTotal, clsTitulo.Entidade, Cambio: clsTitulo.Cambio, CambioMBase: clsTitulo.CambioMBase, CambioMAlt: clsTitulo.CambioMAlt, FazCommit: false);
+                                        m_objErpBSO.Base.Clientes.ActualizaTotalDebito(clsLinha.ValorRecMoedaOrig, clsTitulo.Entidade, Cambio: clsTitulo.Cambio, CambioMBase: clsTitulo.CambioMBase, CambioMAlt: clsTitulo.CambioMAlt, FazCommit: false);
 
                                         break;
                                     case "F":
-                                        m_objErpBSO.Base.Fornecedores.ActualizaTotalDebito(-1 * clsTitulo.ValorTotal, clsTitulo.Entidade, Cambio: clsTitulo.Cambio, CambioMBase: clsTitulo.CambioMBase, CambioMAlt: clsTitulo.CambioMAlt, FazCommit: false);
+                                        m_objErpBSO.Base.Fornecedores.ActualizaTotalDebito(-1 * clsLinha.ValorRecMoedaOrig, clsTitulo.Entidade, Cambio: clsTitulo.Cambio, CambioMBase: clsTitulo.CambioMBase, CambioMAlt: clsTitulo.CambioMAlt, FazCommit: false);
                                         break;
 
                                     case "D":
-                                        m_objErpBSO.Base.OutrosTerceiros.ActualizaTotalDebito(clsTitulo.ValorTotal, clsTitulo.Entidade, Cambio: clsTitulo.Cambio, CambioMBase: clsTitulo.CambioMBase, CambioMAlt: clsTitulo.CambioMAlt, FazCommit: false);
+                                        m_objErpBSO.Base.OutrosTerceiros.ActualizaTotalDebito(clsLinha.ValorRecMoedaOrig, clsTitulo.Entidade, Cambio: clsTitulo.Cambio, CambioMBase: clsTitulo.CambioMBase, CambioMAlt: clsTitulo.CambioMAlt, FazCommit: false);
                                         break;
                                     case "R":
                                     case "O":
                                     case "I":
-                                        m_objErpBSO.Base.OutrosTerceiros.ActualizaTotalDebito(-1 * clsTitulo.ValorTotal, clsTitulo.Entidade, Cambio: clsTitulo.Cambio, CambioMBase: clsTitulo.CambioMBase, CambioMAlt: clsTitulo.CambioMAlt, FazCommit: false);
+                                        m_objErpBSO.Base.OutrosTerceiros.ActualizaTotalDebito(-1 * clsLinha.ValorRecMoedaOrig, clsTitulo.Entidade, Cambio: clsTitulo.Cambio, CambioMBase: clsTitulo.CambioMBase, CambioMAlt: clsTitulo.CambioMAlt, FazCommit: false);
                                         break;
                                 }
                             }

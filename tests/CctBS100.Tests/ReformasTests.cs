@@ -231,6 +231,7 @@ namespace CctBS100.Tests
 
             Assert.Equal((300.0, 300.0), (Letras.Pendente(host, "ValorPendente", letra), Letras.Pendente(host, "ValorTotal", letra)));
             Assert.Equal(1, Letras.Conta(host, "SELECT COUNT(*) FROM Pendentes"));
+            Assert.Equal(300.0, host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'"));
         }
 
         [Fact]

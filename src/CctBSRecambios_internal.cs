@@ -209,8 +209,6 @@ namespace CctBS100
 
                         m_objErpBSO.DSO.PagamentosRecebimentos.Recambios.Actualiza(ClsDocRec);
 
-                        ClsHistorico = new CctBE100.CctBEHistorico();
-
                         // Writes one history record per aggregated entity. TotalRecebido is
                         // negated inside PreencheHistorico.
                         AgregaLinhasRec(ClsDocRec.LinhasRecambio, ref LinhasAgregadas);
@@ -218,6 +216,7 @@ namespace CctBS100
                         // Starts at 1 because slot 0 of the aggregated array is unused.
                         for (i = 1; i <= LinhasAgregadas.GetUpperBound(0); i++)
                         {
+                            ClsHistorico = new CctBE100.CctBEHistorico();
                             PreencheHistorico(ClsDocRec, LinhasAgregadas[i], ClsHistorico);
                             m_objErpBSO.PagamentosRecebimentos.Historico.Actualiza(ClsHistorico);
                         }
@@ -715,10 +714,10 @@ namespace CctBS100
                             ClsPendente = null;
 
                         }
-                        // The header is removed only after all its lines have been reversed. The
-                        // history is removed with instalment 1 and transfer 0.
+                        // The header is removed only after all its lines have been reversed, and
+                        // with it its history records, one per aggregated group.
                         m_objErpBSO.DSO.PagamentosRecebimentos.Recambios.Remove(Filial, TipoDoc, strSerie, Numdoc);
-                        m_objErpBSO.PagamentosRecebimentos.Historico.Remove(ClsDocRec.Filial, "M", ClsDocRec.Tipodoc, ClsDocRec.Serie, Convert.ToInt32(double.Parse(ClsDocRec.NumDoc)), 1, 0);
+                        m_objErpBSO.PagamentosRecebimentos.Historico.RemoveDocsGerados(ClsDocRec.ID);
                         // Records the removal by ID, with "CabLiq" as the record kind.
                         m_objErpBSO.Base.Filiais.RegistaRemocao("CabLiq", ClsDocRec.ID);
                     }
@@ -771,9 +770,9 @@ namespace CctBS100
 
             result = true;
 
-            // Reads the date from the history of the document itself (module "M", instalment 0,
-            // transfer 1).
-            DataMovimento = m_objErpBSO.DSO.Plat.Utils.FData(m_objErpBSO.PagamentosRecebimentos.Historico.DaValorAtributo(TipoDoc, "M", strSerie, Filial, Numdoc, 0, 1, "DataDoc"));
+            // Reads the date from the history of the document itself (module "M", transfer 1 of
+            // its first aggregated group, instalment 1).
+            DataMovimento = m_objErpBSO.DSO.Plat.Utils.FData(m_objErpBSO.PagamentosRecebimentos.Historico.DaValorAtributo(TipoDoc, "M", strSerie, Filial, Numdoc, 1, 1, "DataDoc"));
 
             if ((!Information.IsDBNull(DataMovimento)))
             {
@@ -1074,6 +1073,7 @@ namespace CctBS100
             ClsHistorico.Entidade = LinhaAgregada.Entidade;
             ClsHistorico.TipoConta = LinhaAgregada.TipoConta;
             ClsHistorico.ValorTotal = -1 * LinhaAgregada.TotalRecebido;
+            ClsHistorico.NumTransferencia = LinhaAgregada.NumTransferencia;
             ClsHistorico.Tipodoc = ClsDocRec.Tipodoc;
             ClsHistorico.NumDoc = ClsDocRec.NumDoc;
             // NumDoc must parse as a number, otherwise this throws.

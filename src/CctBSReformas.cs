@@ -201,8 +201,6 @@ namespace CctBS100
 
                         m_objErpBSO.DSO.PagamentosRecebimentos.Reformas.Actualiza(ClsDocRef);
 
-                        clsHistorico = new CctBE100.CctBEHistorico();
-
                         AgregaLinhasRef(ClsDocRef.LinhasReforma, ref LinhasAgregadas);
 
 
@@ -210,6 +208,7 @@ namespace CctBS100
                         // array is 1-based.
                         for (i = 1; i <= LinhasAgregadas.GetUpperBound(0); i++)
                         {
+                            clsHistorico = new CctBE100.CctBEHistorico();
                             PreencheHistorico(ClsDocRef, LinhasAgregadas[i], clsHistorico);
                             m_objErpBSO.PagamentosRecebimentos.Historico.Actualiza(clsHistorico);
                         }
@@ -618,9 +617,8 @@ namespace CctBS100
                             clsHist = null;
                         }
                         m_objErpBSO.DSO.PagamentosRecebimentos.Reformas.Remove(Filial, TipoDoc, strSerie, Numdoc);
-                        // Removes the document's own history record: module "M", instalment 1,
-                        // transfer 0.
-                        m_objErpBSO.PagamentosRecebimentos.Historico.Remove(clsDocRef.Filial, "M", clsDocRef.Tipodoc, clsDocRef.Serie, clsDocRef.NumDoc, 1, 0);
+                        // Removes the document's own history records, one per aggregated group.
+                        m_objErpBSO.PagamentosRecebimentos.Historico.RemoveDocsGerados(clsDocRef.ID);
                         // Records the deletion of the header ID so that other branches can
                         // replicate the removal.
                         m_objErpBSO.Base.Filiais.RegistaRemocao("CabLiq", clsDocRef.ID);
@@ -984,6 +982,7 @@ namespace CctBS100
             ClsHistorico.Entidade = LinhaAgregada.Entidade;
             ClsHistorico.TipoConta = LinhaAgregada.TipoConta;
             ClsHistorico.ValorTotal = -1 * LinhaAgregada.TotalRecebido;
+            ClsHistorico.NumTransferencia = LinhaAgregada.NumTransferencia;
             ClsHistorico.DataDoc = ClsDocRef.DataDoc;
             ClsHistorico.DataExtracto = ClsDocRef.DataDoc;
             ClsHistorico.DataIntroducao = ClsDocRef.DataDoc;

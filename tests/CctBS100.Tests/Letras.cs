@@ -50,12 +50,12 @@ namespace CctBS100.Tests
             host.Insere("SeriesCCT", "TipoDoc", documento, "Serie", "A", "Numerador", 0, "NumeracaoAutomatica", 1, "SeriePorDefeito", 1);
         }
 
-        // A bill of the customer (C1) for the value, recorded through CctBS.Titulos; answers its number.
-        public static int Regista(Host host, double valor, double totalIva = 0, string cliente = "C1")
+        // A bill of the customer (C1) in the account (CCC) for the value, recorded through CctBS.Titulos; answers its number.
+        public static int Regista(Host host, double valor, double totalIva = 0, string cliente = "C1", string conta = "CCC")
         {
             var titulo = new CctBETitulo
             {
-                Modulo = "M", Filial = "000", Tipodoc = "LET", Serie = "A", NumPrestacao = 1, TipoEntidade = "C", Entidade = cliente, TipoConta = "CCC", Estado = "PEN",
+                Modulo = "M", Filial = "000", Tipodoc = "LET", Serie = "A", NumPrestacao = 1, TipoEntidade = "C", Entidade = cliente, TipoConta = conta, Estado = "PEN",
                 DataDoc = DataLetra, DataVenc = DataLetra.AddDays(60), Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1, MoedaDaUEM = true,
                 ValorTotal = valor, ValorPendente = valor, TotalIva = totalIva, ContaBancaria = "BCO1"
             };
@@ -108,16 +108,24 @@ namespace CctBS100.Tests
             return doc;
         }
 
+        // The customers' account type CCD (state PEN), whose bills the document type also takes.
+        public static void OutraConta(Host host, string documento)
+        {
+            host.Insere("TiposConta", "Conta", "CCD", "Clientes", 1);
+            host.Insere("EstadosConta", "TipoConta", "CCD", "Estado", "PEN");
+            host.Insere("DocumentosCCContaEstado", "Documento", documento, "TipoConta", "CCD", "Estado", "PEN");
+        }
+
         // Bills of C1 (250, 80) and C2 (45.5); answers their numbers.
         public static int[] DeDoisClientes(Host host)
         {
             return new[] { Regista(host, 250), Regista(host, 80), Regista(host, 45.5, 0, "C2") };
         }
 
-        // The history movements of the document type, "entity value transfer" by entity, joined by '|'.
+        // The history movements of the document type, "entity value transfer" by entity and transfer, joined by '|'.
         public static string Movimentos(Host host, string tipoDoc)
         {
-            return Convert.ToString(host.Valor("SELECT group_concat(Entidade || ' ' || ValorTotal || ' ' || NumTransferencia, '|') FROM (SELECT * FROM Historico WHERE TipoDoc = @p1 ORDER BY Entidade)", tipoDoc));
+            return Convert.ToString(host.Valor("SELECT group_concat(Entidade || ' ' || ValorTotal || ' ' || NumTransferencia, '|') FROM (SELECT * FROM Historico WHERE TipoDoc = @p1 ORDER BY Entidade, NumTransferencia)", tipoDoc));
         }
 
         public static object Pendente(Host host, string coluna, int numDoc)

@@ -121,6 +121,22 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void ActualizaERemove_UmMovimentoPorTipoDeContaQueARemocaoApagaTodos()
+        {
+            using var host = NovoHost();
+            Letras.OutraConta(host, "REC");
+            var doc = host.Cct.Recambios.AdicionaLinha(NovoRecambio(host), "000", "M", "LET", "A", Letras.Regista(host, 100), 0);
+            host.Cct.Recambios.AdicionaLinha(doc, "000", "M", "LET", "A", Letras.Regista(host, 50, conta: "CCD"), 0);
+            host.Cct.Recambios.AdicionaNovoPendente(doc, "1", Letras.DataOperacao, 0, Letras.DataOperacao.AddDays(30));
+            host.Cct.Recambios.Actualiza(doc);
+
+            Assert.Equal("C1 -100.0 1|C1 -50.0 2", Letras.Movimentos(host, "REC"));
+            host.Cct.Recambios.Remove("000", "REC", "A", 1);
+            Assert.Equal("", Letras.Movimentos(host, "REC"));
+            Assert.Equal("100.0|50.0", host.Valor("SELECT group_concat(ValorPendente, '|') FROM Pendentes"));
+        }
+
+        [Fact]
         public void Actualiza_RecambioDeParteDaLetraDeixaORestoPendente()
         {
             using var host = NovoHost();

@@ -219,6 +219,22 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void ActualizaERemove_UmMovimentoPorTipoDeContaQueARemocaoApagaTodos()
+        {
+            using var host = NovoHost();
+            Letras.OutraConta(host, "REF");
+            var doc = host.Cct.Reformas.AdicionaLinha(NovaReforma(host), "000", "M", "LET", "A", Letras.Regista(host, 100), 0);
+            host.Cct.Reformas.AdicionaLinha(doc, "000", "M", "LET", "A", Letras.Regista(host, 50, conta: "CCD"), 0);
+            NovoTitulo(host, doc, 150);
+            host.Cct.Reformas.Actualiza(doc);
+
+            Assert.Equal("C1 -100.0 1|C1 -50.0 2", Letras.Movimentos(host, "REF"));
+            host.Cct.Reformas.Remove("000", "REF", "A", 1);
+            Assert.Equal("", Letras.Movimentos(host, "REF"));
+            Assert.Equal("100.0|50.0", host.Valor("SELECT group_concat(ValorPendente, '|') FROM Pendentes"));
+        }
+
+        [Fact]
         public void Remove_DeUmaReformaParcialSomaOValorAoPendenteQueFicou()
         {
             using var host = NovoHost();

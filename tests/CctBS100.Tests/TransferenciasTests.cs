@@ -289,13 +289,14 @@ namespace CctBS100.Tests
         }
 
         // The debit totals of C1 and C2: a state transfer within C1 (both states count) leaves them, a transfer to C2 moves the amount
-        // off C1 onto C2; removing or cancelling the transfer gives back what it moved.
+        // off C1 onto C2; removing or cancelling the transfer (also one of a due-date sheet, whose items it generated) gives back what it moved.
         [Theory]
         [InlineData("", false)]
         [InlineData("", true)]
         [InlineData("C2", false)]
         [InlineData("C2", true)]
-        public void Actualiza_RemoveEAnula_MovemEDevolvemODebitoDasEntidades(string destino, bool anula)
+        [InlineData("C2", true, 1)]
+        public void Actualiza_RemoveEAnula_MovemEDevolvemODebitoDasEntidades(string destino, bool anula, int folhaVenc = 0)
         {
             using var host = NovoHost();
             host.Insere("MotivosEstorno", "Motivo", "ERR");
@@ -305,6 +306,7 @@ namespace CctBS100.Tests
             host.Cct.Transferencias.AdicionaLinha(doc, "000", "M", "ND", "A", 2, 1, "PEN", 0, 80);
             doc.TipoEntidadeDestino = destino == "" ? "" : "C";
             doc.EntidadeDestino = destino;
+            doc.FolhaVenc = folhaVenc;
             Func<(object, object)> debitos = () => (host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'"), host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C2'"));
 
             host.Cct.Transferencias.Actualiza(doc);

@@ -87,6 +87,7 @@ namespace CctBS100
                 objHistorico.ID = Pendente.IDHistorico;
                 objHistorico.EmModoEdicao = false;
                 objHistorico.DataExtracto = Pendente.DataDoc;
+                objHistorico.DataIntroducao = Pendente.DataDoc;
                 m_objErpBSO.PagamentosRecebimentos.Historico.Actualiza(objHistorico);
                 Pendente.IDHistorico = objHistorico.ID;
             }

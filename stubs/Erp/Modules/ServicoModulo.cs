@@ -32,8 +32,7 @@ namespace ModulosBS100
         // document its summary rows, its values and those of its pending item (pending = total).
         protected void GravaRetencoes(string tabela, string modulo, string id, object retencoes)
         {
-            var resumo = retencoes as CctBE100.CctBEResumoRetencoes;
-            if (resumo == null) return;
+            var resumo = (CctBE100.CctBEResumoRetencoes)retencoes;
             double ret = resumo.Where(r => r.TipoRetencao != 2).Sum(r => r.Valor), gar = resumo.Where(r => r.TipoRetencao == 2).Sum(r => r.Valor);
             Executa("UPDATE [" + tabela + "] SET TotalRetencao = @p1, TotalRetencaoGarantia = @p2 WHERE ID = @p3", ret, gar, id);
             foreach (System.Data.DataRow h in Consulta("SELECT Id FROM Historico WHERE Modulo = @p1 AND IdDoc = @p2", modulo, id).Rows)

@@ -13,13 +13,13 @@ CREATE TABLE MoedasCambios (Moeda TEXT NOT NULL, Data DATETIME NOT NULL, Compra 
 -- Filiais
 CREATE TABLE Filiais (Filial TEXT PRIMARY KEY, Local BIT, Terminal BIT);
 -- Clientes
-CREATE TABLE Clientes (Cliente TEXT PRIMARY KEY, Moeda TEXT, ModoPag TEXT, CondPag TEXT, Vendedor TEXT, TotalDeb FLOAT, LimiteCredito FLOAT, EntidadeAnulada BIT, CambioADataDoc BIT);
+CREATE TABLE Clientes (Cliente TEXT PRIMARY KEY, Moeda TEXT, ModoPag TEXT, CondPag TEXT, Vendedor TEXT, TotalDeb FLOAT, LimiteCredito FLOAT, OperacaoLimiteCredito INT, EntidadeAnulada BIT, CambioADataDoc BIT);
 -- Fornecedores
-CREATE TABLE Fornecedores (Fornecedor TEXT PRIMARY KEY, Moeda TEXT, ModoPag TEXT, CondPag TEXT, TotalDeb FLOAT, ControlaPagamentosDivida BIT, DataValidadeSegSocial DATETIME, DataValidadeFinancas DATETIME, LimiteCredito FLOAT, EntidadeAnulada BIT, CambioADataDoc BIT);
+CREATE TABLE Fornecedores (Fornecedor TEXT PRIMARY KEY, Moeda TEXT, ModoPag TEXT, CondPag TEXT, TotalDeb FLOAT, ControlaPagamentosDivida BIT, DataValidadeSegSocial DATETIME, DataValidadeFinancas DATETIME, LimiteCredito FLOAT, OperacaoLimiteCredito INT, EntidadeAnulada BIT, CambioADataDoc BIT);
 -- OutrosTerceiros
-CREATE TABLE OutrosTerceiros (Terceiro TEXT NOT NULL, TipoEntidade TEXT NOT NULL, Moeda TEXT, ModoPag TEXT, CondPag TEXT, Vendedor TEXT, TotalDeb FLOAT, ControlaPagamentosDivida BIT, DataValidadeSegSocial DATETIME, DataValidadeFinancas DATETIME, LimiteCredito FLOAT, EntidadeAnulada BIT, CambioADataDoc BIT, PRIMARY KEY (Terceiro, TipoEntidade));
+CREATE TABLE OutrosTerceiros (Terceiro TEXT NOT NULL, TipoEntidade TEXT NOT NULL, Moeda TEXT, ModoPag TEXT, CondPag TEXT, Vendedor TEXT, TotalDeb FLOAT, ControlaPagamentosDivida BIT, DataValidadeSegSocial DATETIME, DataValidadeFinancas DATETIME, LimiteCredito FLOAT, OperacaoLimiteCredito INT, EntidadeAnulada BIT, CambioADataDoc BIT, PRIMARY KEY (Terceiro, TipoEntidade));
 -- EntidadesPublicas
-CREATE TABLE EntidadesPublicas (Entidade TEXT PRIMARY KEY, CondPag TEXT, TotalDeb FLOAT, ControlaPagamentosDivida BIT, DataValidadeSegSocial DATETIME, DataValidadeFinancas DATETIME, LimiteCredito FLOAT, EntidadeAnulada BIT, CambioADataDoc BIT);
+CREATE TABLE EntidadesPublicas (Entidade TEXT PRIMARY KEY, CondPag TEXT, TotalDeb FLOAT, ControlaPagamentosDivida BIT, DataValidadeSegSocial DATETIME, DataValidadeFinancas DATETIME, LimiteCredito FLOAT, OperacaoLimiteCredito INT, EntidadeAnulada BIT, CambioADataDoc BIT);
 -- Socios
 CREATE TABLE Socios (Socio TEXT PRIMARY KEY, CondPag TEXT);
 -- CondPag

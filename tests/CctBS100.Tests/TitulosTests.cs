@@ -130,6 +130,23 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void Actualiza_AvisaAcimaDoLimiteDeCreditoEGrava()
+        {
+            using var host = NovoHost();
+            host.BaseDados.ExecutaParametros("UPDATE Clientes SET LimiteCredito = @p1, OperacaoLimiteCredito = @p2", 150.0, ConstantesPrimavera100.LimitesCredito.Operacao_Avisar);
+            string avisos = "";
+            host.Cct.Titulos.Actualiza(Novo(100), ref avisos);
+            Assert.Equal("", avisos);
+
+            host.Cct.Titulos.Actualiza(Novo(100), ref avisos);
+
+            Assert.Contains("(150)", avisos);
+            Assert.Equal(2L, Conta(host, "SELECT COUNT(*) FROM Pendentes"));
+            Assert.Equal(2L, Conta(host, "SELECT COUNT(*) FROM Historico"));
+            Assert.Equal(-200.0, host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'"));
+        }
+
+        [Fact]
         public void ValidaActualizacao_RecusaNumeroJaUsado()
         {
             using var host = NovoHost();

@@ -62,7 +62,7 @@ namespace FuncoesComuns100
             return Consulta("SELECT 1 FROM EstadosConta WHERE TipoConta = @p1 AND Estado = @p2", TipoConta, Estado).Rows.Count > 0;
         }
 
-        /// <summary>A bill that raises the entity's debt over its credit limit (none when 0) adds a message; false only when the operation blocks.</summary>
+        /// <summary>A bill that raises the entity's debt over its credit limit (none when 0) adds a message and answers false, when the call's operation is the entity's setting.</summary>
         public bool ValidaLimiteCredito(string Modulo, CctBE100.CctBETabCCorrentes TabDoc, CctBE100.CctBETitulo Titulo, int Operacao, ref string Mensagem)
         {
             string strNatureza = m_objEntidades.DaNaturezaEntidade(Titulo.TipoEntidade, Titulo.Entidade);
@@ -81,12 +81,15 @@ namespace FuncoesComuns100
             // The module writes an entity's debt into TotalDeb as a negative amount (customers and suppliers alike).
             double dblDivida = dtDivida.Rows.Count == 0 ? 0 : -m_objErpBSO.DSO.Plat.Utils.FDbl(dtDivida.Rows[0][0]);
             double dblTotal = dblDivida + u2ldivis.X_TransfMOrigMBaseEx(Math.Abs(Titulo.ValorTotal), Titulo.Cambio, Titulo.CambioMBase, 0, 1);
-            if (dblTotal <= dblLimite)
+            // The entity's OperacaoLimiteCredito says whether going over the limit warns or blocks (blocks when not set).
+            DataTable dtOperacao = Consulta(clsBSEntidades.SqlEntidade(Titulo.TipoEntidade, "OperacaoLimiteCredito"), Titulo.Entidade, Titulo.TipoEntidade);
+            bool blnAvisa = dtOperacao.Rows.Count > 0 && m_objErpBSO.DSO.Plat.Utils.FInt(dtOperacao.Rows[0][0]) == ConstantesPrimavera100.LimitesCredito.Operacao_Avisar;
+            if (dblTotal <= dblLimite || Operacao != (blnAvisa ? ConstantesPrimavera100.LimitesCredito.Operacao_Avisar : ConstantesPrimavera100.LimitesCredito.Operacao_Bloquear))
             {
                 return true;
             }
             Mensagem = Mensagem + Texto("O limite de crédito (@1@) da entidade @2@ é excedido: o total em dívida passa a @3@.", dblLimite, Titulo.Entidade, dblTotal);
-            return Operacao != ConstantesPrimavera100.LimitesCredito.Operacao_Bloquear;
+            return false;
         }
 
         /// <summary>+1 for a debit document, -1 for a credit one.</summary>

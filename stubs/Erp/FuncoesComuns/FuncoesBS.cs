@@ -11,8 +11,8 @@ namespace FuncoesComuns100
         public FuncoesBS(ErpBS100.ErpBusiness objErpBSO, string Modulo)
         {
             m_objErpBSO = objErpBSO;
-            Utils = new clsBSUtils(objErpBSO);
             Entidades = new clsBSEntidades(objErpBSO);
+            Utils = new clsBSUtils(objErpBSO, Entidades);
             Documentos = new clsBSDocumentos(objErpBSO, Entidades);
         }
 

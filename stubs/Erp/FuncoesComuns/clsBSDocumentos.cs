@@ -67,23 +67,20 @@ namespace FuncoesComuns100
         {
             string strNatureza = m_objEntidades.DaNaturezaEntidade(Titulo.TipoEntidade, Titulo.Entidade);
             bool blnAumentaDivida = (strNatureza == "C" && TabDoc.Natureza == "D") || (strNatureza == "F" && TabDoc.Natureza == "C");
-            if (!blnAumentaDivida || Titulo.TipoEntidade == "S" || Titulo.TipoEntidade == "B")
+            if (!blnAumentaDivida)
             {
                 return true;
             }
-            DataTable dtLimite = Consulta(clsBSEntidades.SqlEntidade(Titulo.TipoEntidade, "LimiteCredito"), Titulo.Entidade, Titulo.TipoEntidade);
-            double dblLimite = dtLimite.Rows.Count == 0 ? 0 : m_objErpBSO.DSO.Plat.Utils.FDbl(dtLimite.Rows[0][0]);
+            double dblLimite = m_objErpBSO.DSO.Plat.Utils.FDbl(m_objEntidades.DaValorEntidade(Titulo.TipoEntidade, Titulo.Entidade, "LimiteCredito"));
             if (dblLimite <= 0)
             {
                 return true;
             }
-            DataTable dtDivida = Consulta(clsBSEntidades.SqlEntidade(Titulo.TipoEntidade, "TotalDeb"), Titulo.Entidade, Titulo.TipoEntidade);
             // The module writes an entity's debt into TotalDeb as a negative amount (customers and suppliers alike).
-            double dblDivida = dtDivida.Rows.Count == 0 ? 0 : -m_objErpBSO.DSO.Plat.Utils.FDbl(dtDivida.Rows[0][0]);
+            double dblDivida = -m_objErpBSO.DSO.Plat.Utils.FDbl(m_objEntidades.DaValorEntidade(Titulo.TipoEntidade, Titulo.Entidade, "TotalDeb"));
             double dblTotal = dblDivida + u2ldivis.X_TransfMOrigMBaseEx(Math.Abs(Titulo.ValorTotal), Titulo.Cambio, Titulo.CambioMBase, 0, 1);
             // The entity's OperacaoLimiteCredito says whether going over the limit warns or blocks (blocks when not set).
-            DataTable dtOperacao = Consulta(clsBSEntidades.SqlEntidade(Titulo.TipoEntidade, "OperacaoLimiteCredito"), Titulo.Entidade, Titulo.TipoEntidade);
-            bool blnAvisa = dtOperacao.Rows.Count > 0 && m_objErpBSO.DSO.Plat.Utils.FInt(dtOperacao.Rows[0][0]) == ConstantesPrimavera100.LimitesCredito.Operacao_Avisar;
+            bool blnAvisa = m_objErpBSO.DSO.Plat.Utils.FInt(m_objEntidades.DaValorEntidade(Titulo.TipoEntidade, Titulo.Entidade, "OperacaoLimiteCredito")) == ConstantesPrimavera100.LimitesCredito.Operacao_Avisar;
             if (dblTotal <= dblLimite || Operacao != (blnAvisa ? ConstantesPrimavera100.LimitesCredito.Operacao_Avisar : ConstantesPrimavera100.LimitesCredito.Operacao_Bloquear))
             {
                 return true;

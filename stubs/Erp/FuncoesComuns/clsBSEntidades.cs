@@ -30,16 +30,17 @@ namespace FuncoesComuns100
             }
         }
 
-        // Query of one column of an entity, with the entity as @p1 and its type as @p2; "" for an unknown type.
-        internal static string SqlEntidade(string TipoEntidade, string Coluna)
+        // One column of an entity; null for an unknown type or a missing entity.
+        internal object DaValorEntidade(string TipoEntidade, string Entidade, string Coluna)
         {
             string strTabela, strChave;
             bool blnPorTipo;
             if (!TabelaEntidade(TipoEntidade, out strTabela, out strChave, out blnPorTipo))
             {
-                return "";
+                return null;
             }
-            return "SELECT [" + Coluna + "] FROM [" + strTabela + "] WHERE [" + strChave + "] = @p1" + (blnPorTipo ? " AND TipoEntidade = @p2" : "");
+            DataTable dt = m_objErpBSO.DSO.BaseDados.ConsultaParametros("SELECT [" + Coluna + "] FROM [" + strTabela + "] WHERE [" + strChave + "] = @p1" + (blnPorTipo ? " AND TipoEntidade = @p2" : ""), Entidade, TipoEntidade);
+            return dt.Rows.Count == 0 ? null : dt.Rows[0][0];
         }
 
         /// <summary>Whether the code is an entity type of the current accounts (banks included).</summary>
@@ -91,8 +92,7 @@ namespace FuncoesComuns100
         /// <summary>Whether the entity exists; when not, a line saying so is added to the errors.</summary>
         public bool ExisteEntidade(string TipoEntidade, string Entidade, ref string Erro)
         {
-            string strSql = SqlEntidade(TipoEntidade, "rowid");
-            if (strSql.Length > 0 && !string.IsNullOrEmpty(Entidade) && m_objErpBSO.DSO.BaseDados.ConsultaParametros(strSql, Entidade, TipoEntidade).Rows.Count > 0)
+            if (!string.IsNullOrEmpty(Entidade) && DaValorEntidade(TipoEntidade, Entidade, "rowid") != null)
             {
                 return true;
             }
@@ -103,24 +103,12 @@ namespace FuncoesComuns100
         /// <summary>Whether the entity is cancelled (its column EntidadeAnulada).</summary>
         public bool DaValorAtributoEntidadeAnulada(string TipoEntidade, string Entidade, string Atributo)
         {
-            string strSql = SqlEntidade(TipoEntidade, "EntidadeAnulada");
-            if (strSql.Length == 0)
-            {
-                return false;
-            }
-            DataTable dt = m_objErpBSO.DSO.BaseDados.ConsultaParametros(strSql, Entidade, TipoEntidade);
-            return dt.Rows.Count > 0 && m_objErpBSO.DSO.Plat.Utils.FBool(dt.Rows[0][0]);
+            return m_objErpBSO.DSO.Plat.Utils.FBool(DaValorEntidade(TipoEntidade, Entidade, "EntidadeAnulada"));
         }
 
         public string DaCondicaoPagamentoEntidade(string TipoEntidade, string Entidade)
         {
-            string strSql = SqlEntidade(TipoEntidade, "CondPag");
-            if (strSql.Length == 0)
-            {
-                return "";
-            }
-            DataTable dt = m_objErpBSO.DSO.BaseDados.ConsultaParametros(strSql, Entidade, TipoEntidade);
-            return dt.Rows.Count == 0 ? "" : m_objErpBSO.DSO.Plat.Utils.FStr(dt.Rows[0][0]);
+            return m_objErpBSO.DSO.Plat.Utils.FStr(DaValorEntidade(TipoEntidade, Entidade, "CondPag"));
         }
 
         /// <summary>The T-SQL that locks the entity's row (it rewrites the key onto itself); "" when there is no entity.</summary>

@@ -1,6 +1,5 @@
 // Stands in for the ERP's common utility functions (FuncoesBS.Utils): fields to update, signs, exchange rates, lock SQL.
 using System;
-using System.Data;
 using StdBE100;
 
 namespace FuncoesComuns100
@@ -8,11 +7,13 @@ namespace FuncoesComuns100
     public class clsBSUtils
     {
         private readonly ErpBS100.ErpBusiness m_objErpBSO;
+        private readonly clsBSEntidades m_objEntidades;
         private readonly clsFuncoesUtilsDS m_objUtilsDS;
 
-        public clsBSUtils(ErpBS100.ErpBusiness objErpBSO)
+        public clsBSUtils(ErpBS100.ErpBusiness objErpBSO, clsBSEntidades objEntidades)
         {
             m_objErpBSO = objErpBSO;
+            m_objEntidades = objEntidades;
             m_objUtilsDS = new clsFuncoesUtilsDS(objErpBSO.DSO);
         }
 
@@ -38,13 +39,7 @@ namespace FuncoesComuns100
         /// <summary>Whether the entity's documents take the exchange rate of the document date.</summary>
         public bool Trata_CambioADataDoc(string TipoEntidade, string Entidade)
         {
-            string strSql = clsBSEntidades.SqlEntidade(TipoEntidade, "CambioADataDoc");
-            if (strSql.Length == 0)
-            {
-                return false;
-            }
-            DataTable dt = m_objErpBSO.DSO.BaseDados.ConsultaParametros(strSql, Entidade, TipoEntidade);
-            return dt.Rows.Count > 0 && m_objErpBSO.DSO.Plat.Utils.FBool(dt.Rows[0][0]);
+            return m_objErpBSO.DSO.Plat.Utils.FBool(m_objEntidades.DaValorEntidade(TipoEntidade, Entidade, "CambioADataDoc"));
         }
 
         /// <summary>Rate of a currency at a date: selling for sales and debit documents, buying for purchases and credit documents.</summary>

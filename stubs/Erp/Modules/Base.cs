@@ -72,7 +72,6 @@ namespace BasBS100
             switch (Modulo)
             {
                 case "M": return "SeriesCCT";
-                case "B": return "SeriesTesouraria";
                 case "V": return "SeriesVendas";
                 case "C": return "SeriesCompras";
                 default: throw new ArgumentException("Módulo sem séries: " + Modulo);
@@ -276,7 +275,7 @@ namespace BasBS100
         }
     }
 
-    // Other third parties (debtors, creditors, ...): a code with its entity type; an empty type matches any.
+    // Other third parties (debtors, creditors, ...): a code with its entity type.
     public class BasBSOutrosTerceiros : BasBSEntidades
     {
         public BasBSOutrosTerceiros(ErpDS100.ErpDSO dso) : base(dso, "OutrosTerceiros", "Terceiro") { }
@@ -300,7 +299,6 @@ namespace BasBS100
 
         public StdBECampos DaValorAtributos(string Terceiro, string TipoEntidade, params string[] Atributos)
         {
-            if (string.IsNullOrEmpty(TipoEntidade)) return ValoresReg("OutrosTerceiros", "Terceiro", new object[] { Terceiro }, Atributos);
             return ValoresReg("OutrosTerceiros", "Terceiro,TipoEntidade", new object[] { Terceiro, TipoEntidade }, Atributos);
         }
     }

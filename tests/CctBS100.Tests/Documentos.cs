@@ -1,4 +1,5 @@
 using System;
+using CctBE100;
 
 namespace CctBS100.Tests
 {
@@ -49,6 +50,21 @@ namespace CctBS100.Tests
                 "NumPrestacao", 1, "NumTransferencia", 0, "Estado", "PEN", "TipoEntidade", "C", "Entidade", "C1", "TipoConta", "CCC", "DataDoc", DataOrig,
                 "DataVenc", DataOrig.AddDays(30), "Moeda", "EUR", "Cambio", 1.0, "CambioMBase", 1.0, "CambioMAlt", 1.0, "ValorTotal", valor, "ValorPendente", valor,
                 "ValorRetencao", retencao, "ValorRetencaoPendente", retencao);
+        }
+
+        // The document ND 1 (100) and the payment proposal (PP, to state PRO) of its whole pending item, recorded through CctBS (not yet submitted).
+        public static CctBERemessaBanc RegistaProposta(Host host)
+        {
+            Regista(host, 1, 100);
+            var proposta = new CctBERemessaBanc
+            {
+                Filial = "000", Tipodoc = "PP", Serie = "A", DataDoc = new DateTime(2024, 3, 10), TipoConta = "C", TipoContaDestino = "CCC",
+                EstadoDestino = "PRO", Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1
+            };
+            host.Cct.RemessasBancarias.AdicionaLinha(proposta, "000", "M", "ND", "A", 1, 1, "PEN", 0, 100);
+            proposta.Documentos.GetEdita(1).DataVenc = DataOrig.AddDays(30);
+            host.Cct.RemessasBancarias.Actualiza(proposta);
+            return proposta;
         }
 
         // The number of rows of "table WHERE ..." with parameters @p1..@pN.

@@ -20,27 +20,12 @@ namespace CctBS100.Tests
             var host = Documentos.NovoHost();
             host.Insere("EstadosConta", "TipoConta", "CCC", "Estado", "PEN");
             Documentos.TipoProposta(host);
-            Documentos.Regista(host, 1, 100);
             return host;
-        }
-
-        // The payment proposal of the pending item of document ND 1, recorded through CctBS (not yet submitted).
-        private static string RegistaProposta(Host host)
-        {
-            var proposta = new CctBERemessaBanc
-            {
-                Filial = "000", Tipodoc = "PP", Serie = "A", DataDoc = new DateTime(2024, 3, 10), TipoConta = "C", TipoContaDestino = "CCC",
-                EstadoDestino = "PRO", Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1
-            };
-            host.Cct.RemessasBancarias.AdicionaLinha(proposta, "000", "M", "ND", "A", 1, 1, "PEN", 0, 100);
-            proposta.Documentos.GetEdita(1).DataVenc = Documentos.DataOrig.AddDays(30);
-            host.Cct.RemessasBancarias.Actualiza(proposta);
-            return proposta.ID;
         }
 
         private static string Submetida(Host host)
         {
-            string id = RegistaProposta(host);
+            string id = Documentos.RegistaProposta(host).ID;
             host.Cct.RemessasBancarias.SubmeterParaAprovacao(host.Cct.RemessasBancarias.EditaID(id));
             return id;
         }
@@ -66,7 +51,7 @@ namespace CctBS100.Tests
         public void Actualiza_GravaOPassoEAsSuasNotas()
         {
             using var host = NovoHost();
-            string id = RegistaProposta(host);
+            string id = Documentos.RegistaProposta(host).ID;
 
             host.Cct.HistoricoPropostaPagamento.Actualiza(Passo(id, 0));
 
@@ -90,7 +75,7 @@ namespace CctBS100.Tests
         public void Edita_Existe_CarregamOPassoGravado()
         {
             using var host = NovoHost();
-            string id = RegistaProposta(host);
+            string id = Documentos.RegistaProposta(host).ID;
             host.Cct.HistoricoPropostaPagamento.Actualiza(Passo(id, 0));
             var h = host.Cct.HistoricoPropostaPagamento;
 
@@ -107,7 +92,7 @@ namespace CctBS100.Tests
         public void Remove_ApagaOPassoEAsSuasNotas()
         {
             using var host = NovoHost();
-            string id = RegistaProposta(host);
+            string id = Documentos.RegistaProposta(host).ID;
             host.Cct.HistoricoPropostaPagamento.Actualiza(Passo(id, 0));
             host.Cct.HistoricoPropostaPagamento.Actualiza(Passo(id, 1));
 
@@ -139,7 +124,7 @@ namespace CctBS100.Tests
         public void AprovarPropostaPagamento_RecusaUmaPropostaQueNaoFoiSubmetida()
         {
             using var host = NovoHost();
-            string id = RegistaProposta(host);
+            string id = Documentos.RegistaProposta(host).ID;
 
             var erro = Assert.Throws<ExpectedException>(() => host.Cct.HistoricoPropostaPagamento.AprovarPropostaPagamento(id, "PP"));
 
@@ -233,7 +218,7 @@ namespace CctBS100.Tests
         public void DocumentosEmAprovacao_SoDepoisDeSubmetida()
         {
             using var host = NovoHost();
-            string id = RegistaProposta(host);
+            string id = Documentos.RegistaProposta(host).ID;
             host.Cct.RemessasBancarias.ActualizaObservacoesProposta(host.Cct.RemessasBancarias.EditaID(id), null);
             var h = host.Cct.HistoricoPropostaPagamento;
             var ids = new List<string> { "H1" };
@@ -255,7 +240,7 @@ namespace CctBS100.Tests
         public void DaHistorico_DaOsPassosEAsNotasDaProposta()
         {
             using var host = NovoHost();
-            string id = RegistaProposta(host);
+            string id = Documentos.RegistaProposta(host).ID;
             host.Cct.HistoricoPropostaPagamento.Actualiza(Passo(id, 0));
             host.Cct.HistoricoPropostaPagamento.Actualiza(Passo(id, 1));
 
@@ -287,7 +272,7 @@ namespace CctBS100.Tests
         public void Atributos_LeEGravamCamposDoPasso()
         {
             using var host = NovoHost();
-            string id = RegistaProposta(host);
+            string id = Documentos.RegistaProposta(host).ID;
             host.Cct.HistoricoPropostaPagamento.Actualiza(Passo(id, 0));
             var h = host.Cct.HistoricoPropostaPagamento;
             var campos = new StdBECampos();

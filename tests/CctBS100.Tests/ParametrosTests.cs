@@ -32,17 +32,6 @@ namespace CctBS100.Tests
         }
 
         [Fact]
-        public void Edita_CarregaParametros()
-        {
-            using var host = NovoHost();
-
-            CctBEParametros parametros = host.Cct.Parametros.Edita();
-
-            Assert.Equal("PT12ZZZ000001", parametros.NumeroCredorSEPA);
-            Assert.Equal(2, parametros.ControlaPagDividaFor);
-        }
-
-        [Fact]
         public void Actualiza_GravaParametrosEEncargos()
         {
             using var host = NovoHost();

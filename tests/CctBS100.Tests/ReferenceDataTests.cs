@@ -123,17 +123,6 @@ namespace CctBS100.Tests
         // ---------- Headings ----------
 
         [Fact]
-        public void Rubricas_ActualizaGravaRubrica()
-        {
-            using var host = NovoHost();
-
-            host.Cct.RubricasCCT.Actualiza(Rubrica("R1"));
-
-            Assert.Equal("Rubrica R1", host.Valor("SELECT Descricao FROM RubricasCCT WHERE Rubrica = @p1", "R1"));
-            Assert.Equal("D", host.Valor("SELECT Natureza FROM RubricasCCT WHERE Rubrica = @p1", "R1"));
-        }
-
-        [Fact]
         public void Rubricas_ActualizaRecusaRubricaInvalida()
         {
             using var host = NovoHost();

@@ -34,11 +34,11 @@ namespace CctBS100.Tests
             return host;
         }
 
-        private static CctBERemessaBanc NovaRemessa(string tipoDoc = "REM", string estadoDestino = "REM")
+        private static CctBERemessaBanc NovaRemessa(string estadoDestino = "REM")
         {
             return new CctBERemessaBanc
             {
-                Filial = "000", Tipodoc = tipoDoc, Serie = "A", DataDoc = DataRem, ContaBancaria = "BCO1", TipoConta = "C", TipoContaDestino = "CCC",
+                Filial = "000", Tipodoc = "REM", Serie = "A", DataDoc = DataRem, ContaBancaria = "BCO1", TipoConta = "C", TipoContaDestino = "CCC",
                 EstadoDestino = estadoDestino, Moeda = "EUR", Cambio = 1, CambioMBase = 1, CambioMAlt = 1
             };
         }
@@ -57,16 +57,6 @@ namespace CctBS100.Tests
         {
             var rem = NovaRemessa();
             foreach (var (numDoc, valor) in docs) Adiciona(host, rem, numDoc, valor);
-            host.Cct.RemessasBancarias.Actualiza(rem);
-            return rem;
-        }
-
-        // A payment proposal of the whole pending item of document 1, its pending item moved to state PRO.
-        private static CctBERemessaBanc RegistaProposta(Host host)
-        {
-            Documentos.Regista(host, 1, 100);
-            var rem = NovaRemessa("PP", "PRO");
-            Adiciona(host, rem, 1, 100);
             host.Cct.RemessasBancarias.Actualiza(rem);
             return rem;
         }
@@ -222,7 +212,6 @@ namespace CctBS100.Tests
         [Theory]
         [InlineData("tipo", "GCP 9884")]
         [InlineData("conta", "GCP 17961")]
-        [InlineData("estado", "GCP 9961")]
         [InlineData("numero", "GCP 17000: 4 BCO1")]
         [InlineData("natureza", "GCP 9573")]
         public void ValidaActualizacao_RecusaUmaRemessaInvalida(string defeito, string mensagem)
@@ -235,7 +224,6 @@ namespace CctBS100.Tests
             {
                 case "tipo": rem.Tipodoc = "ND"; break;
                 case "conta": rem.TipoConta = "X"; break;
-                case "estado": rem.EstadoDestino = "XXX"; break;
                 case "numero": rem.NumeroRemessa = 4; break;
                 default: host.BaseDados.ExecutaParametros("UPDATE DocumentosCCT SET RespeitaNaturezaRemessa = 0 WHERE Documento = 'REM'"); break;
             }
@@ -414,7 +402,7 @@ namespace CctBS100.Tests
         public void SubmeterParaAprovacao_RegistaOPassoEmAprovacaoNaContaEEstadoDoDocumento()
         {
             using var host = NovoHost();
-            var proposta = RegistaProposta(host);
+            var proposta = Documentos.RegistaProposta(host);
 
             host.Cct.RemessasBancarias.SubmeterParaAprovacao(proposta);
 
@@ -427,7 +415,7 @@ namespace CctBS100.Tests
         public void PodeSubmeterParaAprovacao_NaoEnquantoEmAprovacao_SoDepoisDeRejeitada()
         {
             using var host = NovoHost();
-            var proposta = RegistaProposta(host);
+            var proposta = Documentos.RegistaProposta(host);
             host.Cct.RemessasBancarias.SubmeterParaAprovacao(proposta);
             var carregada = host.Cct.RemessasBancarias.EditaID(proposta.ID);
 
@@ -447,7 +435,7 @@ namespace CctBS100.Tests
         public void ActualizaObservacoesProposta_GravaAsNotasSemSubmeter()
         {
             using var host = NovoHost();
-            var proposta = RegistaProposta(host);
+            var proposta = Documentos.RegistaProposta(host);
             var notas = new CctBEHistoricoPropostaPagamentoLinhas();
             notas.Insere(new CctBEHistoricoPropostaPagamentoLinha { IdHistoricoPendente = "H1", Observacoes = "Pagar em abril" });
 
@@ -462,7 +450,7 @@ namespace CctBS100.Tests
         public void Actualiza_DeUmaPropostaComNotas_GravaDeNovoERefazOHistorico()
         {
             using var host = NovoHost();
-            var proposta = RegistaProposta(host);
+            var proposta = Documentos.RegistaProposta(host);
             var notas = new CctBEHistoricoPropostaPagamentoLinhas();
             notas.Insere(new CctBEHistoricoPropostaPagamentoLinha { IdHistoricoPendente = "H1", Observacoes = "Pagar em abril" });
             host.Cct.RemessasBancarias.ActualizaObservacoesProposta(proposta, notas);

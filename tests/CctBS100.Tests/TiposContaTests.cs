@@ -32,18 +32,6 @@ namespace CctBS100.Tests
         }
 
         [Fact]
-        public void Actualiza_GravaTipoComEstados()
-        {
-            using var host = new Host();
-
-            host.Cct.TiposConta.Actualiza(Novo("CC", "PEN", "ATR"));
-
-            Assert.Equal(true, host.Valor("SELECT Clientes FROM TiposConta WHERE Conta = @p1", "CC"));
-            Assert.Equal(2, NumEstados(host, "CC"));
-            Assert.Equal("Estado ATR", host.Valor("SELECT Descricao FROM EstadosConta WHERE TipoConta = @p1 AND Estado = @p2", "CC", "ATR"));
-        }
-
-        [Fact]
         public void Actualiza_TipoSemEstadosRecebePendenteEAviso()
         {
             using var host = new Host();

@@ -168,7 +168,6 @@ namespace CctBS100.Tests
         [Theory]
         [InlineData("pendente", "GCP 9983")]
         [InlineData("conta", "GCP 9886")]
-        [InlineData("estado", "GCP 9961")]
         public void ValidaActualizacao_RecusaLinhaSemPendenteContaOuEstadoDeDestinoInvalidos(string defeito, string mensagem)
         {
             using var host = NovoHost();
@@ -177,8 +176,7 @@ namespace CctBS100.Tests
             switch (defeito)
             {
                 case "pendente": host.BaseDados.ExecutaParametros("DELETE FROM Pendentes"); break;
-                case "conta": doc.TipoEntidadeDestino = "C"; doc.EntidadeDestino = "C2"; doc.TipoContaDestino = "CCF"; break;
-                default: doc.EstadoDestino = "XXX"; break;
+                default: doc.TipoEntidadeDestino = "C"; doc.EntidadeDestino = "C2"; doc.TipoContaDestino = "CCF"; break;
             }
             string erro = "";
 

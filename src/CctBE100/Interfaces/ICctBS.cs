@@ -5,10 +5,6 @@ namespace ICctBS100
     // Facade of the current-account services, implemented by CctBS100.CctBS.
     public interface ICctBS
     {
-        object ErpBSO { set; }
-        CctBELicenca Licenca { get; }
-        string ModuloActual { get; }
-        bool ModuloActivoTESCCT { get; }
         CctBEParametros Params { get; }
         ICctBSRubricasCCT RubricasCCT { get; }
         ICctBSMandatos Mandatos { get; }
@@ -16,23 +12,14 @@ namespace ICctBS100
         ICctBSTiposConta TiposConta { get; }
         ICctBSLiquidacoes Liquidacoes { get; }
         ICctBSTabCCorrentes TabCCorrentes { get; }
-        ICctBSAceites Aceites { get; }
-        ICctBSDescontos Descontos { get; }
-        ICctBSRecambios Recambios { get; }
         ICctBSReformas Reformas { get; }
-        ICctBSLiquidacoesTitulos LiquidacoesTitulos { get; }
         ICctBSOutrasRetencoes OutrasRetencoes { get; }
         ICctBSTransferencias Transferencias { get; }
         ICctBSHistorico Historico { get; }
         ICctBSTitulos Titulos { get; }
         ICctBSPendentes Pendentes { get; }
-        ICctBSTabDescritivosCC TabDescritivosCC { get; }
         ICctBSParametros Parametros { get; }
-        ICctBSImpostosSelo ImpostosSelo { get; }
         ICctBSRemessasBanc RemessasBancarias { get; }
-        ICctBSCategoriaItem CategoriaItem { get; }
-        ICctBSContratosFactoring ContratosFactoring { get; }
         ICctBSHistoricoPropostaPagamento HistoricoPropostaPagamento { get; }
-        void Dispose();
     }
 }

@@ -16,6 +16,5 @@ namespace ICctBS100
         dynamic DaValorAtributo(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo);
         StdBE100.StdBECampos DaValorAtributos(string Filial, string TipoDoc, string Serie, int Numdoc, params string[] Atributos);
         dynamic DaValorAtributoLock(string Filial, string TipoDoc, string Serie, int Numdoc, string Atributo);
-        StdBE100.StdBECampos DaValorAtributosLock(string Filial, string TipoDoc, string Serie, int Numdoc, params string[] Atributos);
     }
 }

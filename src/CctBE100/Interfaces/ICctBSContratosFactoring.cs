@@ -20,7 +20,6 @@ namespace ICctBS100
         bool Existe(string Contrato);
         StdBE100.StdBELista LstContratos();
         void Remove(string Contrato);
-        bool ValidaActualizacao(CctBE100.CctBEContratoFactoring BEContrato, ref string StrErro);
         bool ValidaRemocao(string Contrato, ref string StrErro);
         bool TransfereCompraParaFactoring(CctBE100.CctBEContratoFactoring CctBEContratoFactoring, dynamic cmpBEDocumentoCompra, ref string avisos, out string chaveDocTransferencia, bool integraTransferenciaCBL = true);
         bool ValidaTransferenciaDeCompraParaFactoring(CctBE100.CctBEContratoFactoring cctBEContratoFactoring, dynamic cmpBEDocumentoCompra, ref string strErro);

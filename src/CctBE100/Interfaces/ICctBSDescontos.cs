@@ -5,7 +5,6 @@ namespace ICctBS100
     // Services of Descontos, implemented by CctBS100.CctBSDescontos.
     public interface ICctBSDescontos
     {
-        object DaValorAtributoLock(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo);
         StdBECampos DaValorAtributosLock(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos);
         bool Remove(string Filial, string TipoDoc, string strSerie, int Numdoc, string StrAviso = "");
         CctBE100.CctBEDocumentoDesconto Edita(string Filial, string TipoDoc, string strSerie, int Numdoc);
@@ -18,6 +17,5 @@ namespace ICctBS100
         void ActualizaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, StdBECampos Atributos);
         StdBEDefCamposUtil DaDefCamposUtil();
         object DaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo);
-        StdBECampos DaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos);
     }
 }

@@ -20,7 +20,6 @@ namespace ICctBS100
         CctBEImpostoSelo Edita(string TipoEntidade, string Entidade, string Conta);
         void Remove(string TipoEntidade, string Entidade, string Conta);
         bool Existe(string TipoEntidade, string Entidade, string Conta);
-        bool ValidaActualizacao(CctBEImpostoSelo clsImpostoSelo, ref string StrErro);
         bool ValidaRemocao(string Conta, string StrErro);
     }
 }

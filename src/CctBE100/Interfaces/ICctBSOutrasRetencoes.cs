@@ -11,10 +11,8 @@ namespace ICctBS100
         BasBE100.BasBEOutraRetencao Edita(string TipoEntidade, string Entidade, string TipoEntidadeRetencao, string EntidadeRetencao);
         void Actualiza(BasBE100.BasBEOutraRetencao ObjEntidadeRetencao, string strAvisos = "");
         void ActualizaTotalDebito(double ValorTotal, string Entidade, double Cambio, int MoedaDaUEM);
-        bool ValidaActualizacao(BasBE100.BasBEOutraRetencao ObjEntidadeRetencao, ref string StrErro);
         void Remove(string TipoEntidade, string Entidade, string TipoEntidadeRetencao, string EntidadeRetencao);
         void RemoveEntidade(string TipoEntidade, string Entidade);
-        bool ValidaRemocao(string TipoEntidade, string Entidade, string TipoEntidadeRetencao, string EntidadeRetencao, string StrErro);
         StdBE100.StdBECampos DaCamposUtil();
         BasBE100.BasBEOutrasRetencoes ListaOutrasRetencoesEntidade(string TipoEntidade, string Entidade);
         BasBE100.BasBEOutrasRetencoes ListaRetencoesObra(string IdObra, string TipoAuto);

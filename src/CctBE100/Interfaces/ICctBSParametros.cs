@@ -6,7 +6,6 @@ namespace ICctBS100
         CctBE100.CctBEParametros Edita();
         object DaValorAtributo(string Atributo);
         void Actualiza(CctBE100.CctBEParametros clsParametros);
-        bool ValidaActualizacao(CctBE100.CctBEParametros clsParametros, ref string StrErro);
         StdBE100.StdBECampos DaValorAtributos(params string[] Atributos);
         StdBE100.StdBEDefCamposUtil DaDefCamposUtil();
         void ActualizaValorAtributo(string Atributo, object Valor);

@@ -5,7 +5,6 @@ namespace ICctBS100
     {
         void Actualiza(CctBE100.CctBEDocumentoRecambio ClsDocRec, string strAvisos = "");
         object DaValorAtributoLock(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo);
-        StdBE100.StdBECampos DaValorAtributosLock(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos);
         bool ValidaActualizacao(CctBE100.CctBEDocumentoRecambio ClsDocRec, ref string StrErro);
         bool Existe(string Filial, string TipoDoc, string strSerie, int Numdoc);
         bool ExisteRecambio(string Filial, string Modulo, string TipoDoc, string strSerie, int Numdoc, string TipoEntidade, int NumPrestacao = 0);

@@ -6,7 +6,6 @@ namespace ICctBS100
     public interface ICctBSReformas
     {
         void Actualiza(CctBE100.CctBEDocumentoReforma ClsDocRef, string strAvisos = "");
-        object DaValorAtributoLock(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo);
         StdBE100.StdBECampos DaValorAtributosLock(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos);
         bool ValidaActualizacao(CctBE100.CctBEDocumentoReforma ClsDocRef, ref string StrErro);
         bool Existe(string Filial, string TipoDoc, string strSerie, int Numdoc);
@@ -14,7 +13,6 @@ namespace ICctBS100
         bool PendenteGeradoComReforma(string Filial, string Modulo, string TipoDoc, string strSerie, int Numdoc, string TipoEntidade, int NumPrestacao = 0);
         CctBE100.CctBEDocumentoReforma Edita(string Filial, string TipoDoc, string strSerie, int Numdoc);
         void Remove(string Filial, string TipoDoc, string strSerie, int Numdoc);
-        bool ValidaRemocao(CctBE100.CctBEDocumentoReforma ClsDocRef, ref string StrErro);
         CctBE100.CctBEDocumentoReforma PreencheDadosRelacionados(CctBE100.CctBEDocumentoReforma ClsDocRef, ref int Preenche);
         CctBE100.CctBEDocumentoReforma PreencheDadosRelacionados(CctBE100.CctBEDocumentoReforma ClsDocRef);
         CctBE100.CctBEDocumentoReforma AdicionaLinha(CctBE100.CctBEDocumentoReforma ClsDocRef, string Filial, string Modulo, string TipoDoc, string strSerie, int Numdoc, double ValorRecMLiq);
@@ -24,6 +22,5 @@ namespace ICctBS100
         void ActualizaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, StdBE100.StdBECampos Atributos);
         StdBE100.StdBEDefCamposUtil DaDefCamposUtil();
         object DaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo);
-        StdBE100.StdBECampos DaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, params string[] Atributos);
     }
 }

@@ -9,14 +9,12 @@ namespace ICctBS100
         bool DaValoresContaDomiciliacao(string TipoEntidade, string Entidade, string Conta, ref string IBAN, ref string SWIFT, ref string Mandato, ref string Estado);
         bool ValidaActualizacaoEX(CctBE100.CctBERemessaBanc RemessaBancaria, ref string Erros, ref string Avisos, bool DocTrataTransacaoElectronica);
         bool ValidaActualizacaoEX(CctBE100.CctBERemessaBanc RemessaBancaria, ref string Erros, ref string Avisos);
-        bool ValidaActualizacaoEX(CctBE100.CctBERemessaBanc RemessaBancaria, ref string Erros);
         bool ValidaAnulacaoRemessa(string IdRemessa, ref string Erro);
         CctBE100.CctBERemessaBanc Edita(string Filial, string TipoDoc, string Serie, int Numdoc);
         CctBE100.CctBERemessaBanc EditaID(string Id);
         CctBE100.CctBERemessaBanc EditaNumRemessa(string ContaBancaria, int NumRemessa);
         bool ExisteID(string Id);
         bool Remove(string Filial, string TipoDoc, string Serie, int Numdoc, string StrAviso = "");
-        bool Remove(string Filial, string TipoDoc, string Serie, int Numdoc, string StrAviso = "", string strMotivoAnulacao = "", string strObservacoesAnulacao = "");
         bool RemoveID(string Id, string StrAviso = "");
         bool RemoveNumRemessa(string ContaBancaria, int NumRemessa, string StrAviso = "");
         bool ValidaRemocao(CctBE100.CctBERemessaBanc objRemessaBanc, ref string StrErro);

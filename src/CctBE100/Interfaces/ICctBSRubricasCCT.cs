@@ -12,7 +12,6 @@ namespace ICctBS100
         bool Existe(string Rubrica);
         string DaDescricao(string Rubrica);
         void Remove(string Rubrica);
-        bool ValidaActualizacao(CctBE100.CctBERubricaCCT clsRubrica, ref string StrErro);
         bool ValidaRemocao(string Rubrica, string StrErro);
         void ActualizaValorAtributo(string Rubrica, string Atributo, object Valor);
         void ActualizaValorAtributos(string Rubrica, StdBECampos Atributos);

@@ -12,18 +12,14 @@ namespace ICctBS100
         bool ExisteDocContaEstado(string Documento, string TipoConta, string Estado);
         CctBE100.CctBETabCCorrentes Edita(string Documento);
         void Actualiza(CctBE100.CctBETabCCorrentes clsTabCCorrente, string strAvisos = "");
-        void Actualiza(CctBE100.CctBETabCCorrentes clsTabCCorrente, ref string StrErro, ref string strAvisos);
         bool ValidaActualizacao(CctBE100.CctBETabCCorrentes clsTabCCorrente, ref string StrErro);
-        bool ValidaActualizacao(CctBE100.CctBETabCCorrentes clsTabCCorrente, ref string StrErro, ref string strAvisos);
         void Remove(string Documento);
-        bool ValidaRemocao(string Documento, ref string StrErro);
         string DaEstadoConta(string Documento, string TipoConta);
         string DaConta(string Documento, string TipoEntidade, bool ComAdiantamentos);
         string DaConta(string Documento, string TipoEntidade);
         StdBE100.StdBELista LstDocCCorrentes();
         string DaNaturezaDoc(string TipoDocumento);
         void BDDocLigacoes(string TipoDoc, ref bool LigaBNC, ref bool LigaCBL, ref bool MostraCBL);
-        void BDDocLigacoes(string TipoDoc, ref bool LigaBNC, ref bool LigaCBL);
         bool ExistePeriodo(string strDocumento, DateTime datDataInicial, DateTime datDataFinal);
         void RemovePeriodo(string strDocumento, DateTime datDataInicial, DateTime datDataFinal);
         void ActualizaPeriodo(string strDocumento, DateTime datDataInicial, DateTime datDataFinal);

@@ -11,7 +11,6 @@ namespace ICctBS100
         bool ExisteEstado(string TipoConta, string Estado);
         void Actualiza(CctBE100.CctBETipoConta clsTipoConta, ref string strAvisos);
         void Actualiza(CctBE100.CctBETipoConta clsTipoConta);
-        bool ValidaActualizacao(CctBE100.CctBETipoConta clsTipoConta, ref string StrErro);
         void Remove(string TipoConta);
         bool ValidaRemocao(string TipoConta, string StrErro);
         CctBE100.CctBETipoConta Edita(string TipoConta);

@@ -7,7 +7,6 @@ namespace ICctBS100
     // Services of Transferencias, implemented by CctBS100.CctBSTransferencias.
     public interface ICctBSTransferencias
     {
-        bool Remove(string Filial, string TipoDoc, string strSerie, int Numdoc, bool Anulacao, string StrAviso = "");
         CctBE100.CctBEDocumentoTransf EditaID(string Id);
         CctBE100.CctBEDocumentoTransf Edita(string Filial, string TipoDoc, string strSerie, int Numdoc);
         bool ValidaRemocao(CctBE100.CctBEDocumentoTransf ClsDocTransf, ref string StrErro);

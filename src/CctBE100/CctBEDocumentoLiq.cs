@@ -5,11 +5,6 @@ namespace CctBE100
     {
         public string TipoEntidade { get; set; } = "";
         public string Entidade { get; set; } = "";
-        public string Moeda { get; set; } = "";
-        public double ValorRec { get; set; }
-        public double Cambio { get; set; }
-        public double CambioMBase { get; set; }
-        public double CambioMAlt { get; set; }
         public CctBEPendente PendenteGerar { get; set; } = new CctBEPendente();
         public CctBELinhasLiq LinhasLiquidacao { get; set; } = new CctBELinhasLiq();
     }

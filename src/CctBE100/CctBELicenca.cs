@@ -3,13 +3,8 @@ namespace CctBE100
     // The module's licence, taken from the platform licence (which licenses nothing here).
     public class CctBELicenca
     {
-        private StdPlatBS100.StdBSLicenca mLicenca;
-        private int mTipoPlataforma;
-
         public void IniciaLicenca(StdPlatBS100.StdBSLicenca Licenca, int TipoPlataforma)
         {
-            mLicenca = Licenca;
-            mTipoPlataforma = TipoPlataforma;
         }
     }
 }

@@ -159,18 +159,18 @@ CREATE TABLE CabecDocPagamentos (DocID TEXT COLLATE NOCASE);
 -- ContasCorrentesRHP
 CREATE TABLE ContasCorrentesRHP (Pendente TEXT COLLATE NOCASE);
 -- LinhasDoc
-CREATE TABLE LinhasDoc (Id TEXT COLLATE NOCASE, IdCabecDoc TEXT COLLATE NOCASE, IdLinhaEstorno TEXT COLLATE NOCASE);
+CREATE TABLE LinhasDoc (IdCabecDoc TEXT COLLATE NOCASE, IdLinhaEstorno TEXT COLLATE NOCASE);
 -- CabecDocStatus
 CREATE TABLE CabecDocStatus (IdCabecDoc TEXT COLLATE NOCASE, Estado TEXT COLLATE NOCASE);
 -- LinhasCompras
-CREATE TABLE LinhasCompras (Id TEXT COLLATE NOCASE, IdCabecCompras TEXT COLLATE NOCASE, IdLinhaEstorno TEXT COLLATE NOCASE);
+CREATE TABLE LinhasCompras (IdCabecCompras TEXT COLLATE NOCASE, IdLinhaEstorno TEXT COLLATE NOCASE);
 -- CabecComprasStatus
 CREATE TABLE CabecComprasStatus (IdCabecCompras TEXT COLLATE NOCASE, Estado TEXT COLLATE NOCASE);
 -- CabecStk
-CREATE TABLE CabecStk (Id TEXT COLLATE NOCASE, IDCabecMovCBL TEXT COLLATE NOCASE);
+CREATE TABLE CabecStk (IDCabecMovCBL TEXT COLLATE NOCASE);
 -- FechosMesCabec
-CREATE TABLE FechosMesCabec (Id TEXT COLLATE NOCASE, IDCabecMovCBL TEXT COLLATE NOCASE);
+CREATE TABLE FechosMesCabec (IDCabecMovCBL TEXT COLLATE NOCASE);
 -- CabecInternos
-CREATE TABLE CabecInternos (Id TEXT COLLATE NOCASE, IDCabecMovCBL TEXT COLLATE NOCASE);
+CREATE TABLE CabecInternos (IDCabecMovCBL TEXT COLLATE NOCASE);
 -- V_SEPATotalPorEntidade
-CREATE VIEW V_SEPATotalPorEntidade AS SELECT l.Mandato, l.TipoEntidade, l.Entidade, l.ValorRec AS ValorTotal, l.ValorDesconto, l.ValorRetencao, l.ValorRetencaoGarantia FROM LinhasLiq l INNER JOIN CabLiq c ON c.Id = l.IdCabLiq WHERE IFNULL(l.Mandato, '') <> '' AND l.PendenteGerado = 1 AND IFNULL(c.Anulado, 0) = 0;
+CREATE VIEW V_SEPATotalPorEntidade AS SELECT l.Mandato, l.ValorRec AS ValorTotal, l.ValorDesconto, l.ValorRetencao, l.ValorRetencaoGarantia FROM LinhasLiq l INNER JOIN CabLiq c ON c.Id = l.IdCabLiq WHERE IFNULL(l.Mandato, '') <> '' AND l.PendenteGerado = 1 AND IFNULL(c.Anulado, 0) = 0;

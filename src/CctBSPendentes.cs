@@ -126,8 +126,8 @@ namespace CctBS100
         }
 
         /// <summary>
-        /// The entity's debt follows a value that enters the item's state (a negative value leaves it), as the first-commit
-        /// transfers move it for an existing item: nature "C" gives the value negated to ActualizaTotalDebitoEntidade.
+        /// The entity's debt follows a value that enters the item's state (a negative value leaves it): nature "C" gives
+        /// the value negated to ActualizaTotalDebitoEntidade.
         /// </summary>
         private void ActualizaTotalDebito(CctBEPendente Pendente, double Valor)
         {

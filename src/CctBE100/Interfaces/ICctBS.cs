@@ -12,14 +12,22 @@ namespace ICctBS100
         ICctBSTiposConta TiposConta { get; }
         ICctBSLiquidacoes Liquidacoes { get; }
         ICctBSTabCCorrentes TabCCorrentes { get; }
+        ICctBSAceites Aceites { get; }
+        ICctBSDescontos Descontos { get; }
+        ICctBSRecambios Recambios { get; }
         ICctBSReformas Reformas { get; }
+        ICctBSLiquidacoesTitulos LiquidacoesTitulos { get; }
         ICctBSOutrasRetencoes OutrasRetencoes { get; }
         ICctBSTransferencias Transferencias { get; }
         ICctBSHistorico Historico { get; }
         ICctBSTitulos Titulos { get; }
         ICctBSPendentes Pendentes { get; }
+        ICctBSTabDescritivosCC TabDescritivosCC { get; }
         ICctBSParametros Parametros { get; }
+        ICctBSImpostosSelo ImpostosSelo { get; }
         ICctBSRemessasBanc RemessasBancarias { get; }
+        ICctBSCategoriaItem CategoriaItem { get; }
+        ICctBSContratosFactoring ContratosFactoring { get; }
         ICctBSHistoricoPropostaPagamento HistoricoPropostaPagamento { get; }
     }
 }

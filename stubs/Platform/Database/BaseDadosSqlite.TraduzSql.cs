@@ -9,7 +9,7 @@ namespace StdPlatBS100
 {
     public partial class BaseDadosSqlite
     {
-        enum TipoTok { Palavra, Identificador, Texto, Numero, Parametro, Simbolo, Grupo }
+        enum TipoTok { Palavra, Identificador, Texto, Numero, Simbolo, Grupo }
 
         sealed class Tok
         {
@@ -30,10 +30,7 @@ namespace StdPlatBS100
         }
 
         static readonly HashSet<string> IniciosInstrucao = new(StringComparer.OrdinalIgnoreCase)
-        { "SELECT", "INSERT", "UPDATE", "DELETE", "IF", "ELSE", "EXEC", "END", "ALTER" };
-
-        static readonly HashSet<string> PalavrasJuncao = new(StringComparer.OrdinalIgnoreCase)
-        { "ON", "INNER", "LEFT", "RIGHT", "FULL", "OUTER", "CROSS", "JOIN", "WHERE", "SET", "GROUP", "ORDER", "UNION", "APPLY" };
+        { "SELECT", "INSERT", "UPDATE", "DELETE", "IF", "ELSE" };
 
         internal static List<Instrucao> Traduz(string tsql)
         {
@@ -44,11 +41,7 @@ namespace StdPlatBS100
             var resultado = new List<Instrucao>();
             int pos = 0;
             while (pos < lista.Count)
-            {
-                if (lista[pos].Simb(";")) { pos++; continue; }
-                foreach (var instr in LeInstrucao(lista, ref pos))
-                    resultado.Add(instr);
-            }
+                resultado.AddRange(LeInstrucao(lista, ref pos));
             return resultado;
         }
 
@@ -66,19 +59,16 @@ namespace StdPlatBS100
                 {
                     int j = i + 1;
                     while (j < n) { if (s[j] == '\'') { if (j + 1 < n && s[j + 1] == '\'') j += 2; else break; } else j++; }
-                    r.Add(new Tok(TipoTok.Texto, s.Substring(i, Math.Min(j + 1, n) - i)));
+                    r.Add(new Tok(TipoTok.Texto, s.Substring(i, j + 1 - i)));
                     i = j + 1; continue;
                 }
-                if (c == '[' || c == '"')
+                if (c == '[')
                 {
-                    char fim = c == '[' ? ']' : '"';
-                    int j = s.IndexOf(fim, i + 1);
-                    if (j < 0) j = n;
-                    string nome = s.Substring(i + 1, j - i - 1);
-                    r.Add(new Tok(TipoTok.Identificador, "\"" + nome.Replace("\"", "\"\"") + "\""));
+                    int j = s.IndexOf(']', i + 1);
+                    r.Add(Ident(s.Substring(i + 1, j - i - 1)));
                     i = j + 1; continue;
                 }
-                if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(s[i + 1])))
+                if (char.IsDigit(c))
                 {
                     int j = i;
                     while (j < n && (char.IsDigit(s[j]) || s[j] == '.')) j++;
@@ -87,17 +77,17 @@ namespace StdPlatBS100
                     r.Add(new Tok(TipoTok.Numero, s.Substring(i, j - i)));
                     i = j; continue;
                 }
-                if (char.IsLetter(c) || c == '_' || c == '#' || c == '@')
+                if (char.IsLetter(c) || c == '_' || c == '@')
                 {
                     int j = i + 1;
-                    while (j < n && (char.IsLetterOrDigit(s[j]) || s[j] == '_' || s[j] == '$' || s[j] == '#' || s[j] == '@')) j++;
-                    r.Add(new Tok(c == '@' ? TipoTok.Parametro : TipoTok.Palavra, s.Substring(i, j - i)));
+                    while (j < n && (char.IsLetterOrDigit(s[j]) || s[j] == '_')) j++;
+                    r.Add(Pal(s.Substring(i, j - i)));
                     i = j; continue;
                 }
                 if (i + 1 < n)
                 {
                     string duplo = s.Substring(i, 2);
-                    if (duplo == "<>" || duplo == "<=" || duplo == ">=" || duplo == "!=" || duplo == "||" || duplo == "==")
+                    if (duplo == "<>" || duplo == "<=" || duplo == ">=" || duplo == "||")
                     { r.Add(new Tok(TipoTok.Simbolo, duplo)); i += 2; continue; }
                 }
                 r.Add(new Tok(TipoTok.Simbolo, c.ToString()));
@@ -113,10 +103,9 @@ namespace StdPlatBS100
             foreach (var t in toks)
             {
                 if (t.Simb("(")) { pilha.Push(actual); actual = new List<Tok>(); }
-                else if (t.Simb(")") && pilha.Count > 0) { var g = new Tok(TipoTok.Grupo, null, actual); actual = pilha.Pop(); actual.Add(g); }
+                else if (t.Simb(")")) { var g = Grupo(actual); actual = pilha.Pop(); actual.Add(g); }
                 else actual.Add(t);
             }
-            while (pilha.Count > 0) { var g = new Tok(TipoTok.Grupo, null, actual); actual = pilha.Pop(); actual.Add(g); }
             return actual;
         }
 
@@ -137,14 +126,11 @@ namespace StdPlatBS100
         static Tok Grupo(List<Tok> filhos) => new Tok(TipoTok.Grupo, null, filhos);
         static Tok Pal(string s) => new Tok(TipoTok.Palavra, s);
         static Tok Ident(string nome) => new Tok(TipoTok.Identificador, "\"" + nome.Replace("\"", "\"\"") + "\"");
-        static bool Nome(Tok t) => t.Tipo == TipoTok.Identificador || (t.Tipo == TipoTok.Palavra && !PalavrasJuncao.Contains(t.Texto) && !IniciosInstrucao.Contains(t.Texto));
-        static string NomeSimples(Tok t) => t.Tipo == TipoTok.Identificador ? t.Texto.Substring(1, t.Texto.Length - 2).Replace("\"\"", "\"") : t.Texto;
 
-        static int Procura(List<Tok> l, int desde, int ate, params string[] palavras)
+        static int Procura(List<Tok> l, int desde, int ate, string palavra)
         {
             for (int i = desde; i < ate; i++)
-                foreach (var p in palavras)
-                    if (l[i].E(p)) return i;
+                if (l[i].E(palavra)) return i;
             return -1;
         }
 
@@ -179,10 +165,10 @@ namespace StdPlatBS100
             {
                 var t = l[i];
                 if (t.Tipo != TipoTok.Grupo) continue;
-                if (t.Filhos.Count == 1 && t.Filhos[0].E("NOLOCK") && i > 0)
+                if (t.Filhos.Count == 1 && t.Filhos[0].E("NOLOCK"))
                 {
                     if (l[i - 1].E("WITH")) { l.RemoveRange(i - 1, 2); i -= 2; }
-                    else if (l[i - 1].Tipo == TipoTok.Palavra || l[i - 1].Tipo == TipoTok.Identificador) { l.RemoveAt(i); i--; }
+                    else { l.RemoveAt(i); i--; }
                     continue;
                 }
                 TiraDicas(t.Filhos);
@@ -195,31 +181,24 @@ namespace StdPlatBS100
             for (int i = 0; i < l.Count; i++)
             {
                 if (l[i].Tipo == TipoTok.Grupo) TrocaFuncoes(l[i].Filhos);
-                else if (l[i].E("ISNULL") && i + 1 < l.Count && l[i + 1].Tipo == TipoTok.Grupo) l[i] = Pal("IFNULL");
+                else if (l[i].E("ISNULL")) l[i] = Pal("IFNULL");
             }
         }
 
-        // CROSS APPLY (SELECT TOP 1 * FROM T [a] WHERE ...) X -> JOIN T X ON X.rowid = (SELECT [a|T].rowid FROM T [a] WHERE ... LIMIT 1)
+        // CROSS APPLY (SELECT TOP 1 * FROM T WHERE ...) X -> JOIN T X ON X.rowid = (SELECT TOP 1 T.rowid FROM T WHERE ... LIMIT 1)
         static void TrocaApply(List<Tok> l)
         {
             for (int i = 0; i < l.Count; i++)
             {
                 if (l[i].Tipo == TipoTok.Grupo) { TrocaApply(l[i].Filhos); continue; }
-                if (!(l[i].E("CROSS") && i + 1 < l.Count && l[i + 1].E("APPLY"))) continue;
-                if (i + 3 >= l.Count || l[i + 2].Tipo != TipoTok.Grupo)
-                    throw new NotSupportedException("APPLY não suportado: " + Escreve(l));
+                if (!(l[i].E("CROSS") && l[i + 1].E("APPLY"))) continue;
                 var sub = l[i + 2].Filhos;
-                int k = i + 3;
-                if (l[k].E("AS")) k++;
-                if (k >= l.Count || !Nome(l[k]) || sub.Count < 6 || !sub[0].E("SELECT") || !sub[1].E("TOP") || sub[2].Texto != "1" || !sub[3].Simb("*") || !sub[4].E("FROM") || !Nome(sub[5]))
-                    throw new NotSupportedException("APPLY não suportado: " + Escreve(l));
-                var alias = l[k];
+                var alias = l[i + 3];
                 var tabela = sub[5];
-                var refInterna = sub.Count > 6 && Nome(sub[6]) ? sub[6] : tabela;
-                var novaSub = new List<Tok> { Pal("SELECT"), Pal("TOP"), new Tok(TipoTok.Numero, "1"), refInterna, new Tok(TipoTok.Simbolo, "."), Pal("rowid") };
+                var novaSub = new List<Tok> { Pal("SELECT"), Pal("TOP"), new Tok(TipoTok.Numero, "1"), tabela, new Tok(TipoTok.Simbolo, "."), Pal("rowid") };
                 novaSub.AddRange(sub.Skip(4));
                 var novo = new List<Tok> { Pal("JOIN"), tabela, alias, Pal("ON"), alias, new Tok(TipoTok.Simbolo, "."), Pal("rowid"), new Tok(TipoTok.Simbolo, "="), Grupo(novaSub) };
-                l.RemoveRange(i, k - i + 1);
+                l.RemoveRange(i, 4);
                 l.InsertRange(i, novo);
                 i += novo.Count - 1;
             }
@@ -236,17 +215,9 @@ namespace StdPlatBS100
             {
                 pos++;
                 var condicao = new List<Tok>();
-                int casos = 0;
-                while (pos < l.Count && !(casos == 0 && IniciaInstrucao(l[pos])))
-                {
-                    if (l[pos].E("CASE")) casos++;
-                    if (l[pos].E("END")) casos--;
-                    condicao.Add(l[pos++]);
-                }
-                TrataSelects(condicao);
-                if (pos >= l.Count) throw new NotSupportedException("IF sem instrução: " + Escreve(condicao));
+                while (!IniciaInstrucao(l[pos])) condicao.Add(l[pos++]);
                 var entao = LeInstrucao(l, ref pos).ToList();
-                List<Instrucao> senao = new List<Instrucao>();
+                var senao = new List<Instrucao>();
                 if (pos < l.Count && l[pos].E("ELSE"))
                 {
                     pos++;
@@ -262,48 +233,30 @@ namespace StdPlatBS100
             var tipo = l[pos];
             pos++;
             int casosAbertos = 0;
-            bool temSelect = tipo.E("SELECT");
             while (pos < l.Count)
             {
                 var t = l[pos];
-                if (t.Simb(";")) break;
                 if (t.E("CASE")) casosAbertos++;
-                if (t.E("END") && casosAbertos > 0) { casosAbertos--; pos++; continue; }
-                if (IniciaInstrucao(t) && casosAbertos == 0)
-                {
-                    bool continua = t.E("SELECT") && ((tipo.E("INSERT") && !temSelect) || l[pos - 1].E("UNION"));
-                    if (!continua) break;
-                }
-                if (t.E("SELECT") || t.E("VALUES")) temSelect = true;
+                if (t.E("END")) casosAbertos--;
+                if (IniciaInstrucao(t) && casosAbertos == 0 && !(t.E("SELECT") && tipo.E("INSERT"))) break;
                 pos++;
             }
-            var toks = l.GetRange(inicio, pos - inicio);
-            return new[] { TraduzInstrucao(toks) };
+            return new[] { TraduzInstrucao(l.GetRange(inicio, pos - inicio)) };
         }
 
         static Instrucao TraduzInstrucao(List<Tok> toks)
         {
             if (toks[0].E("EXEC"))
-            {
-                if (toks.Count < 2 || !Nome(toks[1])) throw new NotSupportedException("EXEC não suportado: " + Escreve(toks));
-                var args = new List<string>();
-                foreach (var a in DivideVirgulas(toks, 2, toks.Count).Where(a => a.Count > 0))
-                    args.Add(Literal(a));
-                return new Instrucao { Sql = Escreve(toks), Procedimento = NomeSimples(toks[1]), Argumentos = args.ToArray() };
-            }
+                return new Instrucao { Procedimento = toks[1].Texto, Argumentos = DivideVirgulas(toks, 2, toks.Count).Select(Literal).ToArray() };
             TrataSelects(toks);
             if (toks[0].E("UPDATE")) toks = TraduzUpdate(toks);
-            else if (toks[0].E("DELETE")) toks = TraduzDelete(toks);
+            else if (toks[0].E("DELETE")) TraduzDelete(toks);
             else if (toks[0].E("INSERT")) TraduzValores(toks);
             return new Instrucao { Sql = Escreve(toks) };
         }
 
         // The procedures take text arguments only.
-        static string Literal(List<Tok> v)
-        {
-            if (v.Count == 1 && v[0].Tipo == TipoTok.Texto) return v[0].Texto.Substring(1, v[0].Texto.Length - 2).Replace("''", "'");
-            throw new NotSupportedException("Argumento de EXEC não suportado: " + Escreve(v));
-        }
+        static string Literal(List<Tok> v) => v[0].Texto.Substring(1, v[0].Texto.Length - 2).Replace("''", "'");
 
         // In every SELECT (at any depth): "TOP n" -> "LIMIT n" at the end; "alias = expr" in the select list -> "expr AS alias".
         static void TrataSelects(List<Tok> l)
@@ -313,46 +266,28 @@ namespace StdPlatBS100
             for (int i = 0; i < l.Count; i++)
             {
                 if (!l[i].E("SELECT")) continue;
-                int fim = l.Count;
-                for (int j = i + 1; j < l.Count; j++)
-                    if (l[j].E("UNION") || (IniciaInstrucao(l[j]) && !l[j].E("SELECT") && !l[j].E("END"))) { fim = j; break; }
                 int p = i + 1;
-                if (p < fim && l[p].E("DISTINCT")) p++;
-                if (p < fim && l[p].E("TOP"))
+                if (l[p].E("TOP"))
                 {
-                    if (p + 1 >= fim) throw new NotSupportedException("TOP sem valor");
-                    var n = l[p + 1];
-                    if (fim < l.Count && l[fim].E("UNION"))
-                        throw new NotSupportedException("TOP em SELECT composto não suportado: " + Escreve(l));
+                    l.Add(Pal("LIMIT"));
+                    l.Add(l[p + 1]);
                     l.RemoveRange(p, 2);
-                    fim -= 2;
-                    l.Insert(fim, Pal("LIMIT"));
-                    l.Insert(fim + 1, n);
-                    fim += 2;
                 }
-                int de = Procura(l, p, fim, "FROM");
-                if (de < 0) de = fim;
+                int de = Procura(l, p, l.Count, "FROM");
+                if (de < 0) de = l.Count;
                 var itens = DivideVirgulas(l, p, de);
-                bool mudou = false;
                 for (int k = 0; k < itens.Count; k++)
                 {
                     var it = itens[k];
-                    if (it.Count >= 3 && (it[0].Tipo == TipoTok.Palavra || it[0].Tipo == TipoTok.Identificador || it[0].Tipo == TipoTok.Texto) && it[1].Simb("="))
+                    if (it.Count >= 3 && it[0].Tipo == TipoTok.Palavra && it[1].Simb("="))
                     {
-                        string nome = it[0].Tipo == TipoTok.Texto ? it[0].Texto.Substring(1, it[0].Texto.Length - 2).Replace("''", "'") : NomeSimples(it[0]);
-                        var novo = it.Skip(2).ToList();
-                        novo.Add(Pal("AS"));
-                        novo.Add(Ident(nome));
-                        itens[k] = novo;
-                        mudou = true;
+                        itens[k] = it.Skip(2).ToList();
+                        itens[k].Add(Pal("AS"));
+                        itens[k].Add(Ident(it[0].Texto));
                     }
                 }
-                if (mudou)
-                {
-                    var novaLista = JuntaVirgulas(itens);
-                    l.RemoveRange(p, de - p);
-                    l.InsertRange(p, novaLista);
-                }
+                l.RemoveRange(p, de - p);
+                l.InsertRange(p, JuntaVirgulas(itens));
             }
         }
 
@@ -360,95 +295,50 @@ namespace StdPlatBS100
         //   -> UPDATE T AS x SET c = e FROM U u WHERE (cond) AND (w)
         static List<Tok> TraduzUpdate(List<Tok> t)
         {
-            int set = Procura(t, 1, t.Count, "SET");
-            if (set != 2 || !Nome(t[1])) throw new NotSupportedException("UPDATE não suportado: " + Escreve(t));
-            int de = Procura(t, set + 1, t.Count, "FROM");
-            int onde = Procura(t, de < 0 ? set + 1 : de + 1, t.Count, "WHERE");
-            int fimSet = de >= 0 ? de : (onde >= 0 ? onde : t.Count);
-            var atribuicoes = DivideVirgulas(t, set + 1, fimSet);
+            int de = Procura(t, 3, t.Count, "FROM");
+            if (de < 0) return t;
+            int onde = Procura(t, de + 1, t.Count, "WHERE");
+            var atribuicoes = DivideVirgulas(t, 3, de);
             foreach (var a in atribuicoes)
-                if (a.Count > 3 && Nome(a[0]) && a[1].Simb(".") && a[3].Simb("=")) a.RemoveRange(0, 2);
-            var r = new List<Tok> { t[0] };
-            if (de < 0)
-            {
-                r.Add(t[1]);
-                r.Add(t[set]);
-                r.AddRange(JuntaVirgulas(atribuicoes));
-                if (onde >= 0) r.AddRange(t.Skip(onde));
-                return r;
-            }
+                if (a[1].Simb(".")) a.RemoveRange(0, 2);
 
-            // FROM: refs joined by [INNER] JOIN ... ON; ON conditions go to WHERE.
-            var refs = new List<(Tok tabela, Tok alias)>();
+            // FROM: "T x", then "INNER JOIN U u ON cond" each; the ON conditions go to WHERE.
+            var refs = new List<(Tok tabela, Tok alias)> { (t[de + 1], t[de + 2]) };
             var condicoes = new List<Tok>();
-            int fimDe = onde >= 0 ? onde : t.Count;
-            int i = de + 1;
-            refs.Add(LeReferencia(t, ref i, fimDe));
-            while (i < fimDe)
+            int i = de + 3;
+            while (i < onde)
             {
-                while (i < fimDe && !t[i].E("JOIN"))
-                {
-                    if (!t[i].E("INNER")) throw new NotSupportedException("UPDATE ... FROM só com INNER JOIN: " + Escreve(t));
-                    i++;
-                }
-                i++;
-                refs.Add(LeReferencia(t, ref i, fimDe));
-                if (i < fimDe && t[i].E("ON"))
-                {
-                    int ini = ++i;
-                    while (i < fimDe && !t[i].E("INNER") && !t[i].E("JOIN")) i++;
-                    condicoes.Add(Grupo(t.GetRange(ini, i - ini)));
-                }
+                refs.Add((t[i + 2], t[i + 3]));
+                int ini = i += 5;
+                while (i < onde && !t[i].E("INNER")) i++;
+                condicoes.Add(Grupo(t.GetRange(ini, i - ini)));
             }
 
-            string alvo = NomeSimples(t[1]);
-            int idx = refs.FindIndex(x => x.alias != null ? string.Equals(NomeSimples(x.alias), alvo, StringComparison.OrdinalIgnoreCase)
-                                                          : string.Equals(NomeSimples(x.tabela), alvo, StringComparison.OrdinalIgnoreCase));
-            if (idx < 0) throw new NotSupportedException("UPDATE: alvo não está no FROM: " + Escreve(t));
-            var alvoRef = refs[idx];
+            int idx = refs.FindIndex(x => string.Equals(x.alias.Texto, t[1].Texto, StringComparison.OrdinalIgnoreCase));
+            var alvo = refs[idx];
             refs.RemoveAt(idx);
 
-            r.Add(alvoRef.tabela);
-            if (alvoRef.alias != null) { r.Add(Pal("AS")); r.Add(alvoRef.alias); }
-            r.Add(t[set]);
+            var r = new List<Tok> { t[0], alvo.tabela, Pal("AS"), alvo.alias, t[2] };
             r.AddRange(JuntaVirgulas(atribuicoes));
             if (refs.Count > 0)
             {
                 r.Add(Pal("FROM"));
-                r.AddRange(JuntaVirgulas(refs.Select(x => x.alias != null ? new List<Tok> { x.tabela, x.alias } : new List<Tok> { x.tabela })));
+                r.AddRange(JuntaVirgulas(refs.Select(x => new List<Tok> { x.tabela, x.alias })));
             }
-            if (onde >= 0) condicoes.Add(Grupo(t.GetRange(onde + 1, t.Count - onde - 1)));
-            if (condicoes.Count > 0)
+            condicoes.Add(Grupo(t.GetRange(onde + 1, t.Count - onde - 1)));
+            r.Add(Pal("WHERE"));
+            for (int k = 0; k < condicoes.Count; k++)
             {
-                r.Add(Pal("WHERE"));
-                for (int k = 0; k < condicoes.Count; k++)
-                {
-                    if (k > 0) r.Add(Pal("AND"));
-                    r.Add(condicoes[k]);
-                }
+                if (k > 0) r.Add(Pal("AND"));
+                r.Add(condicoes[k]);
             }
             return r;
         }
 
-        static (Tok tabela, Tok alias) LeReferencia(List<Tok> t, ref int i, int fim)
-        {
-            if (i >= fim || !Nome(t[i])) throw new NotSupportedException("UPDATE ... FROM não suportado: " + Escreve(t));
-            var tabela = t[i++];
-            if (i < fim && t[i].E("AS")) i++;
-            Tok alias = null;
-            if (i < fim && Nome(t[i])) alias = t[i++];
-            return (tabela, alias);
-        }
-
         // DELETE T WHERE ... -> DELETE FROM T WHERE ...
-        static List<Tok> TraduzDelete(List<Tok> t)
+        static void TraduzDelete(List<Tok> t)
         {
-            if (t.Count > 1 && !t[1].E("FROM"))
-            {
-                if (t.Count > 2 && t[2].E("FROM")) throw new NotSupportedException("DELETE alias FROM ... não suportado: " + Escreve(t));
-                t.Insert(1, Pal("FROM"));
-            }
-            return t;
+            if (!t[1].E("FROM")) t.Insert(1, Pal("FROM"));
         }
 
         // INSERT ... VALUES (...): 'True'/'False' -> 1/0 and dates written in the current culture -> ISO, as SQL Server converts them for bit/datetime columns.
@@ -474,36 +364,17 @@ namespace StdPlatBS100
             }
         }
 
-        // Guard of an IF branch (an UPDATE or an INSERT ... SELECT): the statement runs only when the condition holds.
+        // Guard of an IF branch (an UPDATE or an INSERT ... SELECT, with a WHERE): the statement runs only when the condition holds.
         static Instrucao Guarda(Instrucao ins, List<Tok> guarda)
         {
             var t = Agrupa(Tokeniza(ins.Sql));
-            int s = Procura(t, 1, t.Count, "SELECT");
-            if (t[0].E("UPDATE")) AcrescentaCondicao(t, 1, t.Count, guarda);
-            else if (t[0].E("INSERT") && s >= 0) AcrescentaCondicao(t, s + 1, t.Count, guarda);
-            else throw new NotSupportedException("Instrução dentro de IF não suportada: " + ins.Sql);
+            int onde = Procura(t, 1, t.Count, "WHERE");
+            var w = Grupo(t.GetRange(onde + 1, t.Count - onde - 1));
+            t.RemoveRange(onde + 1, t.Count - onde - 1);
+            t.Add(w);
+            t.Add(Pal("AND"));
+            t.AddRange(guarda);
             return new Instrucao { Sql = Escreve(t) };
-        }
-
-        static void AcrescentaCondicao(List<Tok> t, int desde, int ate, List<Tok> condicao)
-        {
-            int onde = Procura(t, desde, ate, "WHERE");
-            int fim = Procura(t, onde >= 0 ? onde : desde, ate, "GROUP", "ORDER", "LIMIT", "UNION");
-            if (fim < 0) fim = ate;
-            if (onde >= 0)
-            {
-                var w = Grupo(t.GetRange(onde + 1, fim - onde - 1));
-                t.RemoveRange(onde + 1, fim - onde - 1);
-                var novo = new List<Tok> { w, Pal("AND") };
-                novo.AddRange(condicao);
-                t.InsertRange(onde + 1, novo);
-            }
-            else
-            {
-                var novo = new List<Tok> { Pal("WHERE") };
-                novo.AddRange(condicao);
-                t.InsertRange(fim, novo);
-            }
         }
     }
 }

@@ -22,18 +22,11 @@ namespace StdPlatBS100
         int nivelTransaccao;
 
         public SqliteConnection Conexao { get; }
-        public DbTransaction Transaccao => transaccao;
 
         BaseDadosSqlite(string ligacao)
         {
             Conexao = new SqliteConnection(ligacao);
             Conexao.Open();
-            Conexao.CreateFunction("GETDATE", () => DateTime.Now.ToString(FormatoData, CultureInfo.InvariantCulture), false);
-            Conexao.CreateFunction("YEAR", (object d) => LeData(d)?.Year);
-            Conexao.CreateFunction("MONTH", (object d) => LeData(d)?.Month);
-            Conexao.CreateFunction("DAY", (object d) => LeData(d)?.Day);
-            Conexao.CreateFunction("LEN", (string s) => s?.TrimEnd(' ').Length);
-            Conexao.CreateFunction("NEWID", () => Guid.NewGuid().ToString().ToUpperInvariant(), false);
             Abertas.AddOrUpdate(Conexao, this);
         }
 
@@ -58,7 +51,7 @@ namespace StdPlatBS100
         /// <summary>Current transaction of a connection opened by this class, or null.</summary>
         public static DbTransaction TransaccaoDe(DbConnection conexao)
         {
-            return Abertas.TryGetValue(conexao, out var bd) ? bd.Transaccao : null;
+            return Abertas.TryGetValue(conexao, out var bd) ? bd.transaccao : null;
         }
 
         public void IniciaTransaccao()
@@ -87,41 +80,19 @@ namespace StdPlatBS100
             transaccao = null;
         }
 
-        public int Executa(string tsql)
-        {
-            int n = 0;
-            foreach (var ins in Traduz(tsql))
-                n += ins.Procedimento != null ? ExecutaProcedimento(ins.Procedimento, ins.Argumentos) : ExecutaTexto(ins.Sql, null);
-            return n;
-        }
+        public int Executa(string tsql) => ExecutaParametros(tsql);
 
-        public DataTable Consulta(string tsql)
-        {
-            var instrucoes = Traduz(tsql);
-            for (int i = 0; i < instrucoes.Count - 1; i++)
-                if (instrucoes[i].Procedimento != null) ExecutaProcedimento(instrucoes[i].Procedimento, instrucoes[i].Argumentos);
-                else ExecutaTexto(instrucoes[i].Sql, null);
-            if (instrucoes.Count == 0) return new DataTable();
-            var ultima = instrucoes[instrucoes.Count - 1];
-            if (ultima.Procedimento != null) { ExecutaProcedimento(ultima.Procedimento, ultima.Argumentos); return new DataTable(); }
-            return ConsultaTexto(ultima.Sql, null);
-        }
+        public DataTable Consulta(string tsql) => ConsultaParametros(tsql);
 
-        /// <summary>Rewrites the command's text, gives it the current transaction and runs it.</summary>
+        /// <summary>Rewrites the command's text and runs it, statement by statement.</summary>
         public int ExecutaComando(DbCommand cmd)
         {
-            foreach (DbParameter p in cmd.Parameters) p.Value = ValorSqlite(p.Value);
-            cmd.Transaction = transaccao;
             int n = 0;
-            var textos = new List<string>();
             foreach (var ins in Traduz(cmd.CommandText))
             {
-                if (ins.Procedimento != null) { n += ExecutaProcedimento(ins.Procedimento, ins.Argumentos); continue; }
                 cmd.CommandText = ins.Sql;
                 n += cmd.ExecuteNonQuery();
-                textos.Add(ins.Sql);
             }
-            cmd.CommandText = string.Join(";\n", textos);
             return n;
         }
 
@@ -134,12 +105,7 @@ namespace StdPlatBS100
             return n;
         }
 
-        public DataTable ConsultaParametros(string sql, params object[] valores)
-        {
-            var instrucoes = Traduz(sql);
-            for (int i = 0; i < instrucoes.Count - 1; i++) ExecutaTexto(instrucoes[i].Sql, valores);
-            return instrucoes.Count == 0 ? new DataTable() : ConsultaTexto(instrucoes[instrucoes.Count - 1].Sql, valores);
-        }
+        public DataTable ConsultaParametros(string sql, params object[] valores) => ConsultaTexto(Traduz(sql)[0].Sql, valores);
 
         /// <summary>The column names of a table.</summary>
         public HashSet<string> Colunas(string tabela)
@@ -164,10 +130,8 @@ namespace StdPlatBS100
             var cmd = Conexao.CreateCommand();
             cmd.CommandText = sql;
             cmd.Transaction = transaccao;
-            if (valores != null)
-                for (int i = 0; i < valores.Length; i++)
-                    if (sql.IndexOf("@p" + (i + 1), StringComparison.OrdinalIgnoreCase) >= 0)
-                        cmd.Parameters.AddWithValue("@p" + (i + 1), ValorSqlite(valores[i]));
+            for (int i = 0; i < valores.Length; i++)
+                cmd.Parameters.AddWithValue("@p" + (i + 1), ValorSqlite(valores[i]));
             return cmd;
         }
 
@@ -190,23 +154,15 @@ namespace StdPlatBS100
             {
                 case null: return DBNull.Value;
                 case DateTime d: return d.ToString(FormatoData, CultureInfo.InvariantCulture);
-                case bool b: return b ? 1 : 0;
-                case Guid g: return g.ToString().ToUpperInvariant();
-                case decimal m: return (double)m;
-                case float f: return (double)f;
-                case char c: return c.ToString();
-                case Enum e: return Convert.ToInt64(e, CultureInfo.InvariantCulture);
                 default: return v;
             }
         }
 
         static DateTime? LeData(object v)
         {
-            if (v == null || v is DBNull) return null;
-            if (v is DateTime d) return d;
             var s = Convert.ToString(v, CultureInfo.InvariantCulture).Trim();
             if (s.Length == 0) return new DateTime(1900, 1, 1);
-            if (DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d)) return d;
+            if (DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)) return d;
             return null;
         }
 

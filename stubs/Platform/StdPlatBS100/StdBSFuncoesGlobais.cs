@@ -39,28 +39,14 @@ namespace StdPlatBS100
                 Array novoArray = (Array)array.Clone();
                 copias[origem] = novoArray;
                 if (!tipo.GetElementType().IsPrimitive)
-                {
-                    var indices = new int[array.Rank];
-                    CopiaElementos(array, novoArray, 0, indices, copias);
-                }
+                    for (int i = 0; i < array.Length; i++)
+                        novoArray.SetValue(Copia(array.GetValue(i), copias), i);
                 return novoArray;
             }
             object novo = RuntimeHelpers.GetUninitializedObject(tipo);
             copias[origem] = novo;
             CopiaCampos(origem, novo, tipo, copias);
             return novo;
-        }
-
-        private static void CopiaElementos(Array origem, Array destino, int dimensao, int[] indices, Dictionary<object, object> copias)
-        {
-            for (int i = origem.GetLowerBound(dimensao); i <= origem.GetUpperBound(dimensao); i++)
-            {
-                indices[dimensao] = i;
-                if (dimensao == origem.Rank - 1)
-                    destino.SetValue(Copia(origem.GetValue(indices), copias), indices);
-                else
-                    CopiaElementos(origem, destino, dimensao + 1, indices, copias);
-            }
         }
 
         private static void CopiaCampos(object origem, object destino, Type tipo, Dictionary<object, object> copias)

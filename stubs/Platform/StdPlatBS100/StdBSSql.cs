@@ -43,20 +43,14 @@ namespace StdPlatBS100
                 case string texto:
                     texto = texto.Replace("'", "''");
                     return comAspas ? "'" + texto + "'" : texto;
-                case char caracter:
-                    return Literal(caracter.ToString(), comAspas);
                 case bool logico:
                     return logico ? "1" : "0";
                 case DateTime data:
                     return "'" + data.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
-                case Guid guid:
-                    return Literal(guid.ToString().ToUpperInvariant(), comAspas);
                 case Enum enumerado:
                     return Convert.ToInt64(enumerado, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
                 case double real:
                     return real.ToString("R", CultureInfo.InvariantCulture);
-                case float real:
-                    return ((double)real).ToString("R", CultureInfo.InvariantCulture);
                 case IFormattable numero:
                     return numero.ToString(null, CultureInfo.InvariantCulture);
                 default:

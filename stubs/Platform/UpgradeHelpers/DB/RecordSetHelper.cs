@@ -35,10 +35,11 @@ namespace UpgradeHelpers.DB
             }
         }
 
+        // Only the text fields that Fields.Append adds are set.
         public object this[string coluna]
         {
             get { return Tabela.Rows[posicao][coluna]; }
-            set { Tabela.Rows[posicao][coluna] = Converte(value, Tabela.Columns[coluna].DataType); }
+            set { Tabela.Rows[posicao][coluna] = value == null || value is DBNull ? DBNull.Value : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture); }
         }
 
         public void MoveFirst() { posicao = 0; }
@@ -50,17 +51,6 @@ namespace UpgradeHelpers.DB
             DataRow linha = Tabela.NewRow();
             Tabela.Rows.Add(linha);
             posicao = Tabela.Rows.Count - 1;
-        }
-
-        internal static object Converte(object valor, Type tipo)
-        {
-            if (valor == null || valor is DBNull)
-                return DBNull.Value;
-            if (tipo == typeof(string))
-                return Convert.ToString(valor, System.Globalization.CultureInfo.InvariantCulture);
-            if (tipo.IsInstanceOfType(valor))
-                return valor;
-            return Convert.ChangeType(valor, tipo, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 

@@ -3,7 +3,6 @@ namespace Primavera.Extensibility.Attributes
 {
     using System;
 
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)]
     public sealed class ExtensibilityEventAttribute : Attribute
     {
     }

@@ -1,4 +1,4 @@
-// Stand-in for the platform's trace handler: writes trace lines and ignored/rethrown exceptions to the trace listeners.
+// Stand-in for the platform's trace handler: writes ignored/rethrown exceptions to the trace listeners; verbose tracing is off.
 namespace Primavera.Platform.Helpers
 {
     using System;
@@ -6,12 +6,8 @@ namespace Primavera.Platform.Helpers
 
     public static class StdLoggingHandler
     {
-        public static bool Verbose { get; set; }
-
         public static void FileTraceOnlyOnVerbose(string mensagem)
         {
-            if (Verbose)
-                Trace.WriteLine(mensagem);
         }
 
         public static void FileTraceIgnoredException(Exception excepcao)

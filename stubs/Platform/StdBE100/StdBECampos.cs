@@ -7,25 +7,17 @@ namespace StdBE100
     {
         public StdBECampo this[string nome]
         {
-            get
-            {
-                foreach (StdBECampo campo in Itens)
-                {
-                    if (string.Equals(campo.Nome, nome, StringComparison.OrdinalIgnoreCase))
-                        return campo;
-                }
-                throw new ArgumentException("Field '" + nome + "' does not exist.");
-            }
+            get { return Procura(nome) ?? throw new ArgumentException("Field '" + nome + "' does not exist."); }
         }
 
         public bool Existe(string nome)
         {
-            foreach (StdBECampo campo in Itens)
-            {
-                if (string.Equals(campo.Nome, nome, StringComparison.OrdinalIgnoreCase))
-                    return true;
-            }
-            return false;
+            return Procura(nome) != null;
+        }
+
+        private StdBECampo Procura(string nome)
+        {
+            return Itens.Find(campo => string.Equals(campo.Nome, nome, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

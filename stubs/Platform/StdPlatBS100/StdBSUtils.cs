@@ -87,7 +87,7 @@ namespace StdPlatBS100
             return soData ? data.Date : data;
         }
 
-        private static double TextoParaDouble(string texto)
+        internal static double TextoParaDouble(string texto)
         {
             texto = texto.Trim();
             if (texto.Length == 0)

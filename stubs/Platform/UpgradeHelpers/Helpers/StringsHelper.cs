@@ -15,12 +15,7 @@ namespace UpgradeHelpers.Helpers
                 try { return Convert.ToDouble(valor, CultureInfo.InvariantCulture); }
                 catch (Exception) { return 0; }
             }
-            string texto = Convert.ToString(valor, CultureInfo.InvariantCulture).Trim();
-            if (double.TryParse(texto, NumberStyles.Any, CultureInfo.CurrentCulture, out double resultado))
-                return resultado;
-            if (double.TryParse(texto, NumberStyles.Any, CultureInfo.InvariantCulture, out resultado))
-                return resultado;
-            return 0;
+            return StdPlatBS100.StdBSUtils.TextoParaDouble(Convert.ToString(valor, CultureInfo.InvariantCulture));
         }
     }
 }

@@ -8,7 +8,7 @@ namespace StdPlatBS100
         // The module's keyed collections are ordered dictionaries.
         public bool VerificaExisteCollection(object chave, object coleccao)
         {
-            return coleccao is PrimaveraOrderedDictionary dicionario && dicionario.Contains(chave);
+            return ((PrimaveraOrderedDictionary)coleccao).Contains(chave);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace ErpDS100
         }
 
         /// <summary>The company database.</summary>
-        public BaseDadosSqlite BaseDados { get; set; }
+        public BaseDadosSqlite BaseDados { get; private set; }
 
         public StdPlatBS Plat { get; private set; }
 

@@ -141,12 +141,12 @@ namespace ICctDS100
         // Builds "@pN, @pN+1, ..." for an IN list starting at parameter N.
         protected static string ListaIn(int primeiro, int quantos)
         {
-            return string.Join(", ", Enumerable.Range(primeiro, Math.Max(quantos, 1)).Select(i => "@p" + i));
+            return string.Join(", ", Enumerable.Range(primeiro, quantos).Select(i => "@p" + i));
         }
 
         protected DataTable Registos(string tabela, string[] colunas, object[] valores, string ordem = "rowid")
         {
-            return Consulta("SELECT * FROM [" + tabela + "]" + Where(colunas, 1) + (string.IsNullOrEmpty(ordem) ? "" : " ORDER BY " + ordem), valores);
+            return Consulta("SELECT * FROM [" + tabela + "]" + Where(colunas, 1) + " ORDER BY " + ordem, valores);
         }
 
         protected bool ExisteReg(string tabela, string[] colunas, params object[] valores)
@@ -380,12 +380,11 @@ namespace ICctDS100
             object[] valoresChave = chaves.Select(c => todos.ContainsKey(c) ? todos[c] : LePropriedade(entidade, c)).ToArray();
             if (!Equals(LePropriedade(entidade, "EmModoEdicao"), false) && ExisteReg(tabela, chaves, valoresChave))
             {
-                var valores = ValoresObjecto(entidade, tabela, extra, alias);
-                foreach (string c in chaves) valores.Remove(c);
-                if (valores.Count > 0)
+                foreach (string c in chaves) todos.Remove(c);
+                if (todos.Count > 0)
                 {
-                    string set = string.Join(", ", valores.Keys.Select((k, i) => "[" + k + "] = @p" + (i + 1)));
-                    Executa("UPDATE [" + tabela + "] SET " + set + Where(chaves, valores.Count + 1), valores.Values.Concat(valoresChave).ToArray());
+                    string set = string.Join(", ", todos.Keys.Select((k, i) => "[" + k + "] = @p" + (i + 1)));
+                    Executa("UPDATE [" + tabela + "] SET " + set + Where(chaves, todos.Count + 1), todos.Values.Concat(valoresChave).ToArray());
                 }
             }
             else

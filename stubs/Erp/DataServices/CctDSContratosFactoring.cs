@@ -34,7 +34,7 @@ namespace ICctDS100
         {
             return Consulta("SELECT * FROM ContratosFactoring WHERE TipoEntidade = @p1 AND Entidade = @p2 AND DataInicialPrazo <= @p3 AND DataFinalPrazo >= @p3"
                 + " AND (@p4 = '' OR TipoEntidadeFactor = @p4) AND (@p5 = '' OR EntidadeFactor = @p5) AND (@p6 = 1 OR IFNULL(Inativo, 0) = 0) ORDER BY Contrato",
-                TipoEntidade, Entidade, Data, TipoEntidadeFactor ?? "", EntidadeFactor ?? "", IncluiInativos ? 1 : 0);
+                TipoEntidade, Entidade, Data, TipoEntidadeFactor, EntidadeFactor, IncluiInativos ? 1 : 0);
         }
 
         public List<CctBEContratoFactoring> ListaContratosFactoringEntidade(string TipoEntidade, string Entidade, DateTime Data, string TipoEntidadeFactor, string EntidadeFactor, bool IncluiInativos)
@@ -67,7 +67,7 @@ namespace ICctDS100
         {
             return Convert.ToString(Escalar("SELECT c.Id FROM CabLiq c INNER JOIN LinhasLiq l ON l.IdCabLiq = c.Id WHERE l.ModuloOrig = @p1 AND l.FilialOrig = @p2 AND l.TipoDocOrig = @p3 AND l.NumDocOrigInt = @p4 AND l.SerieOrig = @p5"
                 + " AND (@p6 = 0 OR l.NumPrestacao = @p6) AND IFNULL(c.ContratoFactoring, '') <> '' AND IFNULL(c.Anulado, 0) = 0 ORDER BY c.DataDoc DESC, c.rowid DESC LIMIT 1",
-                Modulo, Filial, Tipodoc, Numdoc, Serie, NumLinha)) ?? "";
+                Modulo, Filial, Tipodoc, Numdoc, Serie, NumLinha));
         }
     }
 }

@@ -84,8 +84,8 @@ namespace ICctDS100
                 string estado = Convert.ToString(LePropriedade(doc, "EstadoDestino"));
                 string conta = Convert.ToString(LePropriedade(doc, "TipoContaDestino"));
                 if (estado != "") extra["Estado"] = estado;
-                if (conta != "" && !Convert.ToBoolean(LePropriedade(doc, "ManterTipoContaOrigem") ?? false)) extra["TipoConta"] = conta;
-                if (Convert.ToBoolean(LePropriedade(linha, "TransfereEntidade") ?? false))
+                if (conta != "" && !Convert.ToBoolean(LePropriedade(doc, "ManterTipoContaOrigem"))) extra["TipoConta"] = conta;
+                if (Convert.ToBoolean(LePropriedade(linha, "TransfereEntidade")))
                 {
                     extra["TipoEntidade"] = LePropriedade(doc, "TipoEntidadeDestino");
                     extra["Entidade"] = LePropriedade(doc, "EntidadeDestino");

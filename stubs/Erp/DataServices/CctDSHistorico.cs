@@ -94,10 +94,10 @@ namespace ICctDS100
         public StdBELista LstExtracto(string TipoEntidade, string EntidadeInicial, string EntidadeFinal, string TipoConta, string Moeda, string Obra, int TipoData, DateTime DataIni, DateTime DataFim)
         {
             string data = TipoData == 1 ? "DataDoc" : "DataExtracto";
-            bool todas = string.IsNullOrEmpty(Moeda) || Moeda == FuncoesComunsDS.FuncoesUtilsDS.MoedasTodas;
+            bool todas = Moeda == FuncoesComunsDS.FuncoesUtilsDS.MoedasTodas;
             DataTable dt = Consulta("SELECT *, TotalAdiantamentos AS TotalAdiantamentosCC, IdObra AS ObraID FROM Historico WHERE TipoEntidade = @p1 AND Entidade >= @p2 AND Entidade <= @p3"
                 + " AND (@p4 = '' OR TipoConta = @p4) AND (@p5 = 1 OR Moeda = @p6) AND (@p7 = '' OR IdObra = @p7) AND date(" + data + ") <= date(@p8) ORDER BY " + data + ", DataDoc, rowid",
-                TipoEntidade, EntidadeInicial, EntidadeFinal, TipoConta ?? "", todas ? 1 : 0, Moeda, Obra ?? "", DataFim);
+                TipoEntidade, EntidadeInicial, EntidadeFinal, TipoConta, todas ? 1 : 0, Moeda, Obra, DataFim);
             var texto = new DataTable();
             foreach (DataColumn c in dt.Columns) texto.Columns.Add(c.ColumnName, typeof(string));
             foreach (DataRow r in dt.Rows)

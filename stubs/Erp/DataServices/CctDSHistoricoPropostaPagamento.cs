@@ -119,10 +119,9 @@ namespace ICctDS100
         // History records (of the list) in the lines of a proposal (not cancelled) that has an approval history, with the proposal and whether its last step is in approval.
         private DataTable DocumentosEmProposta(List<string> IDsHistorico)
         {
-            var ids = IDsHistorico ?? new List<string>();
             return Consulta("SELECT DISTINCT l.IdHistorico, c.Id AS IdCabLiq, c.TipoDoc, c.NumDoc, c.Serie, (SELECT h.EmAprovacao FROM HistoricoPropostaPagamento h WHERE h.IdCabLiq = c.Id ORDER BY h.NumTranferencia DESC, h.rowid DESC LIMIT 1) AS EmAprovacao"
                 + " FROM LinhasLiq l INNER JOIN CabLiq c ON c.Id = l.IdCabLiq WHERE IFNULL(c.Anulado, 0) = 0 AND EXISTS (SELECT 1 FROM HistoricoPropostaPagamento h WHERE h.IdCabLiq = c.Id)"
-                + " AND l.IdHistorico IN (" + ListaIn(1, ids.Count) + ")", ids.Count == 0 ? new object[] { null } : ids.Cast<object>().ToArray());
+                + " AND l.IdHistorico IN (" + ListaIn(1, IDsHistorico.Count) + ")", IDsHistorico.Cast<object>().ToArray());
         }
 
         public DataTable DocumentosEmPropostaPagamento(List<string> IDsHistorico) { return DocumentosEmProposta(IDsHistorico); }

@@ -29,7 +29,7 @@ namespace ICctDS100
 
         public DataTable DaHistoricoDt(string strMandato, string strCamposSelect)
         {
-            return Consulta("SELECT " + (string.IsNullOrEmpty(strCamposSelect) ? "*" : strCamposSelect) + " FROM HistoricoMandatos WHERE Mandato = @p1 ORDER BY Data, rowid", strMandato);
+            return Consulta("SELECT " + strCamposSelect + " FROM HistoricoMandatos WHERE Mandato = @p1 ORDER BY Data, rowid", strMandato);
         }
 
         public StdBELista DaHistorico(string strMandato, string strCamposSelect)

@@ -28,9 +28,8 @@ namespace ICctDS100
         // The pending item's withholdings of the given withholding types.
         public CctBEResumoRetencoes RentencoesEntidadeRetencaoPendente(string IdHistorico, string Estado, int[] TiposRetencao)
         {
-            var tipos = TiposRetencao ?? new int[0];
-            return Colecao(Consulta("SELECT * FROM ResumoRetencao WHERE IdHistorico = @p1 AND TipoRetencao IN (" + ListaIn(2, tipos.Length) + ") ORDER BY rowid",
-                new object[] { IdHistorico }.Concat(tipos.Length == 0 ? new object[] { null } : tipos.Cast<object>()).ToArray()));
+            return Colecao(Consulta("SELECT * FROM ResumoRetencao WHERE IdHistorico = @p1 AND TipoRetencao IN (" + ListaIn(2, TiposRetencao.Length) + ") ORDER BY rowid",
+                new object[] { IdHistorico }.Concat(TiposRetencao.Cast<object>()).ToArray()));
         }
     }
 }

@@ -55,7 +55,7 @@ namespace ICctDS100
         {
             string coluna;
             object conta = null;
-            if (ContaTipoEntidade.TryGetValue(TipoEntidade ?? "", out coluna))
+            if (ContaTipoEntidade.TryGetValue(TipoEntidade, out coluna))
             {
                 conta = Escalar("SELECT d.TipoConta FROM DocumentosCCContaEstado d INNER JOIN TiposConta t ON t.Conta = d.TipoConta WHERE d.Documento = @p1 AND t.[" + coluna + "] = 1 ORDER BY d.rowid LIMIT 1", Documento);
             }
@@ -70,9 +70,9 @@ namespace ICctDS100
         {
             StdBECampos campos = Valores_(new[] { "LigaBNC", "LigaCBL", "MostraCBL" }, TipoDoc);
             if (campos == null) return;
-            LigaBNC = Convert.ToBoolean(campos["LigaBNC"].Valor ?? false);
-            LigaCBL = Convert.ToBoolean(campos["LigaCBL"].Valor ?? false);
-            MostraCBL = Convert.ToBoolean(campos["MostraCBL"].Valor ?? false);
+            LigaBNC = Convert.ToBoolean(campos["LigaBNC"].Valor);
+            LigaCBL = Convert.ToBoolean(campos["LigaCBL"].Valor);
+            MostraCBL = Convert.ToBoolean(campos["MostraCBL"].Valor);
         }
 
         public bool DocMovimentado(string Documento)

@@ -42,7 +42,7 @@ namespace ICctDS100
             Executa("INSERT INTO LinhasLiqDetalhe (" + string.Join(", ", valores.Keys.Select(k => "[" + k + "]")) + ") VALUES (" + ListaIn(1, valores.Count) + ")", valores.Values.ToArray());
         }
 
-        // Sets the state of the pending items listed (each an IdHistorico, or a set of Pendentes key fields) of the entity type.
+        // Sets the state of the pending items listed (each an IdHistorico) of the entity type.
         public void ActualizaEstadosTrf(PrimaveraOrderedDictionary Registos, string Estado, string TipoEntidade, string contexto)
         {
             var estado = new StdBECampos();
@@ -50,9 +50,9 @@ namespace ICctDS100
             estado.Insere(new StdBECampo { Nome = "Utilizador", Valor = contexto });
             foreach (object registo in Registos)
             {
-                var chave = registo as StdBECampos ?? new StdBECampos();
-                if (!(registo is StdBECampos)) chave.Insere(new StdBECampo { Nome = "IdHistorico", Valor = Convert.ToString(registo) });
-                if (!string.IsNullOrEmpty(TipoEntidade) && !chave.Existe("TipoEntidade")) chave.Insere(new StdBECampo { Nome = "TipoEntidade", Valor = TipoEntidade });
+                var chave = new StdBECampos();
+                chave.Insere(new StdBECampo { Nome = "IdHistorico", Valor = Convert.ToString(registo) });
+                if (!string.IsNullOrEmpty(TipoEntidade)) chave.Insere(new StdBECampo { Nome = "TipoEntidade", Valor = TipoEntidade });
                 GravaValores("Pendentes", chave.Select(c => (string)c.Nome).ToArray(), chave.Select(c => (object)c.Valor).ToArray(), estado);
             }
         }

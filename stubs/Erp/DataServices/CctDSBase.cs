@@ -112,7 +112,6 @@ namespace ICctDS100
             if (tipo.IsInstanceOfType(valor)) return valor;
             if (tipo == typeof(string)) return Convert.ToString(valor, CultureInfo.InvariantCulture);
             if (tipo.IsEnum) return Enum.ToObject(tipo, Convert.ToInt32(valor, CultureInfo.InvariantCulture));
-            if (valor is string && string.IsNullOrEmpty((string)valor) && tipo.IsValueType) return Activator.CreateInstance(tipo);
             return Convert.ChangeType(valor, tipo, CultureInfo.InvariantCulture);
         }
 
@@ -250,7 +249,7 @@ namespace ICctDS100
             foreach (var a in (alias ?? new Dictionary<string, string>()).Where(a => linha.Table.Columns.Contains(a.Key)))
             {
                 PropertyInfo p = Propriedade(entidade, a.Value);
-                if (p != null && p.CanWrite) p.SetValue(entidade, Converte(linha[a.Key], p.PropertyType));
+                p.SetValue(entidade, Converte(linha[a.Key], p.PropertyType));
             }
             PropertyInfo pcu = Propriedade(entidade, "CamposUtil");
             if (pcu != null)
@@ -321,7 +320,7 @@ namespace ICctDS100
             {
                 foreach (DataRow r in Registos(def.Tabela, def.Colunas, valores).Rows)
                 {
-                    foreach (Linhas sub in def.Sub) ApagaLinhas(sub.Campos.Select(c => r.Table.Columns.Contains(c) ? r[c] : null).ToArray(), sub);
+                    foreach (Linhas sub in def.Sub) ApagaLinhas(sub.Campos.Select(c => r[c]).ToArray(), sub);
                 }
             }
             ApagaReg(def.Tabela, def.Colunas, valores);
@@ -401,7 +400,7 @@ namespace ICctDS100
             {
                 foreach (DataRow r in Registos(tabela, colunas, valores).Rows)
                 {
-                    foreach (Linhas def in DefLinhas) ApagaLinhas(def.Campos.Select(c => r.Table.Columns.Contains(c) ? r[c] : null).ToArray(), def);
+                    foreach (Linhas def in DefLinhas) ApagaLinhas(def.Campos.Select(c => r[c]).ToArray(), def);
                 }
             }
             ApagaReg(tabela, colunas, valores);

@@ -112,7 +112,6 @@ namespace ICctDS100
             if (tipo.IsInstanceOfType(valor)) return valor;
             if (tipo == typeof(string)) return Convert.ToString(valor, CultureInfo.InvariantCulture);
             if (tipo.IsEnum) return Enum.ToObject(tipo, Convert.ToInt32(valor, CultureInfo.InvariantCulture));
-            if (valor is string && string.IsNullOrEmpty((string)valor) && tipo.IsValueType) return Activator.CreateInstance(tipo);
             return Convert.ChangeType(valor, tipo, CultureInfo.InvariantCulture);
         }
 
@@ -141,12 +140,12 @@ namespace ICctDS100
         // Builds "@pN, @pN+1, ..." for an IN list starting at parameter N.
         protected static string ListaIn(int primeiro, int quantos)
         {
-            return string.Join(", ", Enumerable.Range(primeiro, Math.Max(quantos, 1)).Select(i => "@p" + i));
+            return string.Join(", ", Enumerable.Range(primeiro, quantos).Select(i => "@p" + i));
         }
 
         protected DataTable Registos(string tabela, string[] colunas, object[] valores, string ordem = "rowid")
         {
-            return Consulta("SELECT * FROM [" + tabela + "]" + Where(colunas, 1) + (string.IsNullOrEmpty(ordem) ? "" : " ORDER BY " + ordem), valores);
+            return Consulta("SELECT * FROM [" + tabela + "]" + Where(colunas, 1) + " ORDER BY " + ordem, valores);
         }
 
         protected bool ExisteReg(string tabela, string[] colunas, params object[] valores)
@@ -250,7 +249,7 @@ namespace ICctDS100
             foreach (var a in (alias ?? new Dictionary<string, string>()).Where(a => linha.Table.Columns.Contains(a.Key)))
             {
                 PropertyInfo p = Propriedade(entidade, a.Value);
-                if (p != null && p.CanWrite) p.SetValue(entidade, Converte(linha[a.Key], p.PropertyType));
+                p.SetValue(entidade, Converte(linha[a.Key], p.PropertyType));
             }
             PropertyInfo pcu = Propriedade(entidade, "CamposUtil");
             if (pcu != null)
@@ -321,7 +320,7 @@ namespace ICctDS100
             {
                 foreach (DataRow r in Registos(def.Tabela, def.Colunas, valores).Rows)
                 {
-                    foreach (Linhas sub in def.Sub) ApagaLinhas(sub.Campos.Select(c => r.Table.Columns.Contains(c) ? r[c] : null).ToArray(), sub);
+                    foreach (Linhas sub in def.Sub) ApagaLinhas(sub.Campos.Select(c => r[c]).ToArray(), sub);
                 }
             }
             ApagaReg(def.Tabela, def.Colunas, valores);
@@ -380,12 +379,11 @@ namespace ICctDS100
             object[] valoresChave = chaves.Select(c => todos.ContainsKey(c) ? todos[c] : LePropriedade(entidade, c)).ToArray();
             if (!Equals(LePropriedade(entidade, "EmModoEdicao"), false) && ExisteReg(tabela, chaves, valoresChave))
             {
-                var valores = ValoresObjecto(entidade, tabela, extra, alias);
-                foreach (string c in chaves) valores.Remove(c);
-                if (valores.Count > 0)
+                foreach (string c in chaves) todos.Remove(c);
+                if (todos.Count > 0)
                 {
-                    string set = string.Join(", ", valores.Keys.Select((k, i) => "[" + k + "] = @p" + (i + 1)));
-                    Executa("UPDATE [" + tabela + "] SET " + set + Where(chaves, valores.Count + 1), valores.Values.Concat(valoresChave).ToArray());
+                    string set = string.Join(", ", todos.Keys.Select((k, i) => "[" + k + "] = @p" + (i + 1)));
+                    Executa("UPDATE [" + tabela + "] SET " + set + Where(chaves, todos.Count + 1), todos.Values.Concat(valoresChave).ToArray());
                 }
             }
             else
@@ -402,7 +400,7 @@ namespace ICctDS100
             {
                 foreach (DataRow r in Registos(tabela, colunas, valores).Rows)
                 {
-                    foreach (Linhas def in DefLinhas) ApagaLinhas(def.Campos.Select(c => r.Table.Columns.Contains(c) ? r[c] : null).ToArray(), def);
+                    foreach (Linhas def in DefLinhas) ApagaLinhas(def.Campos.Select(c => r[c]).ToArray(), def);
                 }
             }
             ApagaReg(tabela, colunas, valores);

@@ -164,6 +164,26 @@ namespace CctBS100.Tests
             Assert.Equal(new[] { 2, 3 }, doc.TitulosGerar.Select(t => t.NumDocInt).OrderBy(n => n).ToArray());
         }
 
+        // Recorded again, the loaded renewal keeps settling the bill and generates its new bills again under new numbers.
+        [Fact]
+        public void Edita_EActualiza_GravaDeNovoAReformaComAsLetrasNovas()
+        {
+            using var host = NovoHost();
+            int letra = Letras.Regista(host, 300);
+            Reforma(host, letra, 180, 120);
+
+            var doc = host.Cct.Reformas.Edita("000", "REF", "A", 1);
+            doc.Portes = 2.5;
+            host.Cct.Reformas.Actualiza(doc);
+
+            Assert.Equal((1, 2.5), (Letras.Conta(host, "SELECT COUNT(*) FROM CabLiq"), host.Valor("SELECT Portes FROM CabLiq")));
+            Assert.Null(Letras.Pendente(host, "ValorPendente", letra));
+            Assert.Equal("4 180.0 PEN|5 120.0 PEN", host.Valor("SELECT group_concat(NumDocInt || ' ' || ValorPendente || ' ' || Estado, '|') FROM Pendentes"));
+            Assert.Equal(300.0, host.Valor("SELECT TotalDeb FROM Clientes WHERE Cliente = 'C1'"));
+            host.Cct.Reformas.Remove("000", "REF", "A", 1);
+            Assert.Equal("1 300.0", host.Valor("SELECT group_concat(NumDocInt || ' ' || ValorPendente, '|') FROM Pendentes"));
+        }
+
         [Fact]
         public void Existe_SoParaAReformaGravada()
         {

@@ -42,7 +42,7 @@ namespace ICctDS100
         public void ActualizaValorAtributo(string TipoDoc, int Numdoc, string Filial, string Serie, string Atributo, object Valor) { GravaValor_(Atributo, Valor, Filial, TipoDoc, Serie, Numdoc); }
         public void ActualizaValorAtributos(string TipoDoc, int Numdoc, string Filial, string Serie, StdBECampos Atributos) { GravaValores_(Atributos, Filial, TipoDoc, Serie, Numdoc); }
 
-        // Takes out of a document's lines those of the pending items it generated (they are not the document's); answers them, last first.
+        // Takes out of a document's lines those of the pending items it generated (they are not the document's); answers them in the order they were recorded.
         protected static List<TL> TiraLinhasGeradas<TL>(StdBEColeccao<TL> linhas, Func<TL, bool> pendenteGerado)
         {
             var geradas = new List<TL>();
@@ -51,7 +51,7 @@ namespace ICctDS100
                 TL l = linhas.GetEdita(i);
                 if (!pendenteGerado(l)) continue;
                 linhas.Remove(i);
-                geradas.Add(l);
+                geradas.Insert(0, l);
             }
             return geradas;
         }

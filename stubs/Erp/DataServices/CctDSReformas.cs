@@ -7,7 +7,7 @@ namespace ICctDS100
     {
         public CctDSReformas(ErpDS100.ErpDSO dso) : base(dso, "REF", "LinhasReforma", "IdCabLiq=IDCabRef") { }
 
-        // The document with the lines it settles; the lines of the bills it generated give TitulosGerar (those still there).
+        // The document with the lines it settles; the lines of the bills it generated give TitulosGerar (those still there), as bills to generate again.
         public CctBEDocumentoReforma Edita(string Filial, string TipoDoc, string Serie, int Numdoc)
         {
             CctBEDocumentoReforma doc = EditaDoc<CctBEDocumentoReforma>(Filial, TipoDoc, Serie, Numdoc);
@@ -15,7 +15,9 @@ namespace ICctDS100
             foreach (CctBELinhaReforma l in TiraLinhasGeradas(doc.LinhasReforma, x => x.PendenteGerado))
             {
                 CctBETitulo t = DSO.PagamentosRecebimentos.Titulos.Edita(l.FilialOrig, l.TipoDocOrig, l.SerieOrig, l.NumDocOrigInt, l.TipoEntidade);
-                if (t != null) doc.TitulosGerar.Insere(t);
+                if (t == null) continue;
+                t.EmModoEdicao = false;
+                doc.TitulosGerar.Insere(t);
             }
             return doc;
         }

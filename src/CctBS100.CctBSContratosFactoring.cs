@@ -812,7 +812,7 @@ namespace CctBS100
 
         /// <summary>
         /// Builds one reversal document from the factor back to the contract's entity, dated today
-        /// without time and in base currency. It is not linked to the contract.
+        /// without time. Its currency is taken from the open items added to it. It is not linked to the contract.
         /// </summary>
         private CctBE100.CctBEDocumentoTransf InstanciaDocReversaoFactoring(CctBE100.CctBEContratoFactoring cctBEContratoFactoring, CmpBE100.CmpBETabCompra config)
         {
@@ -866,6 +866,7 @@ namespace CctBS100
         /// </summary>
         private void AdicionaLinhaReversaoFactoring(CctBE100.CctBEDocumentoTransf cctBEDocumentoTransf, CctBE100.CctBEPendente pendente)
         {
+            cctBEDocumentoTransf.Moeda = pendente.Moeda;
             m_objErpBSO.PagamentosRecebimentos.Transferencias.AdicionaLinha(cctBEDocumentoTransf, pendente.Filial, pendente.Modulo, pendente.Tipodoc, pendente.Serie, pendente.NumDocInt, pendente.NumPrestacao, pendente.Estado, pendente.NumTransferencia, pendente.ValorPendente);
             cctBEDocumentoTransf.DocumentosTransferir.GetEdita(cctBEDocumentoTransf.DocumentosTransferir.NumItens).ValorOrig = pendente.ValorPendente;
             cctBEDocumentoTransf.DocumentosTransferir.GetEdita(cctBEDocumentoTransf.DocumentosTransferir.NumItens).ValorRetencao = pendente.ValorRetencao;

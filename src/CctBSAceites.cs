@@ -165,6 +165,7 @@ namespace CctBS100
                     // The "after" event fires only once the transaction has committed.
                     m_objErpBSO.Extensibility.TriggerEvent(this, ModuloActual, "DepoisDeAnular", Filial, TipoDoc, strSerie, Numdoc);
 
+                    Remove = true;
                     return Remove;
                 }
                 catch
@@ -954,9 +955,9 @@ namespace CctBS100
             // para efeitos de liquidação
 
             ValorPendenteAux = STDPriAPIDivisas.TransfMOrigMEsp(ClsTitulo.ValorPendente, ClsTitulo.Cambio, CambioMoeda, (int)ArredValor);
-            // The line value comes from the title's total, converted from the title rate into the
+            // The line value comes from the title's pending value, converted from the title rate into the
             // acceptance rate. ValidaActualizacao compares against this same conversion.
-            clsLinha.Valor = STDPriAPIDivisas.TransfMOrigMEsp(ClsTitulo.ValorTotal, ClsTitulo.Cambio, CambioMoeda, (int)ArredValor);
+            clsLinha.Valor = ValorPendenteAux;
 
 
             // arredondar o pendente - vai estar no moeda do doc destaques/lote

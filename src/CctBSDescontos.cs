@@ -297,6 +297,7 @@ namespace CctBS100
             // Accounting data is filled once, before the retry loop, so a retry after a lock
             // reuses the same values.
             FuncoesComunsBS.Documentos.PreencheDadosCBL("M", DocDesconto);
+            ModoEdicao = DocDesconto.EmModoEdicao;
 
             while (true)
             {
@@ -341,7 +342,7 @@ namespace CctBS100
                         DocDesconto.DataUltimaActualizacao = DateTime.Now;
                     }
 
-                    ModoEdicao = DocDesconto.EmModoEdicao;
+                    DocDesconto.EmModoEdicao = ModoEdicao;
                     if (DocDesconto.EmModoEdicao == false)
                     {
                         // Numbering is only assigned for documents of the current branch.
@@ -885,11 +886,11 @@ namespace CctBS100
                 DecArredondo = ReflectionHelper.GetPrimitiveValue<STDPriAPIDivisas.MOEDASTipoArred>(m_objErpBSO.Base.Moedas.DaValorAtributo(Moeda, "DecArredonda"));
             }
 
-            // This result is not used further in this method.
+            // Pending value of the title in the discount currency.
             VlrRecOriginal = STDPriAPIDivisas.TransfMOrigMEsp(ClsTitulo.ValorPendente, (double)ClsTitulo.Cambio, CambioMoeda, (int)DecArredondo);
 
             //Calcula o Valor em Moeda da UEM
-            clsLinha.Valor = STDPriAPIDivisas.TransfMOrigMEsp(ClsTitulo.ValorTotal, (double)ClsTitulo.Cambio, CambioMoeda, (int)DecArredondo);
+            clsLinha.Valor = VlrRecOriginal;
 
             // ************ Histórico ************
             //Determina as decimas de arrendondamento

@@ -191,6 +191,7 @@ namespace CctBS100
 					}
 					this.m_objErpBSO.TerminaTransaccao();
 					iSDesfazTransaccao = -1;
+					this.m_objCache.CacheClear();
 				}
 				objLista = null;
 			} //TRY

@@ -129,6 +129,7 @@ namespace CctBS100
 
             foreach (CctBEDocPlanoPagamentos oDocPlano_loopVariable in BEPlanoPagamentos.Documentos) {
                 oDocPlano = oDocPlano_loopVariable;
+                sIDHistorico = "";
 
                 
                     // A document is handled only if a generated pending entry points back to it
@@ -177,10 +178,10 @@ namespace CctBS100
                             // document's installment, transfer, due date and payment mode.
                             sEstado = DevolveEstadoConfigDoc(oDocPlano);
                             oHist = m_objErpBSO.PagamentosRecebimentos.Historico.EditaID(oPendenteGerado.IdHistorico);
-                            var valPendAnteriorDoc = DaValorPendenteDocPlanoAnterior(oHist.IDDoc, BEPlanoPagamentos.Id, oPendenteGerado.NumTransferenciaAnt, oPendenteGerado.NumPrestacaoAnt);
-                            oDocPlano.ValorPendente = valPendAnteriorDoc;
                             if (oHist != null)
                             {
+                                var valPendAnteriorDoc = DaValorPendenteDocPlanoAnterior(oHist.IDDoc, BEPlanoPagamentos.Id, oPendenteGerado.NumTransferenciaAnt, oPendenteGerado.NumPrestacaoAnt);
+                                oDocPlano.ValorPendente = valPendAnteriorDoc;
                                 sIDHistorico = m_objErpBSO.DSO.Plat.FuncoesGlobais.CriaGuid((true));
                                 oHist.EmModoEdicao = false;
                                 oHist.ID = sIDHistorico;
@@ -202,8 +203,8 @@ namespace CctBS100
                                 oHist.ValorRetencao = 0;
                                 oHist.ValorRetencaoGarantia = 0;
                                 oDocPlano.IdHistorico = sIDHistorico;
+                                ActualizaHistorico(oHist, "");
                             }
-                            ActualizaHistorico(oHist, "");
                         }
                         
                         if (oHist != null)

@@ -1,5 +1,6 @@
 #region REFERÊNCIAS
 using System;
+using System.Collections.Generic;
 using Microsoft.VisualBasic;
 using static CctBS100.STDPriAPIDivisas;
 using VndBE100;
@@ -30,6 +31,7 @@ namespace CctBS100
             CctBELinhaPlanoPagamentos objLinha = null;
             CctBEPendentePlanoPagamentos objPendente = null;
             StdBELista rstResumoRetencao;
+            HashSet<string> objRetencoesAtribuidas = new HashSet<string>();
             string sql;
             string sqlInsert;
             string sqlPendentes;
@@ -48,11 +50,11 @@ namespace CctBS100
             while (!(rstResumoRetencao.NoFim()))
             {
                 sql = "";
-                // This delete covers every summary of the original history id, not only the
-                // current row. It runs after the inserts for the current row, while the rows still
-                // to be read come from the result set already loaded.
-                sql += "DELETE FROM ResumoRetencao WHERE IdHistorico = '@1@'" + Environment.NewLine;
-                sql = m_objErpBSO.DSO.Plat.Sql.FormatSQL(sql, "" + rstResumoRetencao.Valor("IdHistorico"));
+                // This delete covers only the current summary row of the original history id. It
+                // runs after the inserts for the current row, while the rows still to be read come
+                // from the result set already loaded.
+                sql += "DELETE FROM ResumoRetencao WHERE IdHistorico = '@1@' AND TipoEntidadeRetencao = '@2@' AND EntidadeRetencao = '@3@' AND TipoRendimento = '@4@'" + Environment.NewLine;
+                sql = m_objErpBSO.DSO.Plat.Sql.FormatSQL(sql, "" + rstResumoRetencao.Valor("IdHistorico"), m_objErpBSO.DSO.Plat.Utils.FStr(rstResumoRetencao.Valor("TipoEntidadeRetencao")), m_objErpBSO.DSO.Plat.Utils.FStr(rstResumoRetencao.Valor("EntidadeRetencao")), m_objErpBSO.DSO.Plat.Utils.FStr(rstResumoRetencao.Valor("TipoRendimento")));
                 foreach (CctBELinhaPlanoPagamentos currentObjLinha in objPlano.Linhas)
                 {
                     objLinha = currentObjLinha;
@@ -89,13 +91,15 @@ namespace CctBS100
                             // the Historico and Pendentes rows of the new item.
                             if (m_objErpBSO.DSO.Plat.Utils.FInt(rstResumoRetencao.Valor("TipoRetencao")) == 0)
                             {
-                                sqlRetencoes = sqlRetencoes + "UPDATE Historico SET ValorRetencao = @1@ WHERE Id = '@2@'" + Environment.NewLine;
-                                sqlPendentes = sqlPendentes + "UPDATE Pendentes SET ValorRetencao = @1@, ValorRetencaoPendente = @1@ WHERE IdHistorico = '@2@'" + Environment.NewLine;
+                                bool blnSoma = !objRetencoesAtribuidas.Add(objPendente.IdHistorico + "|0");
+                                sqlRetencoes = sqlRetencoes + "UPDATE Historico SET ValorRetencao = " + (blnSoma ? "ValorRetencao + " : "") + "@1@ WHERE Id = '@2@'" + Environment.NewLine;
+                                sqlPendentes = sqlPendentes + "UPDATE Pendentes SET ValorRetencao = " + (blnSoma ? "ValorRetencao + " : "") + "@1@, ValorRetencaoPendente = " + (blnSoma ? "ValorRetencaoPendente + " : "") + "@1@ WHERE IdHistorico = '@2@'" + Environment.NewLine;
                             }
                             else
                             {
-                                sqlRetencoes = sqlRetencoes + "UPDATE Historico SET ValorRetencaoGarantia = @1@ WHERE Id = '@2@'" + Environment.NewLine;
-                                sqlPendentes = sqlPendentes + "UPDATE Pendentes SET ValorRetencaoGarantia = @1@, ValorRetencaoGarantiaPendente = @1@ WHERE IdHistorico = '@2@'" + Environment.NewLine;
+                                bool blnSoma = !objRetencoesAtribuidas.Add(objPendente.IdHistorico + "|1");
+                                sqlRetencoes = sqlRetencoes + "UPDATE Historico SET ValorRetencaoGarantia = " + (blnSoma ? "ValorRetencaoGarantia + " : "") + "@1@ WHERE Id = '@2@'" + Environment.NewLine;
+                                sqlPendentes = sqlPendentes + "UPDATE Pendentes SET ValorRetencaoGarantia = " + (blnSoma ? "ValorRetencaoGarantia + " : "") + "@1@, ValorRetencaoGarantiaPendente = " + (blnSoma ? "ValorRetencaoGarantiaPendente + " : "") + "@1@ WHERE IdHistorico = '@2@'" + Environment.NewLine;
                             }
                             sqlRetencoes = m_objErpBSO.DSO.Plat.Sql.FormatSQL(sqlRetencoes, vlRetencao, objPendente.IdHistorico);
                             sqlPendentes = m_objErpBSO.DSO.Plat.Sql.FormatSQL(sqlPendentes, vlRetencao, objPendente.IdHistorico);

@@ -327,6 +327,12 @@ namespace CctBS100
                         m_objErpBSO.DesfazTransaccao();
                     }
 
+                    if (EditaNovaVersao)
+                    {
+                        ClsDocRec.EmModoEdicao = true;
+                        EditaNovaVersao = false;
+                    }
+
                     // Only lock errors are retried; any other exception propagates after rollback.
                     if (m_objErpBSO.VerificaErroLock() == false)
                     {

@@ -116,6 +116,7 @@ namespace CctBS100
             bool EditarLinhas = false;
             short i = 0;
             TLinhaAgregada[] LinhasAgregadas = null;
+            bool EmModoEdicaoOriginal = ClsDocRef.EmModoEdicao;
 
             //   Cada vez que uma entidade é editada  o seu saldo é actualizado (com valor_pend)
             // Quand o valor_pendent = zero então o registo é removido da tabela das pendencias
@@ -126,6 +127,7 @@ namespace CctBS100
             {
                 try
                 {
+                    ClsDocRef.EmModoEdicao = EmModoEdicaoOriginal;
                     using (Primavera.Extensibility.BusinessEntities.ExtensibilityService.ExtensibilityResult result = m_objErpBSO.Extensibility.TriggerEvent(this, ModuloActual, "AntesDeGravar", new object[] { ClsDocRef, strAvisos }))
                     {
                         if (result.IsSuccess())

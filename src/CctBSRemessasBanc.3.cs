@@ -193,7 +193,7 @@ namespace CctBS100
             {
                 // The line is inserted into the remittance passed in, and that same object is
                 // returned.
-                objLinha = SugereLinhaRemessa(objPendente, objRemessaBanc.Tipodoc, objPendente.TipoEntidade, objPendente.Entidade, Modulo, ValorRec, objRemessaBanc.Cambio, objRemessaBanc.MoedaDaUEM, objRemessaBanc.Moeda, NumTransferencia, NumPrestacao, ValorRecMLiq);
+                objLinha = SugereLinhaRemessa(objPendente, objRemessaBanc.Tipodoc, objPendente.TipoEntidade, objPendente.Entidade, Modulo, objPendente.Cambio, objRemessaBanc.Cambio, objRemessaBanc.MoedaDaUEM, objRemessaBanc.Moeda, NumTransferencia, NumPrestacao, ValorRecMLiq);
                 objRemessaBanc.Documentos.Insere(objLinha);
             }
             else

@@ -273,7 +273,7 @@ namespace CctBS100
                     // A pending approval blocks resubmission unless the account state of its
                     // latest transfer (highest NumTranferencia with EmAprovacao = 1) marks the
                     // remittance as rejected; only then is a row returned. An EstadosConta row
-                    // matching the state alone also counts, even for another account type.
+                    // matching the state alone counts only when none matches the account type.
                     strSQL = m_objErpBSO.DSO.Plat.Strings.Formata(@" SELECT *
                                                                             FROM
                                                                             (
@@ -287,6 +287,7 @@ namespace CctBS100
 				                                                                            AND Estado	    = H.EstadoDestino
 			                                                                            )
 			                                                                            OR Estado	= H.EstadoDestino
+		                                                                            ORDER BY CASE WHEN TipoConta = H.ContaDestino THEN 0 ELSE 1 END
 	                                                                            ) EC
 	                                                                            WHERE IdCabLiq = '@1@' AND H.EmAprovacao = 1
 	                                                                            ORDER BY NumTranferencia DESC

@@ -55,6 +55,7 @@ namespace CctBS100
             StdBELista objLstComunicacoes = null;
             PrimaveraOrderedDictionary dicTransacoes = null;
             DataTable TabHistorico = null, TabHistoricoPendente = null;
+            bool blnEmModoEdicaoInicial = objRemessaBanc.EmModoEdicao;
 
             // Retry loop: a pass that fails on a record lock rolls back and starts over from the
             // top, so every step before the commit has to be safe to run again. Any other error is
@@ -63,6 +64,8 @@ namespace CctBS100
             {
                 try
                 {
+                    objRemessaBanc.EmModoEdicao = blnEmModoEdicaoInicial;
+
                     // The average exchange rate is computed before the "AntesDeGravar" event, so
                     // handlers see the recalculated values.
                     CalculaCambioMedio(objRemessaBanc);

@@ -147,7 +147,7 @@ namespace CctBS100
 			
 			if (ReferenceEquals(DaValorAtributosEstadosRet, null))
 			{
-				DaValorAtributosEstadosRet = m_objErpBSO.DSO.PagamentosRecebimentos.TiposConta.DaValorAtributosEstados(TipoConta, Estado, Atributos);
+				DaValorAtributosEstadosRet = m_objErpBSO.DSO.PagamentosRecebimentos.TiposConta.DaValorAtributosEstadosLock(TipoConta, Estado, Atributos);
 			}
 			
 			// Keys are cleared even when caching was off; nothing was added in that case.

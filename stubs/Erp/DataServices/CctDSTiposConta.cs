@@ -30,6 +30,7 @@ namespace ICctDS100
         public object DaValorAtributoEstados(string TipoConta, string Estado, string Atributo) { return ValorReg("EstadosConta", ChavesEstado, new object[] { TipoConta, Estado }, Atributo); }
         public object DaValorAtributoEstadosLock(string TipoConta, string Estado, string Atributo) { return DaValorAtributoEstados(TipoConta, Estado, Atributo); }
         public StdBECampos DaValorAtributosEstados(string TipoConta, string Estado, params string[] Atributos) { return ValoresReg("EstadosConta", ChavesEstado, new object[] { TipoConta, Estado }, Atributos); }
+        public StdBECampos DaValorAtributosEstadosLock(string TipoConta, string Estado, params string[] Atributos) { return DaValorAtributosEstados(TipoConta, Estado, Atributos); }
         public void ActualizaValorAtributoEstados(string TipoConta, string Estado, string Atributo, object Valor) { GravaValor("EstadosConta", ChavesEstado, new object[] { TipoConta, Estado }, Atributo, Valor); }
         public void ActualizaValorAtributosEstados(string TipoConta, string Estado, StdBECampos Atributos) { GravaValores("EstadosConta", ChavesEstado, new object[] { TipoConta, Estado }, Atributos); }
 

@@ -137,9 +137,8 @@ namespace CctBS100
 
                 BEPendente.ValorRetencao = ClsDocTransf.DocumentosTransferir.GetEdita(Indice).ValorRetTransfMoedaOrig;
                 BEPendente.ValorRetencaoPendente = ClsDocTransf.DocumentosTransferir.GetEdita(Indice).ValorRetTransfMoedaOrig;
-                // ValorRetencaoGarantia keeps the unconverted amount, while only its pending
-                // counterpart uses the converted value.
-                BEPendente.ValorRetencaoGarantia = ClsDocTransf.DocumentosTransferir.GetEdita(Indice).ValorRetencaoGarantia;
+                // ValorRetencaoGarantia and its pending counterpart both use the converted value.
+                BEPendente.ValorRetencaoGarantia = ClsDocTransf.DocumentosTransferir.GetEdita(Indice).ValorRetGarTransfMoedaOrig;
                 BEPendente.ValorRetencaoGarantiaPendente = ClsDocTransf.DocumentosTransferir.GetEdita(Indice).ValorRetGarTransfMoedaOrig;
             }
             else

@@ -601,7 +601,7 @@ namespace CctBS100
                     objCampoUtil = null;
                     objCampoUtil = new StdBE100.StdBECampo();
                     objCampoUtil.Nome = "IdDoc";
-                    objCampoUtil.Tipo = StdBE100.StdBETipos.EnumTipoCampo.logico;
+                    objCampoUtil.Tipo = StdBE100.StdBETipos.EnumTipoCampo.ClngPrimavera_Tipo_Texto;
                     objCampoUtil.Valor = objDocHistorico.IDDoc;
                     objCamposUtil.Insere(objCampoUtil);
                     objCampoUtil = null;

@@ -12,8 +12,7 @@ namespace StdBE100
             ClngPrimavera_Tipo_Integer = 2,
             ClngPrimavera_Tipo_Data = 3,
             ftDateTime = 3,
-            DataHora = 3,
-            logico = 4
+            DataHora = 3
         }
 
         public enum EnumSentidoCambios

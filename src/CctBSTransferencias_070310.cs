@@ -108,7 +108,7 @@ namespace CctBS100
 					// Só pode transferir retenção para o mesmo tipoConta
 					if (mTipoTransf == TipoTransferencia.TpTransfEntidade)
 					{
-						if (DocTransf.ValorRetencao != 0 || DocTransf.ValorRetencaoGarantia != 0)
+						if (ObjLinhaTrans.ValorRetencao != 0 || ObjLinhaTrans.ValorRetencaoGarantia != 0)
 						{
 							functionReturnValue = false;
 							StrErro = StrErro + strLinha + m_objErpBSO.DSO.Plat.Strings.Formata(m_objErpBSO.DSO.Plat.Localizacao.DaResStringApl(9974, "GCP"), ObjLinhaTrans.TipoDocOrig, ObjLinhaTrans.NumDocOrig) + Environment.NewLine;

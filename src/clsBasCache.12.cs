@@ -170,7 +170,7 @@ namespace CctBS100
             {
                 // A line update needs at least one key. With none it returns silently, so the
                 // zero-key case in the switch below is never taken here.
-                if (m_colChaves.Count == 0)
+                if (m_colChaves == null || m_colChaves.Count == 0)
                 {
                     return;
                 }

@@ -54,47 +54,47 @@ namespace CctBS100
                     var m1 = objType.GetMethod("DaValorAtributoLinhaLock");
                     object[] parameters = new object[0];
                     // Each count from one to eight passes the gathered keys in the order they were
-                    // added. The data-layer method receives no attribute name here.
+                    // added, followed by the attribute name.
                     switch (m_colChaves.Count)
                     {
                         case 1:
                             {
-                                parameters = new object[] { m_colChaves[0] };
+                                parameters = new object[] { m_colChaves[0], Atributo };
                                 break;
                             }
                         case 2:
                             {
-                                parameters = new object[] { m_colChaves[0], m_colChaves[1] };
+                                parameters = new object[] { m_colChaves[0], m_colChaves[1], Atributo };
                                 break;
                             }
                         case 3:
                             {
-                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2] };
+                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], Atributo };
                                 break;
                             }
                         case 4:
                             {
-                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3] };
+                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], Atributo };
                                 break;
                             }
                         case 5:
                             {
-                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4] };
+                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4], Atributo };
                                 break;
                             }
                         case 6:
                             {
-                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4], m_colChaves[5] };
+                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4], m_colChaves[5], Atributo };
                                 break;
                             }
                         case 7:
                             {
-                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4], m_colChaves[5], m_colChaves[6] };
+                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4], m_colChaves[5], m_colChaves[6], Atributo };
                                 break;
                             }
                         case 8:
                             {
-                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4], m_colChaves[5], m_colChaves[6], m_colChaves[7] };
+                                parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4], m_colChaves[5], m_colChaves[6], m_colChaves[7], Atributo };
                                 break;
                             }
                         default:

@@ -268,7 +268,7 @@ namespace CctBS100
 					sKeyAtributos = sKeyAtributos + Atributos[i] + "_";
 				}
 
-				if (Interface_DaValorAtributosLinha() == null)
+				if (result == null)
 				{
 					Type objType = MotorDS.GetType();
 					MethodInfo objMethod = objType.GetMethod("DaValorAtributosLinhaLock");

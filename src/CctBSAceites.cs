@@ -350,6 +350,7 @@ namespace CctBS100
             // Accounting data is filled once, outside the retry loop, so a retry does not fill it
             // a second time.
             FuncoesComunsBS.Documentos.PreencheDadosCBL("M", DocAceite);
+            BlnEdicao = DocAceite.EmModoEdicao;
 
             while (true)
             {
@@ -396,9 +397,9 @@ namespace CctBS100
                         // meaning it still holds the zero OLE date.
                         DocAceite.DataUltimaActualizacao = System.DateTime.Now;
                     }
-                    // Edit mode is captured before it is cleared below. Later steps use BlnEdicao
-                    // to keep the existing IDs instead of creating new ones.
-                    BlnEdicao = DocAceite.EmModoEdicao;
+                    // Edit mode is captured before the loop and restored on each pass, since it is
+                    // cleared below. Later steps use BlnEdicao to keep the existing IDs.
+                    DocAceite.EmModoEdicao = BlnEdicao;
                     if (!DocAceite.EmModoEdicao)
                     {
                         // actualizar as series apenas se a filial for igual à actual

@@ -32,11 +32,13 @@ namespace CctBS100
 			double NovoValorPendente = 0;
 			BasBE100.BasBEMoeda objTmpMoeda = null;
 			STDPriAPIDivisas.MOEDASTipoArred iDecArr = STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor;
+			bool EmModoEdicaoOriginal = DocTransferencia.EmModoEdicao;
 
 			while(true)
 			{
 				try
 				{
+					DocTransferencia.EmModoEdicao = EmModoEdicaoOriginal;
 					Stopwatch StopWatch = new Stopwatch();
 					StopWatch.Start();
 

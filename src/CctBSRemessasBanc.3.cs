@@ -221,8 +221,8 @@ namespace CctBS100
             objSL.NumDocInt = objPendente.NumDocInt;
             objSL.NumPrestacao = NumPrestacao;
             objSL.NumDoc = objPendente.NumDoc;
-            // This value is replaced by CambioMoedaOrigAct below, so the pending document's
-            // exchange rate is not the one kept.
+            // Set again below from CambioMoedaOrigAct, which AdicionaLinha passes as this same
+            // pending document's rate.
             objSL.Cambio = objPendente.Cambio;
             objSL.CambioMAlt = objPendente.CambioMAlt;
             objSL.CambioMBase = objPendente.CambioMBase;

@@ -50,13 +50,26 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void Actualiza_AceitaDaLetraEmParteLiquidadaOSeuPendente()
+        {
+            using var host = NovoHost();
+            int letra = Letras.Regista(host, 100);
+            host.BaseDados.ExecutaParametros("UPDATE Pendentes SET ValorPendente = 60 WHERE NumDocInt = @p1", letra);
+
+            var doc = Letras.Aceita(host, letra);
+
+            Assert.Equal(60, doc.DocumentosAceites.GetEdita(1).Valor);
+            Assert.Equal(60.0, host.Valor("SELECT ValorTotal FROM Historico WHERE TipoDoc = 'ACE'"));
+        }
+
+        [Fact]
         public void Actualiza_UmMovimentoPorClienteQueARemocaoApagaTodos()
         {
             using var host = NovoHost();
             Letras.Aceita(host, Letras.DeDoisClientes(host));
 
             Assert.Equal("C1 330.0 1|C2 45.5 2", Letras.Movimentos(host, "ACE"));
-            host.Cct.Aceites.Remove("000", "ACE", "A", 1);
+            Assert.True(host.Cct.Aceites.Remove("000", "ACE", "A", 1));
             Assert.Equal("", Letras.Movimentos(host, "ACE"));
             Assert.Equal(3, Letras.Conta(host, "SELECT COUNT(*) FROM Pendentes WHERE Estado = 'PEN'"));
         }

@@ -36,13 +36,26 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void Actualiza_DescontaDaLetraEmParteLiquidadaOSeuPendente()
+        {
+            using var host = NovoHost();
+            int letra = Letras.Regista(host, 100);
+            host.BaseDados.ExecutaParametros("UPDATE Pendentes SET ValorPendente = 60 WHERE NumDocInt = @p1", letra);
+
+            var doc = Letras.Desconta(host, letra);
+
+            Assert.Equal(60, doc.DocumentosDescontados.GetEdita(1).Valor);
+            Assert.Equal(60.0, host.Valor("SELECT ValorTotal FROM Historico WHERE TipoDoc = 'DES'"));
+        }
+
+        [Fact]
         public void Actualiza_UmMovimentoPorClienteQueARemocaoApagaTodos()
         {
             using var host = NovoHost();
             Letras.Desconta(host, Letras.DeDoisClientes(host));
 
             Assert.Equal("C1 330.0 1|C2 45.5 2", Letras.Movimentos(host, "DES"));
-            host.Cct.Descontos.Remove("000", "DES", "A", 1);
+            Assert.True(host.Cct.Descontos.Remove("000", "DES", "A", 1));
             Assert.Equal("", Letras.Movimentos(host, "DES"));
             Assert.Equal(3, Letras.Conta(host, "SELECT COUNT(*) FROM Pendentes WHERE Estado = 'PEN'"));
         }

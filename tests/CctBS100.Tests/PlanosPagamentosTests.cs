@@ -380,13 +380,15 @@ namespace CctBS100.Tests
             using var host = NovoHost();
             Documento(host, 1, 300);
             Retencao(host);
+            // A second withholding of the same type, by another entity.
+            host.Insere("ResumoRetencao", "IdHistorico", "H1", "EntidadeRetencao", "E2", "TipoEntidadeRetencao", "R", "TipoRendimento", "B", "Valor", 15.0, "Percentagem", 5.0, "Incidencia", 300.0, "TipoRetencao", 0);
 
             var plano = Processado(host.Cct.PlanosPagamentos, 3, "H1");
 
             Assert.Equal(0, Num(host, "SELECT COUNT(*) FROM ResumoRetencao WHERE IdHistorico = 'H1'"));
-            Assert.Equal(new[] { 10.0, 10.0, 10.0 }, host.BaseDados.ConsultaParametros("SELECT r.Valor FROM ResumoRetencao r INNER JOIN PendentesPlanosPagamentos p ON p.IdHistorico = r.IdHistorico WHERE p.IdPlano = @p1", plano.Id)
+            Assert.Equal(new[] { 5.0, 5.0, 5.0, 10.0, 10.0, 10.0 }, host.BaseDados.ConsultaParametros("SELECT r.Valor FROM ResumoRetencao r INNER JOIN PendentesPlanosPagamentos p ON p.IdHistorico = r.IdHistorico WHERE p.IdPlano = @p1 ORDER BY r.Valor", plano.Id)
                 .Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToDouble(r[0])).ToArray());
-            Assert.Equal(30, Num(host, "SELECT SUM(ValorRetencaoPendente) FROM Pendentes"));
+            Assert.Equal(45, Num(host, "SELECT SUM(ValorRetencaoPendente) FROM Pendentes"));
         }
 
         private static void Retencao(Host host)

@@ -97,7 +97,7 @@ namespace CctBS100.Tests
             Assert.Equal(1, rem.Documentos.NumItens);
             Assert.Equal(("ND", 1, "A", "1", "M"), (linha.Tipodoc, linha.NumDocInt, linha.Serie, linha.NumDoc, linha.Modulo));
             Assert.Equal(("PEN", "CCC", "C", "C1", "H1"), (linha.Estado, linha.TipoConta, linha.TipoEntidade, linha.Entidade, linha.IDHistorico));
-            Assert.Equal((60.0, "EUR"), (linha.ValorRec, linha.Moeda));
+            Assert.Equal((60.0, "EUR", 1.0), (linha.ValorRec, linha.Moeda, linha.Cambio));
         }
 
         [Fact]
@@ -425,6 +425,8 @@ namespace CctBS100.Tests
             erro = Assert.Throws<ExpectedException>(() => host.Cct.RemessasBancarias.Actualiza(carregada));
             Assert.Contains("já foi submetida para aprovação", erro.Message);
             Assert.Equal(1L, Documentos.Conta(host, "HistoricoPropostaPagamento"));
+            // The same state in another account type, where it does not reject.
+            host.Insere("EstadosConta", "TipoConta", "CCA", "Estado", "REJ");
 
             host.Cct.HistoricoPropostaPagamento.RejeitarPropostaPagamento(proposta.ID, "PP", "Valor errado");
 

@@ -238,10 +238,13 @@ namespace CctBS100.Tests
             InsereMandato(host, "M2", "OOFF");
             Remessa(host, "R1", 5, "M1");
             host.Cct.Mandatos.ProcessaAlteracaoEstado("M2", "R1", "5");
+            host.Erp.CacheActiva = true;
+            Assert.Equal("RCUR", host.Cct.Mandatos.DaValorAtributo("M1", "Estado"));
 
             host.Cct.Mandatos.AnulaHistoricoMandato("R1");
 
             Assert.Equal("FRST", Estado(host, "M1"));
+            Assert.Equal("FRST", host.Cct.Mandatos.DaValorAtributo("M1", "Estado"));
             Assert.Equal("OOFF", Estado(host, "M2"));
             Assert.Equal(0, Convert.ToInt32(host.Valor("SELECT COUNT(*) FROM HistoricoMandatos WHERE IdRemessa = @p1", "R1")));
         }

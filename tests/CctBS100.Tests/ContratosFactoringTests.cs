@@ -290,6 +290,23 @@ namespace CctBS100.Tests
         }
 
         [Fact]
+        public void CancelarContrato_ReverteNaMoedaDosPendentes()
+        {
+            using var host = new Host();
+            Configuracao(host);
+            host.Insere("Moedas", "Moeda", "USD", "DecArredonda", 2, "Compra", 1.0, "Venda", 1.0);
+            InsereContrato(host, "C1");
+            InserePendente(host, "FAC1", "FACT", "C1");
+            host.BaseDados.ExecutaParametros("UPDATE Historico SET Moeda = 'USD'");
+            host.BaseDados.ExecutaParametros("UPDATE Pendentes SET Moeda = 'USD'");
+            string avisos = "";
+
+            Assert.True(host.Cct.ContratosFactoring.CancelarContrato("C1", ref avisos, out string chave, false));
+
+            Assert.Equal(("USD", 200.0), (host.Valor("SELECT Moeda FROM CabLiq WHERE TipoDoc = 'RF'"), host.Valor("SELECT ValorPendente FROM Pendentes WHERE Entidade = 'F1' AND Estado = 'PEND'")));
+        }
+
+        [Fact]
         public void ValidaTransferenciaDeCompraParaFactoring_RecusaCompraForaDoContrato()
         {
             using var host = new Host();

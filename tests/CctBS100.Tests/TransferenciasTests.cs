@@ -168,6 +168,7 @@ namespace CctBS100.Tests
         [Theory]
         [InlineData("pendente", "GCP 9983")]
         [InlineData("conta", "GCP 9886")]
+        [InlineData("retencao", "GCP 9974")]
         public void ValidaActualizacao_RecusaLinhaSemPendenteContaOuEstadoDeDestinoInvalidos(string defeito, string mensagem)
         {
             using var host = NovoHost();
@@ -176,6 +177,8 @@ namespace CctBS100.Tests
             switch (defeito)
             {
                 case "pendente": host.BaseDados.ExecutaParametros("DELETE FROM Pendentes"); break;
+                // An entity transfer whose line carries a withholding.
+                case "retencao": doc.TipoEntidadeDestino = "C"; doc.EntidadeDestino = "C2"; doc.DocumentosTransferir.GetEdita(1).ValorRetencao = 4; break;
                 default: doc.TipoEntidadeDestino = "C"; doc.EntidadeDestino = "C2"; doc.TipoContaDestino = "CCF"; break;
             }
             string erro = "";

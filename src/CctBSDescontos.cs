@@ -202,7 +202,6 @@ namespace CctBS100
                 // counts as no date and skips the check.
                 if (Convert.IsDBNull(clsDocDesconto.DataDoc) == false)
                 {
-                    //bug 24057 - MÓDULO BANCOS - Erro ao anular "desconto"
                     if (Strings.Len(clsDocDesconto.Tipodoc) > 0 && clsDocDesconto.DataDoc > DateTime.FromOADate(0))
                     {
                         if (m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.PeriodoBloqueado(clsDocDesconto.Tipodoc, clsDocDesconto.DataDoc))
@@ -750,7 +749,6 @@ namespace CctBS100
                             ValidaActualizacao = false;
                             StrErro = StrErro + m_objErpBSO.DSO.Plat.Strings.Formata(m_objErpBSO.DSO.Plat.Localizacao.DaResStringApl(9527, "GCP"), clsDocDesconto.Tipodoc, Linha.TipoDocOrig, Linha.NumDocOrig, Linha.NumPrestacaoOrig) + Environment.NewLine;
                         }
-                        //bug 24057 - MÓDULO BANCOS - Erro ao anular "desconto"
                         if (Strings.Len(clsDocDesconto.Tipodoc) > 0 && clsDocDesconto.DataDoc > DateTime.FromOADate(0))
                         {
                             if (m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.PeriodoBloqueado(clsDocDesconto.Tipodoc, clsDocDesconto.DataDoc))

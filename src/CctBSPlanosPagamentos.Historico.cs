@@ -16,7 +16,7 @@ namespace CctBS100
 			string strSqlMovimentos = "";
 			
 			m_objErpBSO.PagamentosRecebimentos.Historico.Actualiza(BEHistorico, Avisos);
-			//-->BUG 11167 - verificar se for inserção PL actualizar o IdHistPendenteCCT da Pl
+			//verificar se for inserção PL actualizar o IdHistPendenteCCT da Pl
 			if (BEHistorico.Modulo == "L")
 			{
 				strID = BEHistorico.ID;
@@ -30,7 +30,6 @@ namespace CctBS100
 					m_objErpBSO.DSO.ExecuteSQL(strSqlMovimentos);
 				}
 			}
-			//<--BUG 11167
 			if (! BEHistorico.EmModoEdicao && BEHistorico.Modulo != "M" && BEHistorico.Modulo != "L")
 			{
 				// Only new (not edited) transfers get a pending row, so editing never duplicates

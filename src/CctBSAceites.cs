@@ -241,7 +241,7 @@ namespace CctBS100
                     // the zero OLE date, 30/12/1899.
                     if (Strings.Len(ClsDocAceite.Tipodoc) > 0 && ClsDocAceite.DataDoc > DateTime.FromOADate(0))
                     {
-                        if (m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.PeriodoBloqueado((string)ClsDocAceite.Tipodoc, (DateTime)ClsDocAceite.DataDoc))
+                        if (m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.PeriodoBloqueado(ClsDocAceite.Tipodoc, ClsDocAceite.DataDoc))
                         {
                             ValidaRemocao = false;
                             StrErro = StrErro + m_objErpBSO.DSO.Plat.Localizacao.DaResStringApl(9065, "GCP") + "\r\n" + m_objErpBSO.DSO.Plat.Localizacao.DaResStringApl(2826, "GCP");
@@ -420,7 +420,7 @@ namespace CctBS100
                         // The stored version is removed inside this transaction before the
                         // document is written again. A failure later on rolls back both the
                         // removal and the save.
-                        Remove((string)DocAceite.Filial, (string)DocAceite.Tipodoc, (string)DocAceite.Serie, (int)DocAceite.NumDoc);
+                        Remove(DocAceite.Filial, DocAceite.Tipodoc, DocAceite.Serie, DocAceite.NumDoc);
                         DocAceite.EmModoEdicao = false;
                     }
 
@@ -441,8 +441,8 @@ namespace CctBS100
                         // state keep whatever values the caller set.
                         if (objCampos != null)
                         {
-                            DocAceite.TipoContaDestino = (string)m_objErpBSO.DSO.Plat.Utils.FStr((object)objCampos["TipoConta"].Valor);
-                            DocAceite.EstadoDestino = (string)m_objErpBSO.DSO.Plat.Utils.FStr((object)objCampos["Estado"].Valor);
+                            DocAceite.TipoContaDestino = m_objErpBSO.DSO.Plat.Utils.FStr((object)objCampos["TipoConta"].Valor);
+                            DocAceite.EstadoDestino = m_objErpBSO.DSO.Plat.Utils.FStr((object)objCampos["Estado"].Valor);
                         }
                         objCampos = null;
                         // --------------------------------------
@@ -479,7 +479,7 @@ namespace CctBS100
                             // --------------------------------------
                             // Preencher campo IDHistorico lrig tabela Documentos_aceites (Linha de Destaque)
                             // --------------------------------------
-                            clsLinhaAceite.IDHistorico = (string)m_objErpBSO.DSO.Plat.Utils.FStr(
+                            clsLinhaAceite.IDHistorico = m_objErpBSO.DSO.Plat.Utils.FStr(
                                 ((object)
                                     (m_objErpBSO.PagamentosRecebimentos.Historico
                                         .DaValorAtributo(
@@ -517,7 +517,7 @@ namespace CctBS100
                             GravaLinhaAceite(DocAceite, LinhasToSave);
                             GravaLinhaLiqNPendente(DocAceite, LinhasToSave);
 
-                            m_objErpBSO.PagamentosRecebimentos.Historico.ActualizaDataLiquidacao(clsLinhaAceite.FilialOrig, clsLinhaAceite.ModuloOrig, clsLinhaAceite.TipoDocOrig, clsLinhaAceite.SerieOrig, clsLinhaAceite.NumDocOrig, clsLinhaAceite.NumPrestacaoOrig, clsLinhaAceite.NumTransferencia, (DateTime)DocAceite.DataDoc);
+                            m_objErpBSO.PagamentosRecebimentos.Historico.ActualizaDataLiquidacao(clsLinhaAceite.FilialOrig, clsLinhaAceite.ModuloOrig, clsLinhaAceite.TipoDocOrig, clsLinhaAceite.SerieOrig, clsLinhaAceite.NumDocOrig, clsLinhaAceite.NumPrestacaoOrig, clsLinhaAceite.NumTransferencia, DocAceite.DataDoc);
 
                             // --------------------------------------
                             // Actualizar Titulo do Documento de origem
@@ -535,7 +535,7 @@ namespace CctBS100
                             // documents as well.
                             if (Strings.Len(DocAceite.IDObra) > 0 && !DocAceite.EmModoEdicao)
                             {
-                                m_objErpBSO.Projectos.Projectos.TransitaEstadoId(DocAceite.IDObra, "M", (string)DocAceite.Tipodoc, (string)DocAceite.Serie, (string)m_objErpBSO.DSO.Plat.Utils.FStr(DocAceite.NumDoc));
+                                m_objErpBSO.Projectos.Projectos.TransitaEstadoId(DocAceite.IDObra, "M", DocAceite.Tipodoc, DocAceite.Serie, m_objErpBSO.DSO.Plat.Utils.FStr(DocAceite.NumDoc));
                             }
                         }
                     }
@@ -807,7 +807,7 @@ namespace CctBS100
                     // Validar a data do vencimento no periodo
                     if (Strings.Len(clsDocAceite.Tipodoc) > 0 && clsDocAceite.DataDoc > DateTime.FromOADate(0))
                     {
-                        if (m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.PeriodoBloqueado((string)clsDocAceite.Tipodoc, (DateTime)clsDocAceite.DataDoc))
+                        if (m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.PeriodoBloqueado(clsDocAceite.Tipodoc, clsDocAceite.DataDoc))
                         {
 
                             ValidaActualizacao = false;
@@ -831,8 +831,8 @@ namespace CctBS100
                     objCampos = m_objErpBSO.PagamentosRecebimentos.Pendentes.DaValorAtributos(clsLinhaAceite.ModuloOrig, clsLinhaAceite.TipoDocOrig, clsLinhaAceite.NumDocOrig, clsLinhaAceite.NumPrestacaoOrig, clsLinhaAceite.SerieOrig, clsLinhaAceite.FilialOrig, clsLinhaAceite.Estado, clsLinhaAceite.NumTransferencia, "TipoConta", "Estado");
                     if (objCampos != null)
                     {
-                        strTipoConta = (string)m_objErpBSO.DSO.Plat.Utils.FStr((object)objCampos["TipoConta"].Valor);
-                        strEstado = (string)m_objErpBSO.DSO.Plat.Utils.FStr((object)objCampos["Estado"].Valor);
+                        strTipoConta = m_objErpBSO.DSO.Plat.Utils.FStr((object)objCampos["TipoConta"].Valor);
+                        strEstado = m_objErpBSO.DSO.Plat.Utils.FStr((object)objCampos["Estado"].Valor);
                     }
                     objCampos = null;
 

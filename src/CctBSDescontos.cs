@@ -333,7 +333,7 @@ namespace CctBS100
                     }
                     if (Strings.Len(DocDesconto.TipoLancamento) == 0)
                     {
-                        DocDesconto.TipoLancamento = (string)m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.Base.Series.DaValorAtributo(DocDesconto.Modulo, DocDesconto.Tipodoc, DocDesconto.Serie, "TipoLancamento"));
+                        DocDesconto.TipoLancamento = m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.Base.Series.DaValorAtributo(DocDesconto.Modulo, DocDesconto.Tipodoc, DocDesconto.Serie, "TipoLancamento"));
                     }
                     // A zero OLE date means "not set". The document is stamped with the current
                     // time only in that case.
@@ -383,7 +383,7 @@ namespace CctBS100
                         // type.
                         if (Strings.Len(DocDesconto.EstadoDestino) == 0)
                         {
-                            DocDesconto.EstadoDestino = (string)m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.DaValorAtributo(DocDesconto.Tipodoc, "Estado"));
+                            DocDesconto.EstadoDestino = m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.DaValorAtributo(DocDesconto.Tipodoc, "Estado"));
                         }
                         //guarda o cabecalho do desconto
                         m_objErpBSO.DSO.PagamentosRecebimentos.Descontos.GravaCabDesconto(DocDesconto);
@@ -411,7 +411,7 @@ namespace CctBS100
                             Linha = DocDesconto.DocumentosDescontados.GetEdita(Index);
                             //Como uma linha do pendente descontado pode ter Id's de Histórico diferentes,
                             //no caso de independentes, temos que apanhar especificamente o histórico respectivo a esta linha
-                            Linha.IDHistorico = (string)m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.PagamentosRecebimentos.Historico.DaValorAtributo(Linha.TipoDocOrig, Linha.ModuloOrig, Linha.SerieOrig, Linha.FilialOrig, Linha.NumDocOrig, Linha.NumTransferencia, Linha.NumPrestacaoOrig, "ID"));
+                            Linha.IDHistorico = m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.PagamentosRecebimentos.Historico.DaValorAtributo(Linha.TipoDocOrig, Linha.ModuloOrig, Linha.SerieOrig, Linha.FilialOrig, Linha.NumDocOrig, Linha.NumTransferencia, Linha.NumPrestacaoOrig, "ID"));
 
                             // so para actualizar os campos em causa
                             // mas como vai buscar os valores na tabela de pendentes e historico... resulta no erro
@@ -559,7 +559,7 @@ namespace CctBS100
             else
             {
                 StrEstado = Linha.TipoConta;
-                StrEstadoDoc = (string)m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.DaValorAtributo(clsDocDesconto.Tipodoc, "Estado"));
+                StrEstadoDoc = m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.DaValorAtributo(clsDocDesconto.Tipodoc, "Estado"));
                 ContaBancaria = clsDocDesconto.ContaBancaria;
             }
             //bloqueia e apanha o titulo
@@ -623,7 +623,7 @@ namespace CctBS100
             // own series.
             if (Strings.Len(ClsTitulo.TipoLancamento) == 0)
             {
-                ClsTitulo.TipoLancamento = (string)m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.Base.Series.DaValorAtributo(ClsTitulo.Modulo, ClsTitulo.Tipodoc, ClsTitulo.Serie, "TipoLancamento"));
+                ClsTitulo.TipoLancamento = m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.Base.Series.DaValorAtributo(ClsTitulo.Modulo, ClsTitulo.Tipodoc, ClsTitulo.Serie, "TipoLancamento"));
             }
 
             m_objErpBSO.DSO.PagamentosRecebimentos.Descontos.ActualizaTituloDescontado(ClsTitulo, ClsHistorico);
@@ -774,8 +774,8 @@ namespace CctBS100
                     RsTemp = m_objErpBSO.PagamentosRecebimentos.Pendentes.DaValorAtributos(Linha.ModuloOrig, Linha.TipoDocOrig, Linha.NumDocOrig, Linha.NumPrestacaoOrig, Linha.SerieOrig, Linha.FilialOrig, Linha.Estado, Linha.NumTransferencia, new[] { "TipoConta", "Estado" });
                     if (RsTemp is object)
                     {
-                        StrEstado = (string)m_objErpBSO.DSO.Plat.Utils.FStr(RsTemp["TipoConta"].Valor);
-                        StrEstadoDoc = (string)m_objErpBSO.DSO.Plat.Utils.FStr(RsTemp["Estado"].Valor);
+                        StrEstado = m_objErpBSO.DSO.Plat.Utils.FStr(RsTemp["TipoConta"].Valor);
+                        StrEstadoDoc = m_objErpBSO.DSO.Plat.Utils.FStr(RsTemp["Estado"].Valor);
                         RsTemp = null;
                     }
                     if (m_objErpBSO.DSO.PagamentosRecebimentos.TabCCorrentes.ExisteDocContaEstado(clsDocDesconto.Tipodoc, StrEstado, StrEstadoDoc) == false)
@@ -886,7 +886,7 @@ namespace CctBS100
             }
 
             // Pending value of the title in the discount currency.
-            VlrRecOriginal = STDPriAPIDivisas.TransfMOrigMEsp(ClsTitulo.ValorPendente, (double)ClsTitulo.Cambio, CambioMoeda, (int)DecArredondo);
+            VlrRecOriginal = STDPriAPIDivisas.TransfMOrigMEsp(ClsTitulo.ValorPendente, ClsTitulo.Cambio, CambioMoeda, (int)DecArredondo);
 
             //Calcula o Valor em Moeda da UEM
             clsLinha.Valor = VlrRecOriginal;
@@ -899,7 +899,7 @@ namespace CctBS100
             }
 
             //Calcula o Valor em Moeda da UEM
-            clsLinha.ValorRecMoedaOrig = STDPriAPIDivisas.TransfMOrigMEsp(ValorRec, CambioMoeda, (double)ClsTitulo.Cambio, (int)DecArredondoOrigem);
+            clsLinha.ValorRecMoedaOrig = STDPriAPIDivisas.TransfMOrigMEsp(ValorRec, CambioMoeda, ClsTitulo.Cambio, (int)DecArredondoOrigem);
         }
 
         /// <summary>

@@ -119,15 +119,15 @@ namespace CctBS100
 		{
 			if (objBEDocPlano.Modulo == "V")
 			{
-				return ((string)(m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.Vendas.TabVendas.DaValorAtributo(objBEDocPlano.Tipodoc, "Estado"))));
+				return m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.Vendas.TabVendas.DaValorAtributo(objBEDocPlano.Tipodoc, "Estado"));
 			}
 			else if (objBEDocPlano.Modulo == "C")
 			{
-				return ((string)(m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.Compras.TabCompras.DaValorAtributo(objBEDocPlano.Tipodoc, "Estado"))));
+				return m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.Compras.TabCompras.DaValorAtributo(objBEDocPlano.Tipodoc, "Estado"));
 			}
 			else
 			{
-				return ((string)(m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.DaValorAtributo(objBEDocPlano.Tipodoc, "Estado"))));
+				return m_objErpBSO.DSO.Plat.Utils.FStr(m_objErpBSO.PagamentosRecebimentos.TabCCorrentes.DaValorAtributo(objBEDocPlano.Tipodoc, "Estado"));
 			}
 		}
 		///<summary>

@@ -182,7 +182,7 @@ namespace CctBS100
                             {
                                 var valPendAnteriorDoc = DaValorPendenteDocPlanoAnterior(oHist.IDDoc, BEPlanoPagamentos.Id, oPendenteGerado.NumTransferenciaAnt, oPendenteGerado.NumPrestacaoAnt);
                                 oDocPlano.ValorPendente = valPendAnteriorDoc;
-                                sIDHistorico = m_objErpBSO.DSO.Plat.FuncoesGlobais.CriaGuid((true));
+                                sIDHistorico = m_objErpBSO.DSO.Plat.FuncoesGlobais.CriaGuid(true);
                                 oHist.EmModoEdicao = false;
                                 oHist.ID = sIDHistorico;
                                 oHist.NumPrestacao = oDocPlano.NumPrestacao;

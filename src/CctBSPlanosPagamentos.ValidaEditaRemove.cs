@@ -338,7 +338,7 @@ namespace CctBS100
                     else
                     {
                         // Error code 3000 carries the validation messages gathered in Erros.
-                        throw new Primavera.Platform.Exceptions.ExpectedException(System.Convert.ToInt32(3000), "", Erros);
+                        throw new Primavera.Platform.Exceptions.ExpectedException(3000, "", Erros);
                     }
                     // The cache is cleared only after commit, so a failed attempt leaves the
                     // cached plan as it was.

@@ -24,7 +24,7 @@ namespace CctBS100
 
                 if (Atributos == null)
                 {
-                    throw new Primavera.Platform.Exceptions.ExpectedException(Convert.ToInt32(3000), "_Interface_ActualizaValorAtributos", m_objErpBSO.DSO.Plat.Localizacao.DaResStringApl(Convert.ToInt16(8868), Convert.ToString("GCP")));
+                    throw new Primavera.Platform.Exceptions.ExpectedException(3000, "_Interface_ActualizaValorAtributos", m_objErpBSO.DSO.Plat.Localizacao.DaResStringApl(8868, "GCP"));
                 }
                 // An empty field set returns here, before the write and the clearing, so the cache
                 // and the stored keys stay untouched.
@@ -69,7 +69,7 @@ namespace CctBS100
                         parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4], m_colChaves[5], m_colChaves[6], m_colChaves[7], Atributos };
                         break;
                     default:
-                        throw new Primavera.Platform.Exceptions.ExpectedException(Convert.ToInt32(3000), "_Interface_ActualizaValorAtributos", Convert.ToString("Falta Implementar interface"));
+                        throw new Primavera.Platform.Exceptions.ExpectedException(3000, "_Interface_ActualizaValorAtributos", "Falta Implementar interface");
                 }
                 // The data layer method is found by name through reflection, so its parameter list
                 // must be the keys in stored order followed by Atributos. Any exception it throws
@@ -106,7 +106,7 @@ namespace CctBS100
 
                 if (Atributos == null)
                 {
-                    throw new Primavera.Platform.Exceptions.ExpectedException(Convert.ToInt32(3000), "_Interface_ActualizaValorAtributosId", m_objErpBSO.DSO.Plat.Localizacao.DaResStringApl(Convert.ToInt16(8868), Convert.ToString("GCP")));
+                    throw new Primavera.Platform.Exceptions.ExpectedException(3000, "_Interface_ActualizaValorAtributosId", m_objErpBSO.DSO.Plat.Localizacao.DaResStringApl(8868, "GCP"));
                 }
                 if (Atributos.NumItens == 0)
                 {
@@ -146,7 +146,7 @@ namespace CctBS100
                         parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4], m_colChaves[5], m_colChaves[6], m_colChaves[7], Atributos };
                         break;
                     default:
-                        throw new Primavera.Platform.Exceptions.ExpectedException(Convert.ToInt32(3000), "_Interface_ActualizaValorAtributosId", Convert.ToString("Falta Implementar interface"));
+                        throw new Primavera.Platform.Exceptions.ExpectedException(3000, "_Interface_ActualizaValorAtributosId", "Falta Implementar interface");
                 }
                 methodInfo.Invoke(MotorDS, parameters);
 
@@ -176,7 +176,7 @@ namespace CctBS100
                 }
                 if (Atributos == null)
                 {
-                    throw new Primavera.Platform.Exceptions.ExpectedException(Convert.ToInt32(3000), "_Interface_ActualizaValorAtributosLinha", m_objErpBSO.DSO.Plat.Localizacao.DaResStringApl(Convert.ToInt16(8868), Convert.ToString("GCP")));
+                    throw new Primavera.Platform.Exceptions.ExpectedException(3000, "_Interface_ActualizaValorAtributosLinha", m_objErpBSO.DSO.Plat.Localizacao.DaResStringApl(8868, "GCP"));
                 }
                 if (Atributos.NumItens == 0)
                 {
@@ -216,7 +216,7 @@ namespace CctBS100
                         parameters = new object[] { m_colChaves[0], m_colChaves[1], m_colChaves[2], m_colChaves[3], m_colChaves[4], m_colChaves[5], m_colChaves[6], m_colChaves[7], Atributos };
                         break;
                     default:
-                        throw new Primavera.Platform.Exceptions.ExpectedException(Convert.ToInt32(3000), "_Interface_ActualizaValorAtributosLinha", Convert.ToString("Falta Implementar interface"));
+                        throw new Primavera.Platform.Exceptions.ExpectedException(3000, "_Interface_ActualizaValorAtributosLinha", "Falta Implementar interface");
                 }
                 methodInfo.Invoke(MotorDS, parameters);
 
@@ -305,7 +305,7 @@ namespace CctBS100
             }
             int i;
             var loopTo = m_colChaves.Count;
-            for (i = Convert.ToInt32(1); i <= loopTo; i++)
+            for (i = 1; i <= loopTo; i++)
             {
                 if (i == 1)
                 {

@@ -404,9 +404,9 @@ namespace CctBS100
 
                         //percorre as linhas de desconto efectuado
 
-                        int tmpForVar1 = DocDesconto.DocumentosDescontados.NumItens;
+                        int NumLinhas = DocDesconto.DocumentosDescontados.NumItens;
                         //trabalha com a linha indiciada
-                        for (int Index = 1; Index <= tmpForVar1; Index++)
+                        for (int Index = 1; Index <= NumLinhas; Index++)
                         {
                             Linha = DocDesconto.DocumentosDescontados.GetEdita(Index);
                             //Como uma linha do pendente descontado pode ter Id's de Histórico diferentes,
@@ -722,8 +722,8 @@ namespace CctBS100
                 // A discount with no lines is rejected.
                 if (clsDocDesconto.DocumentosDescontados.NumItens >= 1)
                 {
-                    int tmpForVar1 = clsDocDesconto.DocumentosDescontados.NumItens;
-                    for (int i = 1; i <= tmpForVar1; i++)
+                    int NumLinhas = clsDocDesconto.DocumentosDescontados.NumItens;
+                    for (int i = 1; i <= NumLinhas; i++)
                     {
                         Linha = clsDocDesconto.DocumentosDescontados.GetEdita(i);
                         if (m_objErpBSO.PagamentosRecebimentos.Historico.Existe(Linha.FilialOrig, Linha.ModuloOrig, Linha.TipoDocOrig, Linha.SerieOrig, Linha.NumDocOrig, Linha.NumPrestacaoOrig, Linha.NumTransferencia) == false)

@@ -72,8 +72,7 @@ namespace CctBS100
 					{
 						if (result.IsSuccess())
 						{
-							dynamic tmpVar0 = result.Result;
-							strAvisos = (tmpVar0 == null) ? null : tmpVar0.strAvisos;
+							strAvisos = result.Result?.strAvisos;
 						}
 					}
 
@@ -105,8 +104,7 @@ namespace CctBS100
 					{
 						if (result.IsSuccess())
 						{
-							dynamic tmpVar1 = result.Result;
-							strAvisos = (tmpVar1 == null) ? null : tmpVar1.strAvisos;
+							strAvisos = result.Result?.strAvisos;
 						}
 					}
 				} //TRY

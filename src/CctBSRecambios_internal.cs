@@ -126,13 +126,13 @@ namespace CctBS100
                     // handlers already see the accounting data.
                     FuncoesComunsBS.Documentos.PreencheDadosCBL(@"M", ClsDocRec);
 
-                    using (Primavera.Extensibility.BusinessEntities.ExtensibilityService.ExtensibilityResult result_I = m_objErpBSO.Extensibility.TriggerEvent(this, ModuloActual, "AntesDeGravar", new dynamic[] { ClsDocRec, strAvisos}))
+                    using (Primavera.Extensibility.BusinessEntities.ExtensibilityService.ExtensibilityResult result = m_objErpBSO.Extensibility.TriggerEvent(this, ModuloActual, "AntesDeGravar", new dynamic[] { ClsDocRec, strAvisos}))
                     {
-                        if (result_I.IsSuccess())
+                        if (result.IsSuccess())
                         {
                             // A successful handler may replace the warnings text; when Result is
                             // null, strAvisos becomes null.
-                            strAvisos = result_I.Result?.strAvisos;
+                            strAvisos = result.Result?.strAvisos;
                         }
                     }
 
@@ -312,11 +312,11 @@ namespace CctBS100
                     // DesfazTransaccao on a transaction that has already committed.
                     EmTrans = false;
 
-                    using (Primavera.Extensibility.BusinessEntities.ExtensibilityService.ExtensibilityResult result_I = m_objErpBSO.Extensibility.TriggerEvent(this, ModuloActual, "DepoisDeGravar", new dynamic[] { ClsDocRec, strAvisos}))
+                    using (Primavera.Extensibility.BusinessEntities.ExtensibilityService.ExtensibilityResult result = m_objErpBSO.Extensibility.TriggerEvent(this, ModuloActual, "DepoisDeGravar", new dynamic[] { ClsDocRec, strAvisos}))
                     {
-                        if (result_I.IsSuccess())
+                        if (result.IsSuccess())
                         {
-                            strAvisos = result_I.Result?.strAvisos;
+                            strAvisos = result.Result?.strAvisos;
                         }
                     }
                 }

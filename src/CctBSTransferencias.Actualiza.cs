@@ -331,11 +331,11 @@ namespace CctBS100
 					msgErrNAudit = excep.Message;
 					// The error number starts from the VB Err object and is replaced by the
 					// platform exception's own number when there is one.
-					int Err123 = VB.Information.Err().Number;
+					int NumErro = VB.Information.Err().Number;
 
 					if (excep is Primavera.Platform.Exceptions.ExpectedException)
 					{
-						Err123 = ((Primavera.Platform.Exceptions.ExpectedException)excep).ErrorNumber;
+						NumErro = ((Primavera.Platform.Exceptions.ExpectedException)excep).ErrorNumber;
 					}
 
 					// Every failure rolls back the transaction. Lock errors retry the whole save
@@ -346,7 +346,7 @@ namespace CctBS100
 					if (!m_objErpBSO.VerificaErroLock())
 					{
 						//funcao|parametro
-						throw new Primavera.Platform.Exceptions.ExpectedException(Err123, "_GcpDSDocTransferencia.Actualiza", msgErrNAudit);
+						throw new Primavera.Platform.Exceptions.ExpectedException(NumErro, "_GcpDSDocTransferencia.Actualiza", msgErrNAudit);
 					}
 					// There is no retry limit, so the loop keeps going as long as VerificaErroLock
 					// reports a lock.

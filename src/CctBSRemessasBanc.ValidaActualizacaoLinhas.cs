@@ -189,7 +189,7 @@ namespace CctBS100
 
                         // Mandate checks run only for the SEPA-SDD format, and only for lines that
                         // name a mandate.
-                        if (objRemessaBanc.FormatoMagnetico == "SEPA-SDD")
+                        if (objRemessaBanc.FormatoMagnetico == ConstantesPartilhadas.FORMATO_BANCOS_SEPA_SDD)
                         {
                             //verificar se exite mandato associado à linha actual
                             if (!String.IsNullOrEmpty(objLinhaRemessaBanc.Mandato))

@@ -293,7 +293,7 @@ namespace CctBS100
                     // Mandate history is only undone for SEPA direct-debit files that were
                     // actually generated; other formats and ungenerated batches leave mandates
                     // untouched.
-                    if (objRemessaOrigem.GeradoMagnetico == true && objRemessaOrigem.FormatoMagnetico == "SEPA-SDD")
+                    if (objRemessaOrigem.GeradoMagnetico == true && objRemessaOrigem.FormatoMagnetico == ConstantesPartilhadas.FORMATO_BANCOS_SEPA_SDD)
                     {
                         m_objErpBSO.PagamentosRecebimentos.Mandatos.AnulaHistoricoMandato(objRemessaOrigem.ID);
                     }

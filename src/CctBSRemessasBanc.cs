@@ -249,7 +249,7 @@ namespace CctBS100
 
                         // The mandate limit check applies only to the "SEPA-SDD" format and only
                         // adds warnings to StrAviso.
-                        if (objRemessaBanc.FormatoMagnetico == "SEPA-SDD")
+                        if (objRemessaBanc.FormatoMagnetico == ConstantesPartilhadas.FORMATO_BANCOS_SEPA_SDD)
                         {
                             ValidaValorLimiteMandatos(objRemessaBanc.ID, ref StrAviso);
                         }

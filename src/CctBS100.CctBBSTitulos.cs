@@ -1133,7 +1133,7 @@ namespace CctBS100
 
         /// <summary>
         /// Copies the payment mode, payment terms and currency from the entity record. Entity types
-        /// "D", "R" and "O" all read from OutrosTerceiros.
+        /// "D", "R", "O" and the other third-party types (such as "I") all read from OutrosTerceiros.
         /// </summary>
         private CctBE100.CctBETitulo PreencheDadosEntidade(CctBE100.CctBETitulo ClsTitulo)
         {
@@ -1151,6 +1151,7 @@ namespace CctBS100
                 case "D":
                 case "R":
                 case "O":
+                default:
                     objEntidade = m_objErpBSO.Base.OutrosTerceiros.Edita(ClsTitulo.Entidade);
                     break;
                 case "B":

@@ -170,7 +170,7 @@ namespace CctBS100
 
             m_objErpBSO.PagamentosRecebimentos.Pendentes.ActualizaValorAtributo(objLinhaContaCorrente.Modulo, objLinhaContaCorrente.Tipodoc, objLinhaContaCorrente.NumDocInt,
                                                                   objLinhaContaCorrente.NumPrestacao, objLinhaContaCorrente.Serie, objLinhaContaCorrente.Filial,
-                                                                  objLinhaContaCorrente.Estado, objLinhaContaCorrente.NumTransferencia, "contadomiciliacao", objLinhaContaCorrente.ContaDomiciliacao);
+                                                                  objRemessaBanc.EstadoDestino, objLinhaContaCorrente.NumTransferencia, "contadomiciliacao", objLinhaContaCorrente.ContaDomiciliacao);
             // Retentions are updated against the destination state, with the flag set to true for
             // an increment.
             ActualizaValoresRetencaoPendente(objLinhaContaCorrente, true, objRemessaBanc.EstadoDestino);
@@ -393,7 +393,7 @@ namespace CctBS100
                 // For transfers between entities, or when no retentions were loaded, the
                 // retentions are replaced by those of the origin pending item, read through the
                 // history ID and filtered by the destination state.
-                if ((TipoTransf == TipoTransferencia.TpTransfEntidade) || (objPendente.Retencoes.NumItens == 0))
+                if ((TipoTransf == TipoTransferencia.TpTransfEntidade) || (objPendente.Retencoes == null) || (objPendente.Retencoes.NumItens == 0))
                 {
                     ///Actualiza o pendente destino com os valores de retenção, do pendente origem pois 
                     ///a conta destino pode ser uma conta de estado que serve apenas para iformar o [des]-cativação de retenções

@@ -33,6 +33,7 @@ namespace CctBS100
 			BasBE100.BasBEMoeda objTmpMoeda = null;
 			STDPriAPIDivisas.MOEDASTipoArred iDecArr = STDPriAPIDivisas.MOEDASTipoArred.MOEDAS_ArredValor;
 			bool EmModoEdicaoOriginal = DocTransferencia.EmModoEdicao;
+			bool Gravado = false;
 
 			while(true)
 			{
@@ -311,6 +312,7 @@ namespace CctBS100
 					// Commit happens before the after-save event, so extensions see committed data
 					// and their failures still enter the catch below.
 					m_objErpBSO.TerminaTransaccao();
+					Gravado = true;
 
 					//Evento
 					using (ExtensibilityService.ExtensibilityResult extensibilityResult = m_objErpBSO.Extensibility.TriggerEvent(this, ModuloActual, "DepoisDeGravar", new dynamic[] { DocTransferencia, StrAviso }))
@@ -338,12 +340,16 @@ namespace CctBS100
 						NumErro = ((Primavera.Platform.Exceptions.ExpectedException)excep).ErrorNumber;
 					}
 
-					// Every failure rolls back the transaction. Lock errors retry the whole save
-					// from the start, including the before-save event and numbering; any other
-					// error is rethrown.
-					m_objErpBSO.DesfazTransaccao();
+					// A failure before the commit rolls back the transaction, and a lock error retries
+					// the whole save from the start, including the before-save event and numbering.
+					// A failure after the commit (in the after-save event) is rethrown, so the saved
+					// document is not saved again.
+					if (!Gravado)
+					{
+						m_objErpBSO.DesfazTransaccao();
+					}
 
-					if (!m_objErpBSO.VerificaErroLock())
+					if (Gravado || !m_objErpBSO.VerificaErroLock())
 					{
 						//funcao|parametro
 						throw new Primavera.Platform.Exceptions.ExpectedException(NumErro, "_GcpDSDocTransferencia.Actualiza", msgErrNAudit);

@@ -185,6 +185,12 @@ namespace CctBS100.Tests
             Regista(host, (1, 40));
 
             Assert.Equal((60.0, 40.0), ((double)Pendente(host, "ValorPendente", "PEN"), (double)Pendente(host, "ValorPendente", "REM")));
+
+            // The rest joins the pending item already in the destination state, with the line's domiciliation account.
+            var rem = NovaRemessa();
+            Adiciona(host, rem, 1, 60).ContaDomiciliacao = "DOM1";
+            host.Cct.RemessasBancarias.Actualiza(rem);
+            Assert.Equal((100.0, "DOM1"), ((double)Pendente(host, "ValorPendente", "REM"), Pendente(host, "ContaDomiciliacao", "REM")));
         }
 
         [Fact]

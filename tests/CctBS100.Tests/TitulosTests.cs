@@ -187,6 +187,12 @@ namespace CctBS100.Tests
             Assert.Equal("EUR", titulo.Moeda);
             Assert.Equal(1, titulo.Cambio);
             Assert.Equal(DateTime.Today.AddDays(30), titulo.DataVenc);
+
+            // A fixed-asset supplier is read from the other third parties.
+            host.Insere("OutrosTerceiros", "Terceiro", "I1", "TipoEntidade", "I", "Moeda", "EUR", "ModoPag", "TRF", "CondPag", "30");
+            var imobilizado = new CctBETitulo { Tipodoc = "LET", TipoEntidade = "I", Entidade = "I1" };
+            host.Cct.Titulos.PreencheDadosRelacionados(imobilizado);
+            Assert.Equal(("TRF", "30", "EUR"), (imobilizado.ModoPag, imobilizado.CondPag, imobilizado.Moeda));
         }
 
         [Fact]

@@ -340,14 +340,10 @@ namespace CctBS100
 						NumErro = ((Primavera.Platform.Exceptions.ExpectedException)excep).ErrorNumber;
 					}
 
-					// A failure before the commit rolls back the transaction, and a lock error retries
-					// the whole save from the start, including the before-save event and numbering.
-					// A failure after the commit (in the after-save event) is rethrown, so the saved
-					// document is not saved again.
-					if (!Gravado)
-					{
-						m_objErpBSO.DesfazTransaccao();
-					}
+					// Every failure rolls back the transaction. Lock errors before the commit retry the
+					// whole save from the start, including the before-save event and numbering; any
+					// other error, and any error after the commit, is rethrown.
+					m_objErpBSO.DesfazTransaccao();
 
 					if (Gravado || !m_objErpBSO.VerificaErroLock())
 					{
